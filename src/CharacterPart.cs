@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CharacterPart : MonoBehaviour
+{
+    public SpriteRenderer rend;
+    public int[] hideInSkins;
+}

@@ -1,0 +1,96 @@
+using System;
+using Firebase.Analytics;
+using LitJson;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public class Code : MonoBehaviour
+{
+	public static Code instance = null;
+
+    public InputField field;
+    public Text message;
+
+    public Color text1,text2,text3;
+	
+	/// <summary>
+	/// Outside taps are ignored until this reaches zero; it only counts down in Update, so only
+	/// while the dialog is active.
+	/// </summary>
+	private float closeCooldown = 1;
+
+    public void Back()
+    {
+		gameObject.SetActive(false);
+    }
+	
+	public void Update()
+	{
+		if (closeCooldown > 0)
+		{
+			closeCooldown -= Time.deltaTime;
+		}
+	}
+	
+	public void CloseOutside()
+	{
+		if (closeCooldown <= 0)
+		{
+			Back();
+		}
+	}
+
+    private void OnEnable()
+    {
+	    // The most recently enabled dialog becomes the instance.
+	    instance = this;
+	    CodeStats.Initialize();
+        field.text = string.Empty;
+        message.text = string.Empty;
+        message.color = text1;
+    }
+
+    public void Failure(int _error)
+    {
+        if (message != null)
+        {
+            message.text = Localization.GetText("codeerrors", _error);
+            message.color = text2;
+        }
+    }
+
+    public void Success(bool _hasPopup)
+    {
+        if (message != null)
+        {
+            message.text = Localization.GetText("codeerrors", 3);
+            message.color = text3;
+        }
+        // With a popup, the dialog closes, so the success text is not seen.
+        if (_hasPopup)
+            Close();
+    }
+
+    public void Close()
+    {
+        Back();
+    }
+
+    public void Continue()
+    {
+	    MelvovexAudio.WEvent("button");
+        string text = field.text;
+        // Trimming and upper-casing make surrounding spaces and letter case irrelevant to the
+        // redeemed code.
+        text = text.Trim();
+        text = text.ToUpper();
+        CodeStats.Redeem(text);
+    }
+
+    public void BackButton()
+    {
+	    MelvovexAudio.WEvent("button");
+        Close();
+    }
+}

@@ -1,0 +1,13 @@
+using Belnoren;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class PopStarsFX : MonoBehaviour {
+	void Start () {
+		
+	}
+	
+	void Update () {
+		
+	}
+}
