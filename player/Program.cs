@@ -1,0 +1,195 @@
+// The start: does the Unity player's part. It keeps the data folder, builds the scenes, runs the
+// frame loop and turns typed lines into the input a person would give the game.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static class Program {
+
+	public static void Main() {
+		string data = Environment.GetEnvironmentVariable("KITCHEN_DATA");
+		if (string.IsNullOrEmpty(data)) {
+			data = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".kitchen-game");
+		}
+		Directory.CreateDirectory(data);
+		Application.persistentDataPath = data;
+
+		Scenes.Register();
+		Engine.Do(() => SceneManager.LoadScene("init"));
+		Engine.Frame();
+
+		string line;
+		while (!Engine.QuitRequested && (line = Console.ReadLine()) != null) {
+			line = line.Trim();
+			if (line == "quit") {
+				break;
+			}
+			if (line.Length > 0) {
+				Run(line);
+			}
+		}
+	}
+
+	/// <summary>
+	/// One typed command. Whatever goes wrong is one line on the output; the game goes on.
+	/// </summary>
+	public static void Run(string line) {
+		string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+		string rest = words.Length > 1 ? line.Substring(line.IndexOf(words[1], words[0].Length, StringComparison.Ordinal)) : "";
+		try {
+			switch (words[0]) {
+				case "wait":
+					Engine.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
+					break;
+				case "press":
+					Press(words[1], words.Skip(2).ToArray());
+					break;
+				case "type":
+					Type(words[1], rest.Substring(words[1].Length).Trim());
+					break;
+				case "tap":
+					Engine.Tap(rest);
+					Engine.Frame();
+					break;
+				case "key":
+					Engine.Key((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
+					Engine.Frame();
+					Engine.Frame();
+					break;
+				case "drag":
+					Drag(words[1], Point(words, 2), Point(words, 4));
+					break;
+				case "click":
+					Click(words[1], Point(words, 2));
+					break;
+				case "focus":
+					if (words[1] != "on" && words[1] != "off") {
+						throw new ArgumentException("focus on or focus off");
+					}
+					Engine.Focus(words[1] == "on");
+					Engine.Frame();
+					break;
+				case "serve":
+					Engine.Serve(words[1], rest.Substring(words[1].Length).Trim());
+					break;
+				case "show":
+					Show();
+					break;
+				default:
+					Console.WriteLine("unknown command: " + words[0]);
+					break;
+			}
+		} catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException || e is OverflowException) {
+			Console.WriteLine("bad command: " + line + " (" + e.Message + ")");
+		}
+	}
+
+	static Vector2 Point(string[] words, int i) {
+		return new Vector2(float.Parse(words[i], CultureInfo.InvariantCulture), float.Parse(words[i + 1], CultureInfo.InvariantCulture));
+	}
+
+	/// <summary>
+	/// Calls a public method of the scene's component, or a public static method of a class, as a
+	/// button wired to it would, then runs one frame.
+	/// </summary>
+	static void Press(string target, string[] args) {
+		int dot = target.LastIndexOf('.');
+		string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
+		object receiver = Engine.Find(typeName);
+		System.Type type = receiver != null ? receiver.GetType() : GameType(typeName);
+		if (type == null) {
+			Console.WriteLine("no component or class " + typeName);
+			return;
+		}
+		BindingFlags flags = BindingFlags.Public | BindingFlags.Static | (receiver != null ? BindingFlags.Instance : 0);
+		MethodInfo method = type.GetMethods(flags).FirstOrDefault(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length);
+		if (method == null) {
+			Console.WriteLine("no method " + methodName + " with " + args.Length + " arguments on " + typeName);
+			return;
+		}
+		ParameterInfo[] parameters = method.GetParameters();
+		object[] values = new object[parameters.Length];
+		for (int i = 0; i < parameters.Length; i++) {
+			values[i] = i < args.Length ? Value(args[i], parameters[i].ParameterType) : parameters[i].DefaultValue;
+		}
+		Engine.Do(() => method.Invoke(method.IsStatic ? null : receiver, values));
+		Engine.Frame();
+	}
+
+	static object Value(string text, System.Type type) {
+		if (type.IsEnum) {
+			return Enum.Parse(type, text, true);
+		}
+		return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+	}
+
+	static System.Type GameType(string name) {
+		return typeof(GameControl).Assembly.GetTypes().FirstOrDefault(t => t.Name == name && t.IsPublic);
+	}
+
+	/// <summary>
+	/// Puts text into the InputField that the component's field names.
+	/// </summary>
+	static void Type(string target, string text) {
+		int dot = target.LastIndexOf('.');
+		Component component = Engine.Find(target.Substring(0, dot));
+		FieldInfo field = component?.GetType().GetField(target.Substring(dot + 1));
+		if (field == null || field.FieldType != typeof(InputField)) {
+			Console.WriteLine("no input field " + target);
+			return;
+		}
+		Engine.Do(() => ((InputField)field.GetValue(component)).text = text);
+	}
+
+	/// <summary>
+	/// A drag from one screen point to another, sent as the EventSystem sends it.
+	/// </summary>
+	static void Drag(string target, Vector2 from, Vector2 to) {
+		Component component = Engine.Find(target);
+		if (!(component is IDragHandler)) {
+			Console.WriteLine("no drag handler " + target);
+			return;
+		}
+		Engine.Do(() => {
+			PointerEventData data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = from };
+			(component as IBeginDragHandler)?.OnBeginDrag(data);
+			data.delta = to - from;
+			data.position = to;
+			((IDragHandler)component).OnDrag(data);
+		});
+		Engine.Frame();
+		Engine.Do(() => (component as IEndDragHandler)?.OnEndDrag(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = to }));
+		Engine.Frame();
+	}
+
+	static void Click(string target, Vector2 at) {
+		Component component = Engine.Find(target);
+		if (!(component is IPointerClickHandler)) {
+			Console.WriteLine("no click handler " + target);
+			return;
+		}
+		Engine.Do(() => ((IPointerClickHandler)component).OnPointerClick(new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = at }));
+		Engine.Frame();
+	}
+
+	/// <summary>
+	/// Every active Text with something in it, one a line, after its object's path.
+	/// </summary>
+	static void Show() {
+		foreach (Text text in Engine.FindAll<Text>()) {
+			if (text.isActiveAndEnabled && !string.IsNullOrEmpty(text.text)) {
+				Console.WriteLine(Path(text.transform) + ": " + text.text.Replace("\n", " "));
+			}
+		}
+	}
+
+	static string Path(Transform t) {
+		return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+	}
+}
