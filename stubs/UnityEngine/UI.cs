@@ -1,0 +1,116 @@
+// Stands in for Unity's UI (UnityEngine.UI), its event types (UnityEngine.EventSystems) and UnityEvent
+// (UnityEngine.Events): the components hold their values and draw nothing; pointer data is what the player's drag
+// and click commands send.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+namespace UnityEngine
+{
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+}
+
+namespace UnityEngine.UI
+{
+    [RequireComponent(typeof(RectTransform))]
+    public abstract class Graphic : MonoBehaviour
+    {
+        public Color color { get; set; } = Color.white;
+    }
+
+    public class Image : Graphic
+    {
+        public Sprite sprite { get; set; }
+        public float fillAmount { get; set; } = 1;
+    }
+
+    public class Text : Graphic
+    {
+        string value = "";
+        public string text { get { return value; } set { this.value = value ?? ""; } }
+        public TextAnchor alignment { get; set; }
+    }
+
+    public class Selectable : MonoBehaviour
+    {
+        public bool interactable { get; set; } = true;
+    }
+
+    public class Button : Selectable
+    {
+        public UnityEvent onClick { get; set; } = new UnityEvent();
+    }
+
+    public class InputField : Selectable
+    {
+        string value = "";
+        public string text { get { return value; } set { this.value = value ?? ""; } }
+    }
+
+    [RequireComponent(typeof(RectTransform))]
+    public class ScrollRect : MonoBehaviour
+    {
+        public Vector2 velocity { get; set; }
+    }
+
+    [RequireComponent(typeof(Canvas))]
+    public class CanvasScaler : MonoBehaviour
+    {
+        public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
+        public float matchWidthOrHeight { get; set; }
+    }
+
+    [RequireComponent(typeof(RectTransform))]
+    public abstract class LayoutGroup : MonoBehaviour
+    {
+        public RectOffset padding { get; set; } = new RectOffset();
+    }
+
+    public class HorizontalLayoutGroup : LayoutGroup { }
+}
+
+namespace UnityEngine.EventSystems
+{
+    /// <summary>The first enabled event system is the current one.</summary>
+    public class EventSystem : MonoBehaviour
+    {
+        static EventSystem first;
+        public static EventSystem current { get { return first; } set { first = value; } }
+
+        void OnEnable() { if (first == null) first = this; }
+        void OnDisable() { if (first == this) first = null; }
+    }
+
+    public interface IEventSystemHandler { }
+    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+
+    public class PointerEventData
+    {
+        public enum InputButton { Left, Right, Middle }
+
+        public PointerEventData(EventSystem eventSystem) { }
+
+        public InputButton button { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 delta { get; set; }
+        // Overlay canvases press without a camera.
+        public Camera pressEventCamera { get { return null; } }
+    }
+}
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    [Serializable]
+    public class UnityEvent
+    {
+        [NonSerialized] readonly List<UnityAction> calls = new List<UnityAction>();
+
+        public void AddListener(UnityAction call) { calls.Add(call); }
+        public void Invoke() { foreach (var c in calls.ToArray()) c(); }
+    }
+}
