@@ -182,14 +182,21 @@ public static class Program {
 	/// Every active Text with something in it, one a line, after its object's path.
 	/// </summary>
 	static void Show() {
-		foreach (Text text in Engine.FindAll<Text>()) {
-			if (text.isActiveAndEnabled && !string.IsNullOrEmpty(text.text)) {
-				Console.WriteLine(Path(text.transform) + ": " + text.text.Replace("\n", " "));
+		foreach (GameObject go in SceneObjects()) {
+			Text text = go.GetComponent<Text>();
+			if (text != null && text.isActiveAndEnabled && !string.IsNullOrEmpty(text.text)) {
+				Console.WriteLine(PathOf(go.transform) + ": " + text.text.Replace("\n", " "));
 			}
 		}
 	}
 
-	static string Path(Transform t) {
-		return t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+	// The engine lists the loaded scenes' objects only to itself.
+	static System.Collections.Generic.IEnumerable<GameObject> SceneObjects() {
+		MethodInfo all = typeof(Engine).GetMethod("SceneObjects", BindingFlags.NonPublic | BindingFlags.Static);
+		return ((System.Collections.Generic.IEnumerable<GameObject>)all.Invoke(null, new object[] { null })).ToList();
+	}
+
+	static string PathOf(Transform t) {
+		return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 	}
 }

@@ -12,22 +12,21 @@ public static class Scenes {
 	public const int Restaurants = 10, Skins = 59;
 
 	public static void Register() {
-		Engine.RegisterScene("init", Init);
-		Engine.RegisterScene("main", Main);
+		Engine.RegisterScene("init", InitScene);
+		Engine.RegisterScene("main", MainScene);
 	}
 
 	// ---------------------------------------------------------------- init
 
-	static void Init() {
-		Curtain curtain = New<Curtain>("Curtain");
+	static void InitScene() {
+		New<Curtain>("Curtain");
 		InitEntry entry = New<InitEntry>("Loading");
-		entry.curtain = curtain;
 		entry.tex = Txt("Text", entry.transform);
 	}
 
 	// ---------------------------------------------------------------- main
 
-	static void Main() {
+	static void MainScene() {
 		GameObject cameraObject = Go("Main Camera");
 		Camera camera = cameraObject.AddComponent<Camera>();
 		camera.orthographicSize = 5f;
@@ -72,6 +71,7 @@ public static class Scenes {
 		control.debugRest = Txt("Rest", log.transform);
 		control.debugRound = Txt("Round", log.transform);
 		control.debugIngredients = Txt("Ingredients", log.transform);
+		Txt("Client", log.transform);
 
 		MainHud(control, canvas.transform);
 		IngameHud(control, canvas.transform);
@@ -115,8 +115,7 @@ public static class Scenes {
 		menu.leaderboardButton = Go("Leaderboard", hud);
 
 		control.firstTimePlayButton = Go("FirstPlay", hud, false);
-		control.curtain = New<IngameCurtainController>("RestaurantCurtain", hud);
-		control.curtain.endAnimTime = 1f;
+		New<IngameCurtainController>("RestaurantCurtain", hud).endAnimTime = 1f;
 
 		// Bottom menu: skins, chefs, quests, upgrades, achievements.
 		Transform bar = Go("Menu", hud).transform;
@@ -129,6 +128,8 @@ public static class Scenes {
 			control.menuButtonsIcons[i] = New<Image>("Icon", control.menuButtonsBackground[i].transform);
 			control.menuNotifications[i] = New<Image>("Badge", control.menuButtonsBackground[i].transform);
 		}
+		Loc("Label", control.menuButtonsBackground[2].transform, "main_menu", 2);
+		Loc("Label", control.menuButtonsBackground[4].transform, "main_menu", 3);
 		control.menuButtonsIconColorNormal = Color.grey;
 		control.menuButtonsIconColorSelected = Color.white;
 	}
@@ -145,10 +146,11 @@ public static class Scenes {
 		Cooking cooking = New<Cooking>("Cooking");
 		cooking.game = Go("Game", cooking.transform);
 		cooking.clients = Txt("Clients", hud);
-		cooking.ingameCoinsController = New<IngameCoinsController>("Coins", hud);
-		cooking.ingameCoinsController.coinsText = Txt("Coins", cooking.ingameCoinsController.transform);
-		cooking.ingameCoinsController.hardCoinsText = Txt("Gems", cooking.ingameCoinsController.transform);
-		cooking.ingameCoinsController.coinsTransform = new[] { Go("CoinIcon", cooking.ingameCoinsController.transform).transform, Go("GemIcon", cooking.ingameCoinsController.transform).transform };
+		cooking.debugClient = control.logGO.transform.Find("Client").GetComponent<Text>();
+		IngameCoinsController coins = New<IngameCoinsController>("Coins", hud);
+		coins.coinsText = Txt("Coins", coins.transform);
+		coins.hardCoinsText = Txt("Gems", coins.transform);
+		coins.coinsTransform = new[] { Go("CoinIcon", coins.transform).transform, Go("GemIcon", coins.transform).transform };
 		cooking.interfaceShake = Shake("OrderShake", cooking.game.transform);
 		cooking.ingameShake = Shake("Shake", cooking.game.transform);
 		cooking.burguerMovement = 0.3f;
@@ -210,7 +212,7 @@ public static class Scenes {
 		cooking.milkButtonSpriteRenderers = milk.transform.Find("Sprite").GetComponent<SpriteRenderer>();
 		cooking.milkButtonLock = milk.transform.Find("Lock").GetComponent<Image>();
 
-		ShakeAdditionController addition = cooking.shakeAdittion = New<ShakeAdditionController>("ShakeSteps", hud);
+		ShakeAdditionController addition = New<ShakeAdditionController>("ShakeSteps", hud);
 		addition.slots = Many<Image>("Slot", addition.transform, 5);
 		addition.checkIcons = Many<Image>("Check", addition.transform, 5);
 		addition.addIcons = new GameObject[4];
@@ -219,7 +221,7 @@ public static class Scenes {
 		}
 		addition.colors = new Sprite[4];
 
-		Pause pause = cooking.pause = New<Pause>("Pause", hud, false);
+		Pause pause = New<Pause>("Pause", hud, false);
 		pause.pauseMenu = Go("Menu", pause.transform);
 		pause.shakeMenu = Go("Shakes", pause.transform, false);
 		cooking.colorHelpObjects = pause.colorHelpObjects = new[] { Go("ColorHelp", pause.shakeMenu.transform) };
@@ -274,7 +276,7 @@ public static class Scenes {
 			p.completed = Txt("Completed", p.transform);
 		}
 
-		Quests(drag.panels[2], control.achievementsScroller);
+		Quests(drag.panels[2]);
 	}
 
 	static void SkinsPage(Transform page) {
@@ -298,10 +300,14 @@ public static class Scenes {
 			skins.skinsPrices[i] = i >= 40 ? -1 : skins.priceIsSoft[i] ? 500 + 250 * i : 10 + i / 2;
 			skins.isKigurumi[i] = i % 5 == 4;
 		}
-		// Eight tiles a page; the first tile of the first page is the "no skin" tile.
+		// Eight tiles a page, the pages side by side; the first tile of the first page is the
+		// "no skin" tile.
+		ScreenSwipe swipe = New<ScreenSwipe>("Pages", skins.transform);
+		swipe.content = Rect("Content", swipe.transform);
 		skins.menuPages = new SkinMenuPage[(Skins + 1 + 7) / 8];
 		for (int p = 0; p < skins.menuPages.Length; p++) {
-			SkinMenuPage menuPage = skins.menuPages[p] = New<SkinMenuPage>("Page" + p, skins.transform);
+			SkinMenuPage menuPage = skins.menuPages[p] = New<SkinMenuPage>("Page" + p, swipe.content);
+			menuPage.transform.localPosition = new Vector3(p * 1080f, 0f, 0f);
 			menuPage.nullPanel = Go("NoSkin", menuPage.transform, p == 0);
 			menuPage.panels = new SkinPanel[8];
 			for (int t = 0; t < 8; t++) {
@@ -353,7 +359,8 @@ public static class Scenes {
 		chefPopup.popup = chefPopup.gameObject;
 		chefPopup.progress = Txt("Progress", chefPopup.transform);
 
-		RateUsPoupup rate = New<RateUsPoupup>("RateUs", popups.transform, false);
+		RateUsPoupup rate = New<RateUsPoupup>("RateUs", canvas, false);
+		rate.panels = new[] { Go("PanelA", rate.transform), Go("PanelB", rate.transform, false) };
 
 		StoreController store = New<StoreController>("Store", canvas, false);
 		store.coinsController = Coins("Coins", store.transform);
@@ -420,15 +427,33 @@ public static class Scenes {
 			clients.clientsExp[i] = Txt("Hearts", clients.clientsContainers[i]);
 			clients.clientsDoubleIcon[i] = New<Image>("Double", clients.clientsContainers[i]);
 		}
-		clients.heartsController = New<HeartsController>("Hearts", clients.transform);
-		clients.heartsController.lvlBar = clients.levelBar;
+		New<HeartsController>("Hearts", clients.transform).lvlBar = clients.levelBar;
 
 		GameOverUI gameOver = New<GameOverUI>("GameOver", canvas);
 		gameOver.rectTransform = gameOver.gameObject.AddComponent<RectTransform>();
+		gameOver.newRecord = Go("NewRecord", gameOver.transform, false);
 	}
 
-	static void Quests(Transform page, Transform achievementsList) {
+	/// <summary>
+	/// The three mission rows and the row prefab the achievements list is made of.
+	/// </summary>
+	static void Quests(Transform page) {
 		QuestController quests = New<QuestController>("Quests", page);
+		quests.timeLeftText = Txt("TimeLeft", quests.transform);
+		quests.missionPanels = new MissionPanel[3];
+		for (int i = 0; i < 3; i++) {
+			MissionPanel mission = quests.missionPanels[i] = New<MissionPanel>("Mission" + i, quests.transform);
+			mission.description = Txt("Description", mission.transform);
+			mission.progressionText = Txt("Progress", mission.transform);
+			mission.prizeText = Txt("Prize", mission.transform);
+			mission.colorHelper = New<ColorHelper>("ColorHelp", mission.transform);
+		}
+		GameObject row = quests.achievementPrefab = Engine.Prefab("Achievement");
+		AchievementPanel achievement = row.AddComponent<AchievementPanel>();
+		achievement.description = Txt("Description", row.transform);
+		achievement.progressionText = Txt("Progress", row.transform);
+		achievement.logoBackgrounds = new Sprite[4];
+		achievement.logoNumbers = new Sprite[3];
 	}
 
 	/// <summary>
@@ -445,7 +470,6 @@ public static class Scenes {
 
 		Beacon beacon = New<Beacon>("Beacon");
 		beacon.gameAnalyticsPrefab = Engine.Prefab("GameAnalytics");
-		beacon.gameAnalyticsPrefab.AddComponent<GameAnalyticsSDK.GameAnalytics>();
 		beacon.consentPrefab = ConsentPrefab();
 
 		HShare share = New<HShare>("Share");
@@ -547,13 +571,25 @@ public static class Scenes {
 		}
 		scenario.extraSprites = new Sprite[3];
 		scenario.bandeja = Go("Tray", root.transform);
+		scenario.clientStart = Go("ClientStart", root.transform).transform;
+		scenario.clientStart.localPosition = new Vector3(-4f, 1f, 0f);
+		scenario.clientEnd = Go("ClientEnd", root.transform).transform;
+		scenario.clientEnd.localPosition = new Vector3(0f, 1f, 0f);
+		scenario.clients = new ClientController[GeneralStats.chefsPerRestaurant];
+		for (int i = 0; i < scenario.clients.Length; i++) {
+			ChefController character = Character(Go("Client" + i, root.transform).transform, index);
+			scenario.clients[i] = character.gameObject.AddComponent<ClientController>();
+			scenario.clients[i].character = character;
+		}
 		return root;
 	}
 
 	static GameObject ExitPopupPrefab() {
 		GameObject root = Engine.Prefab("ExitPopup");
 		root.AddComponent<ExitPopup>();
-		Txt("Question", root.transform);
+		Txt("Question", root.transform).text = "Exit the game?";
+		Txt("Yes", root.transform).text = "Yes";
+		Txt("No", root.transform).text = "No";
 		return root;
 	}
 
