@@ -43,6 +43,14 @@ public static class Program {
 		string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 		string rest = words.Length > 1 ? line.Substring(line.IndexOf(words[1], words[0].Length, StringComparison.Ordinal)) : "";
 		try {
+			if (words[0] == "press" || words[0] == "type" || words[0] == "drag" || words[0] == "click") {
+				// Buttons, fields and the menu's swipes answer only while the game's event
+				// system is on (it is off until the intro ends, and while animations block input).
+				if (EventSystem.current == null || !EventSystem.current.isActiveAndEnabled) {
+					Console.WriteLine("input is off: " + line);
+					return;
+				}
+			}
 			switch (words[0]) {
 				case "wait":
 					Engine.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
@@ -130,7 +138,7 @@ public static class Program {
 	}
 
 	static System.Type GameType(string name) {
-		return typeof(GameControl).Assembly.GetTypes().FirstOrDefault(t => t.Name == name && t.IsPublic);
+		return typeof(GameControl).Assembly.GetTypes().FirstOrDefault(t => (t.Name == name || t.FullName == name) && t.IsPublic);
 	}
 
 	/// <summary>
