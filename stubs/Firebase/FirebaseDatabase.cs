@@ -17,7 +17,7 @@ namespace Firebase.Database
 		public static FirebaseDatabase DefaultInstance { get; } = new FirebaseDatabase();
 
 		static Dictionary<string, object> tree;
-		static readonly Random random = new Random();
+		static readonly System.Random random = new System.Random();
 		static long pushCount;
 
 		public DatabaseReference RootReference { get { return new DatabaseReference(new string[0]); } }

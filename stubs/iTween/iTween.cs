@@ -69,9 +69,9 @@ public class iTween : MonoBehaviour
 		{
 			case EaseType.easeInBack: return t * t * ((back + 1) * t - back);
 			case EaseType.easeOutBack: t -= 1; return t * t * ((back + 1) * t + back) + 1;
-			case EaseType.easeInOutCubic: return t < 0.5f ? 4 * t * t * t : 1 - Mathf.Pow(-2 * t + 2, 3) / 2;
-			case EaseType.easeOutCubic: return 1 - Mathf.Pow(1 - t, 3);
-			case EaseType.easeOutExpo: return t >= 1 ? 1 : 1 - Mathf.Pow(2, -10 * t);
+			case EaseType.easeInOutCubic: return t < 0.5f ? 4 * t * t * t : 1 - MathF.Pow(-2 * t + 2, 3) / 2;
+			case EaseType.easeOutCubic: return 1 - MathF.Pow(1 - t, 3);
+			case EaseType.easeOutExpo: return t >= 1 ? 1 : 1 - MathF.Pow(2, -10 * t);
 			default: // easeOutBounce
 				if (t < 1 / 2.75f) return 7.5625f * t * t;
 				if (t < 2 / 2.75f) { t -= 1.5f / 2.75f; return 7.5625f * t * t + 0.75f; }
