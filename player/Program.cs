@@ -1,6 +1,7 @@
 // The start: does the Unity player's part. It keeps the data folder, builds the scenes, runs the
 // frame loop and turns typed lines into the input a person would give the game.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -87,7 +88,9 @@ public static class Program {
 					Engine.Serve(words[1], rest.Substring(words[1].Length).Trim());
 					break;
 				case "show":
-					Show();
+					foreach (string text in Texts()) {
+						Console.WriteLine(text);
+					}
 					break;
 				default:
 					Console.WriteLine("unknown command: " + words[0]);
@@ -187,21 +190,23 @@ public static class Program {
 	}
 
 	/// <summary>
-	/// Every active Text with something in it, one a line, after its object's path.
+	/// What show prints: every active Text with something in it, after its object's path.
 	/// </summary>
-	static void Show() {
+	public static List<string> Texts() {
+		var texts = new List<string>();
 		foreach (GameObject go in SceneObjects()) {
 			Text text = go.GetComponent<Text>();
 			if (text != null && text.isActiveAndEnabled && !string.IsNullOrEmpty(text.text)) {
-				Console.WriteLine(PathOf(go.transform) + ": " + text.text.Replace("\n", " "));
+				texts.Add(PathOf(go.transform) + ": " + text.text.Replace("\n", " "));
 			}
 		}
+		return texts;
 	}
 
 	// The engine lists the loaded scenes' objects only to itself.
-	static System.Collections.Generic.IEnumerable<GameObject> SceneObjects() {
+	static IEnumerable<GameObject> SceneObjects() {
 		MethodInfo all = typeof(Engine).GetMethod("SceneObjects", BindingFlags.NonPublic | BindingFlags.Static);
-		return ((System.Collections.Generic.IEnumerable<GameObject>)all.Invoke(null, new object[] { null })).ToList();
+		return ((IEnumerable<GameObject>)all.Invoke(null, new object[] { null })).ToList();
 	}
 
 	static string PathOf(Transform t) {
