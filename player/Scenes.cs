@@ -430,7 +430,7 @@ public static class Scenes {
 		New<HeartsController>("Hearts", clients.transform).lvlBar = clients.levelBar;
 
 		GameOverUI gameOver = New<GameOverUI>("GameOver", canvas);
-		gameOver.rectTransform = gameOver.gameObject.AddComponent<RectTransform>();
+		gameOver.gameObject.AddComponent<RectTransform>();
 		gameOver.newRecord = Go("NewRecord", gameOver.transform, false);
 	}
 
