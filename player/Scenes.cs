@@ -507,6 +507,7 @@ public static class Scenes {
 		SpriteRenderer front = New<SpriteRenderer>("Front", chest.backgroundBackground.transform);
 		chest.backgroundFront = front;
 		chest.backgroundFrontColor = new Color(1f, 0.9f, 0.6f, 1f);
+		front.material.SetColor("_Color", chest.backgroundFrontColor);
 		MeshColorSetter colorSetter = front.gameObject.AddComponent<MeshColorSetter>();
 		colorSetter.renderer = front;
 		colorSetter.color = chest.backgroundFrontColor;
