@@ -599,10 +599,16 @@ public static class Scenes {
 	/// </summary>
 	static GameObject ConsentPrefab() {
 		GameObject root = Engine.Prefab("Consent");
-		New<Button>("Yes", root.transform).onClick.AddListener(Legal.HitConsent);
-		New<Button>("No", root.transform).onClick.AddListener(Legal.HitNoConsent);
-		New<Button>("Minor", root.transform).onClick.AddListener(Legal.HitMinor);
+		Answer(root, "Yes", "I agree").onClick.AddListener(Legal.HitConsent);
+		Answer(root, "No", "I do not agree").onClick.AddListener(Legal.HitNoConsent);
+		Answer(root, "Minor", "I am under 16").onClick.AddListener(Legal.HitMinor);
 		return root;
+	}
+
+	static Button Answer(GameObject dialog, string name, string label) {
+		Button button = New<Button>(name, dialog.transform);
+		Txt("Text", button.transform).text = label;
+		return button;
 	}
 
 	// ---------------------------------------------------------------- parts
