@@ -21,7 +21,7 @@ namespace UnityEngine
         public float volume { get; set; } = 1;
         public int priority { get; set; } = 128;
 
-        float Elapsed { get { return pausedFor >= 0 ? pausedFor : Time.unscaledTime - startedAt; } }
+        float Elapsed { get { return pausedFor >= 0 ? pausedFor : (float)Time.UnscaledNow - startedAt; } }
 
         public bool isPlaying
         {
@@ -32,9 +32,9 @@ namespace UnityEngine
             }
         }
 
-        public void Play() { startedAt = Time.unscaledTime; pausedFor = -1; }
+        public void Play() { startedAt = (float)Time.UnscaledNow; pausedFor = -1; }
         public void Pause() { if (isPlaying) pausedFor = Elapsed; }
-        public void UnPause() { if (pausedFor >= 0) { startedAt = Time.unscaledTime - pausedFor; pausedFor = -1; } }
+        public void UnPause() { if (pausedFor >= 0) { startedAt = (float)Time.UnscaledNow - pausedFor; pausedFor = -1; } }
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 }

@@ -46,7 +46,7 @@ namespace UnityEngine
         public static void SetString(string key, string value) { Remove(key); Data.strings[key] = value; }
         public static bool HasKey(string key) { var d = Data; return d.ints.ContainsKey(key) || d.floats.ContainsKey(key) || d.strings.ContainsKey(key); }
         public static void DeleteKey(string key) { Remove(key); }
-        public static void DeleteAll() { store = Data; store = new Store(); dirty = true; }
+        public static void DeleteAll() { Remove(""); store = new Store(); }
         public static void Save() { if (store != null) Write(); }
 
         static void Remove(string key)
@@ -105,6 +105,8 @@ namespace UnityEngine
             {
                 var o = (Object)JsonUtility.FromJson(File.ReadAllText(basePath + ".json"), systemTypeInstance);
                 o.name = Path.GetFileName(path);
+                Engine.Send(o, "Awake");
+                Engine.Send(o, "OnEnable");
                 return o;
             }
             return null;

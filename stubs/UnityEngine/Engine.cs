@@ -139,7 +139,7 @@ namespace UnityEngine
         {
             foreach (var inv in invokes.ToArray())
             {
-                if (!invokes.Contains(inv) || Time.time < inv.due) continue;
+                if (!invokes.Contains(inv) || !Time.Reached(inv.due, false)) continue;
                 if (inv.repeat > 0) inv.due += inv.repeat; else invokes.Remove(inv);
                 var m = Message(inv.owner.GetType(), inv.method, 0);
                 if (m == null) Debug.LogError("Trying to Invoke method: " + inv.owner.GetType().Name + "." + inv.method + " couldn't be called.");
@@ -407,20 +407,20 @@ namespace UnityEngine
             return found;
         }
 
-        static void Send(MonoBehaviour b, string name, params object[] args)
+        internal static void Send(Object target, string name, params object[] args)
         {
-            var m = Message(b.GetType(), name, args.Length);
-            if (m != null) Call(b, m, args.Length == 0 ? null : args);
+            var m = Message(target.GetType(), name, args.Length);
+            if (m != null) Call(target, m, args.Length == 0 ? null : args);
         }
 
         // Calls a message method as the engine does: a returned IEnumerator runs as a coroutine, and an exception
         // is logged, not thrown.
-        internal static void Call(MonoBehaviour b, MethodInfo m, object[] args)
+        internal static void Call(Object target, MethodInfo m, object[] args)
         {
             try
             {
-                var r = m.Invoke(b, BindingFlags.DoNotWrapExceptions, null, args, null);
-                if (r is IEnumerator e) b.StartCoroutine(e);
+                var r = m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null);
+                if (r is IEnumerator e && target is MonoBehaviour b) b.StartCoroutine(e);
             }
             catch (Exception e) { LogException(e); }
         }
@@ -487,18 +487,22 @@ namespace UnityEngine
     public static class Time
     {
         const float step = 1f / 60f;
-        static float now, unscaledNow, levelStart;
+        static double now, unscaledNow, levelStart;   // kept in double so that 60 steps make a second
         static int frames;
 
         public static float timeScale { get; set; } = 1;
         public static float deltaTime { get { return step * timeScale; } }
         public static float unscaledDeltaTime { get { return step; } }
-        public static float time { get { return now; } }
-        public static float timeSinceLevelLoad { get { return now - levelStart; } }
+        public static float time { get { return (float)now; } }
+        public static float timeSinceLevelLoad { get { return (float)(now - levelStart); } }
         public static int frameCount { get { return frames; } }
-        internal static float unscaledTime { get { return unscaledNow; } }
 
-        internal static void Advance() { frames++; now += deltaTime; unscaledNow += step; }
+        // Times to wait for: reached when within a microsecond.
+        internal static double Now { get { return now; } }
+        internal static double UnscaledNow { get { return unscaledNow; } }
+        internal static bool Reached(double at, bool unscaled) { return (unscaled ? unscaledNow : now) >= at - 1e-6; }
+
+        internal static void Advance() { frames++; now += (double)step * timeScale; unscaledNow += step; }
         internal static void LevelLoaded() { levelStart = now; }
     }
 }

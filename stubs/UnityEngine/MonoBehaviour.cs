@@ -29,7 +29,7 @@ namespace UnityEngine
 
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
-            Engine.invokes.Add(new Invocation { owner = this, method = methodName, due = Time.time + time, repeat = repeatRate });
+            Engine.invokes.Add(new Invocation { owner = this, method = methodName, due = Time.Now + time, repeat = repeatRate });
         }
 
         public void CancelInvoke() { Engine.invokes.RemoveAll(i => i.owner == this); }
@@ -39,7 +39,8 @@ namespace UnityEngine
     {
         public MonoBehaviour owner;
         public string method;
-        public float due, repeat;
+        public double due;
+        public float repeat;
     }
 
     public class YieldInstruction { }
@@ -65,7 +66,7 @@ namespace UnityEngine
         internal bool done;
         object wait;
         int readyFrame;
-        float until;
+        double until;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
 
@@ -74,11 +75,19 @@ namespace UnityEngine
             if (wait is WaitForEndOfFrame || Engine.endOfFrame)
                 return wait is WaitForEndOfFrame && Engine.endOfFrame && Time.frameCount >= readyFrame;
             if (Time.frameCount < readyFrame) return false;
-            if (wait is WaitForSeconds) return Time.time >= until;
-            if (wait is WaitForSecondsRealtime) return Time.unscaledTime >= until;
+            if (wait is WaitForSeconds) return Time.Reached(until, false);
+            if (wait is WaitForSecondsRealtime) return Time.Reached(until, true);
             if (wait is Coroutine c) return c.done;
             if (wait is AsyncOperation op) return op.isDone;
             return true;
+        }
+
+        // A routine waiting for this one goes on at once, in the same frame.
+        void Finish()
+        {
+            done = true;
+            foreach (var r in Engine.routines.ToArray())
+                if (r.wait == this && !r.done) r.Step();
         }
 
         // Runs the innermost routine to its next yield; a yielded IEnumerator runs nested, a finished one hands
@@ -95,15 +104,15 @@ namespace UnityEngine
                 if (!more)
                 {
                     stack.Pop();
-                    if (stack.Count == 0) done = true;
+                    if (stack.Count == 0) Finish();
                     continue;
                 }
                 var y = top.Current;
                 if (y is IEnumerator inner) { stack.Push(inner); continue; }
                 wait = y;
                 readyFrame = Time.frameCount + 1;
-                if (y is WaitForSeconds s) until = Time.time + s.seconds;
-                else if (y is WaitForSecondsRealtime r) until = Time.unscaledTime + r.seconds;
+                if (y is WaitForSeconds s) until = Time.Now + s.seconds;
+                else if (y is WaitForSecondsRealtime r) until = Time.UnscaledNow + r.seconds;
                 else if (y is WaitForEndOfFrame && !Engine.endOfFrame) readyFrame = Time.frameCount;
                 else if (y is Coroutine) readyFrame = Time.frameCount;
                 return;

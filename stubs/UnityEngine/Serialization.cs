@@ -22,7 +22,7 @@ namespace UnityEngine
 
         static bool IsSerializableClass(Type t)
         {
-            return t.IsClass && !t.IsAbstract && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t)
+            return t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t)
                 && !typeof(Object).IsAssignableFrom(t) && !(t.Namespace ?? "").StartsWith("System") && !t.ContainsGenericParameters;
         }
 
@@ -30,7 +30,7 @@ namespace UnityEngine
         static bool Serializable(Type t, bool engine)
         {
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal) || typeof(Object).IsAssignableFrom(t)) return true;
-            if (t.IsValueType) return engine || t.IsSerializable;
+            if (t.IsValueType) return engine || t.IsDefined(typeof(SerializableAttribute), false);
             if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType(), engine);
             if (IsList(t)) return Serializable(t.GetGenericArguments()[0], engine);
             return IsSerializableClass(t);
@@ -46,7 +46,7 @@ namespace UnityEngine
                 bool engine = Engine(k);
                 foreach (var f in k.GetFields(Declared))
                 {
-                    if (f.IsInitOnly || f.IsNotSerialized) continue;
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
                     if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false) || (all && engine))) continue;
                     if (Serializable(f.FieldType, engine)) yield return f;
                 }
