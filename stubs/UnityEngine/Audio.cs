@@ -10,7 +10,7 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        float startedAt = -1, pausedFor = -1;
+        [System.NonSerialized] float startedAt = -1, pausedFor = -1;
 
         public AudioClip clip { get; set; }
         public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }

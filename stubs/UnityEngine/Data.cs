@@ -21,21 +21,17 @@ namespace UnityEngine
         static string loadedFrom;
         static bool dirty;
 
+        static Store Data { get { Load(); return store; } }
+
         // Loaded from the data folder on first use after the folder is set (or changed).
-        static Store Data
+        static void Load()
         {
-            get
-            {
-                string folder = Application.persistentDataPath;
-                if (store == null || loadedFrom != folder)
-                {
-                    loadedFrom = folder;
-                    string file = Path.Combine(folder, "prefs.json");
-                    store = File.Exists(file) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(file), JsonUtility.Options) : new Store();
-                    dirty = false;
-                }
-                return store;
-            }
+            string folder = Application.persistentDataPath;
+            if (store != null && loadedFrom == folder) return;
+            loadedFrom = folder;
+            string file = Path.Combine(folder, "prefs.json");
+            store = File.Exists(file) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(file), JsonUtility.Options) : new Store();
+            dirty = false;
         }
 
         public static int GetInt(string key, int defaultValue = 0) { return Data.ints.TryGetValue(key, out var v) ? v : defaultValue; }
@@ -46,7 +42,7 @@ namespace UnityEngine
         public static void SetString(string key, string value) { Remove(key); Data.strings[key] = value; }
         public static bool HasKey(string key) { var d = Data; return d.ints.ContainsKey(key) || d.floats.ContainsKey(key) || d.strings.ContainsKey(key); }
         public static void DeleteKey(string key) { Remove(key); }
-        public static void DeleteAll() { Remove(""); store = new Store(); }
+        public static void DeleteAll() { Load(); store = new Store(); dirty = true; }
         public static void Save() { if (store != null) Write(); }
 
         static void Remove(string key)

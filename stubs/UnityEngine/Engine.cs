@@ -27,7 +27,7 @@ namespace UnityEngine
         static readonly List<PendingLoad> loads = new List<PendingLoad>();
         static LoadedScene active, building;
         static readonly FrameScheduler scheduler = new FrameScheduler();
-        static readonly Dictionary<string, MethodInfo> messages = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> messages = new Dictionary<(Type, string, int), MethodInfo>();
         internal static bool endOfFrame;   // true while end-of-frame coroutines run
 
         /// <summary>Every exception and Debug.LogError seen.</summary>
@@ -51,7 +51,7 @@ namespace UnityEngine
 
         public static void Run(float seconds)
         {
-            int n = Mathf.CeilToInt(seconds * 60);
+            int n = Mathf.CeilToInt(seconds * 60 - 1e-4f); // a float's rounding error adds no frame
             for (int i = 0; i < n; i++) Frame();
         }
 
@@ -361,8 +361,6 @@ namespace UnityEngine
             }
         }
 
-        internal static bool Building { get { return building != null; } }
-
         /// <summary>Every object of the loaded scenes (or of one prefab's hierarchy), parents before children.</summary>
         internal static IEnumerable<GameObject> SceneObjects(GameObject within = null)
         {
@@ -398,7 +396,7 @@ namespace UnityEngine
         /// <summary>The method of that name and parameter count the object declares (private too), or null.</summary>
         internal static MethodInfo Message(Type type, string name, int parameters)
         {
-            string key = type.AssemblyQualifiedName + ":" + name + ":" + parameters;
+            var key = (type, name, parameters);
             if (messages.TryGetValue(key, out var found)) return found;
             for (var t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
                 found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)

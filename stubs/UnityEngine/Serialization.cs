@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using UnityEngine.UI;
 
 namespace UnityEngine
 {
@@ -209,8 +208,6 @@ namespace UnityEngine
                     return UnityEngine.Engine.FindFirst(c => t.IsInstanceOfType(c), prefab);
                 }
                 if (t == typeof(Renderer)) t = typeof(SpriteRenderer);
-                else if (t == typeof(Graphic)) t = typeof(Image);
-                else if (t == typeof(Selectable)) t = typeof(Button);
                 if (t.IsAbstract || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)) return null;
                 if (typeof(Transform).IsAssignableFrom(t)) return Child(g, name, t == typeof(RectTransform)).transform;
                 return Child(g, name, false).AddComponent(t);
