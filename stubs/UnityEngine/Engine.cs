@@ -429,9 +429,11 @@ namespace UnityEngine
             catch (Exception e) { LogException(e); }
         }
 
+        // Logged as Unity logs it: the exception and the game's stack (without the reflection calls that reached it).
         internal static void LogException(Exception e)
         {
-            string text = e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace;
+            var stack = (e.StackTrace ?? "").Split('\n').Where(l => !l.Contains(" System.Reflection.") && !l.Contains(" InvokeStub_"));
+            string text = e.GetType().Name + ": " + e.Message + "\n" + string.Join("\n", stack);
             Console.Error.WriteLine(text);
             Errors.Add(text);
         }

@@ -143,8 +143,10 @@ namespace UnityEngine
         public void SendMessage(string methodName) { Send(methodName, new object[0]); }
         public void SendMessage(string methodName, object value) { Send(methodName, new[] { value }); }
 
+        // Not sent to inactive objects, as in Unity.
         void Send(string methodName, object[] args)
         {
+            if (!activeInHierarchy) return;
             bool received = false;
             foreach (var c in components.ToArray())
             {
