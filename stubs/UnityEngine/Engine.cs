@@ -467,11 +467,13 @@ namespace UnityEngine
                 finally { inline = null; }
             }
 
+            // A continuation that throws is logged like any other exception of the game's thread.
             public void RunQueued()
             {
                 var batch = queue.ToArray();
                 queue.Clear();
-                foreach (var t in batch) TryExecuteTask(t);
+                foreach (var t in batch)
+                    if (TryExecuteTask(t) && t.IsFaulted) LogException(t.Exception.InnerException ?? t.Exception);
             }
         }
     }
