@@ -80,7 +80,7 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly string content;
-        public TextAsset() : this("") { }
+        internal TextAsset() : this("") { }
         internal TextAsset(string text) { content = text; }
         public string text { get { return content; } }
     }

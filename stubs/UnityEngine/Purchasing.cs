@@ -11,11 +11,11 @@ using System.Text.Json;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum FakeStoreUIMode { Default, StandardUser, DeveloperUser }
+    public enum ProductType { Consumable, NonConsumable }
+    public enum FakeStoreUIMode { StandardUser = 1 }
     public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum PurchaseFailureReason { PaymentDeclined = 5 }
+    public enum PurchaseProcessingResult { Complete }
 
     public interface IStoreListener
     {
@@ -31,18 +31,15 @@ namespace UnityEngine.Purchasing
         void InitiatePurchase(Product product);
     }
 
-    public interface IExtensionProvider { T GetExtension<T>() where T : IStoreExtension; }
-    public interface IStoreExtension { }
-    public interface IAppleExtensions : IStoreExtension { void RegisterPurchaseDeferredListener(Action<Product> callback); }
-    public interface IStoreConfiguration { }
-    public interface IGooglePlayConfiguration : IStoreConfiguration { void SetPublicKey(string key); }
-    public interface IMicrosoftConfiguration : IStoreConfiguration { bool useMockBillingSystem { get; set; } }
+    public interface IExtensionProvider { T GetExtension<T>(); }
+    public interface IAppleExtensions { void RegisterPurchaseDeferredListener(Action<Product> callback); }
+    public interface IGooglePlayConfiguration { void SetPublicKey(string key); }
+    public interface IMicrosoftConfiguration { bool useMockBillingSystem { get; set; } }
 
     public class ProductDefinition
     {
-        internal ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
+        internal ProductDefinition(string id) { this.id = id; }
         public string id { get; }
-        internal ProductType type { get; }
     }
 
     public class ProductMetadata
@@ -89,11 +86,11 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            products.Add(new ProductDefinition(id, type));
+            products.Add(new ProductDefinition(id));
             return this;
         }
 
-        public T Configure<T>() where T : IStoreConfiguration { return (T)(object)configuration; }
+        public T Configure<T>() { return (T)(object)configuration; }
 
         sealed class StoreConfiguration : IGooglePlayConfiguration, IMicrosoftConfiguration
         {
@@ -163,7 +160,7 @@ namespace UnityEngine.Purchasing
                 Engine.Post(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
             }
 
-            public T GetExtension<T>() where T : IStoreExtension { return (T)(object)this; }
+            public T GetExtension<T>() { return (T)(object)this; }
             public void RegisterPurchaseDeferredListener(Action<Product> callback) { }
         }
     }

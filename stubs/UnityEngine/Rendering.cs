@@ -66,7 +66,7 @@ namespace UnityEngine
         internal int w = 1, h = 1;
     }
 
-    public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
+    public enum TextureFormat { RGB24 = 3 }
 
     public class Texture2D : Texture
     {
