@@ -16,7 +16,7 @@ public class ScheduledNotification
 
 public static class AndroidNotificationService
 {
-	public static readonly List<ScheduledNotification> Scheduled = new List<ScheduledNotification>();
+	public static List<ScheduledNotification> Scheduled = new List<ScheduledNotification>();
 
 	// A notification with the id of one already scheduled replaces it, as on the device.
 	public static void Schedule(int id, string title, string body, TimeSpan delay, bool repeating, TimeSpan interval)

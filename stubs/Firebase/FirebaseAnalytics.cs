@@ -8,7 +8,7 @@ namespace Firebase.Analytics
 {
 	public static class FirebaseAnalytics
 	{
-		public static readonly List<string> Events = new List<string>();
+		public static List<string> Events = new List<string>();
 		public static bool CollectionEnabled = true;
 
 		public static string ParameterItemName { get { return "item_name"; } }

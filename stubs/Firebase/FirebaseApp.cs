@@ -10,7 +10,7 @@ namespace Firebase
 
 	public class FirebaseApp
 	{
-		public static FirebaseApp DefaultInstance { get; } = new FirebaseApp();
+		public static FirebaseApp DefaultInstance { get; private set; } = new FirebaseApp();
 
 		// The database address the game set (SetEditorDatabaseUrl).
 		public string DatabaseUrl;

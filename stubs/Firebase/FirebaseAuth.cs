@@ -14,7 +14,7 @@ namespace Firebase.Auth
 
 	public class FirebaseAuth
 	{
-		public static FirebaseAuth DefaultInstance { get; } = new FirebaseAuth();
+		public static FirebaseAuth DefaultInstance { get; private set; } = new FirebaseAuth();
 
 		public Task<FirebaseUser> SignInAnonymouslyAsync()
 		{

@@ -14,10 +14,10 @@ namespace Firebase.Database
 {
 	public class FirebaseDatabase
 	{
-		public static FirebaseDatabase DefaultInstance { get; } = new FirebaseDatabase();
+		public static FirebaseDatabase DefaultInstance { get; private set; } = new FirebaseDatabase();
 
 		static Dictionary<string, object> tree;
-		static readonly System.Random random = new System.Random();
+		static System.Random random = new System.Random();
 		static long pushCount;
 
 		public DatabaseReference RootReference { get { return new DatabaseReference(new string[0]); } }
@@ -63,7 +63,7 @@ namespace Firebase.Database
 				case JsonValueKind.Array:
 					return Stored(e.EnumerateArray().Select(FromJson).ToList());
 				case JsonValueKind.String: return e.GetString();
-				case JsonValueKind.Number: return e.TryGetInt64(out long l) ? l : e.GetDouble();
+				case JsonValueKind.Number: return e.TryGetInt64(out long l) ? l : Stored(e.GetDouble());
 				case JsonValueKind.True: return true;
 				case JsonValueKind.False: return false;
 				default: return null;

@@ -55,7 +55,7 @@ namespace Firebase.RemoteConfig
 		static Dictionary<string, string> fetched;
 		static Dictionary<string, string> active = new Dictionary<string, string>();
 
-		public static ConfigInfo Info { get; } = new ConfigInfo();
+		public static ConfigInfo Info { get; private set; } = new ConfigInfo();
 
 		public static IEnumerable<string> Keys { get { return active.Keys.ToList(); } }
 

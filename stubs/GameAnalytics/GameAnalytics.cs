@@ -10,7 +10,7 @@ namespace GameAnalyticsSDK
 
 	public class GameAnalytics
 	{
-		public static readonly List<string> Events = new List<string>();
+		public static List<string> Events = new List<string>();
 		public static bool Initialized;
 
 		public static void Initialize()

@@ -6,10 +6,10 @@ using UnityEngine;
 
 public class IronSource
 {
-	public static IronSourceIAgent Agent { get; } = new IronSourceIAgent();
+	public static IronSourceIAgent Agent { get; private set; } = new IronSourceIAgent();
 
 	// Test-facing: the ad units shown, in order (IronSourceAdUnits values).
-	public static readonly List<string> Shown = new List<string>();
+	public static List<string> Shown = new List<string>();
 }
 
 public static class IronSourceAdUnits

@@ -21,7 +21,7 @@ public class PromoCodeServer
 		public bool expired { get; set; }
 	}
 
-	static readonly Dictionary<string, PromoCode> added = new Dictionary<string, PromoCode>(StringComparer.OrdinalIgnoreCase);
+	static Dictionary<string, PromoCode> added = new Dictionary<string, PromoCode>(StringComparer.OrdinalIgnoreCase);
 
 	// Test-facing: a code the server knows from now on (over one of the same name in promocodes.json).
 	public static void AddCode(string code, string payload, bool expired = false)

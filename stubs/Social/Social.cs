@@ -21,11 +21,11 @@ namespace UnityEngine
 {
 	public static class Social
 	{
-		public static ILocalUser localUser { get; } = new LocalUser();
+		public static ILocalUser localUser { get; private set; } = new LocalUser();
 
 		// Test-facing: what the game asked, in order ("Authenticate", "ShowLeaderboardUI",
 		// "ShowAchievementsUI", "ReportProgress <id> <progress>").
-		public static readonly List<string> Calls = new List<string>();
+		public static List<string> Calls = new List<string>();
 
 		public static void ShowLeaderboardUI()
 		{
