@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using UnityEngine.UI;
 
 namespace UnityEngine
 {
@@ -22,7 +21,7 @@ namespace UnityEngine
 
         static bool IsSerializableClass(Type t)
         {
-            return t.IsClass && !t.IsAbstract && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t)
+            return t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t)
                 && !typeof(Object).IsAssignableFrom(t) && !(t.Namespace ?? "").StartsWith("System") && !t.ContainsGenericParameters;
         }
 
@@ -30,7 +29,7 @@ namespace UnityEngine
         static bool Serializable(Type t, bool engine)
         {
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal) || typeof(Object).IsAssignableFrom(t)) return true;
-            if (t.IsValueType) return engine || t.IsSerializable;
+            if (t.IsValueType) return engine || t.IsDefined(typeof(SerializableAttribute), false);
             if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType(), engine);
             if (IsList(t)) return Serializable(t.GetGenericArguments()[0], engine);
             return IsSerializableClass(t);
@@ -46,7 +45,7 @@ namespace UnityEngine
                 bool engine = Engine(k);
                 foreach (var f in k.GetFields(Declared))
                 {
-                    if (f.IsInitOnly || f.IsNotSerialized) continue;
+                    if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
                     if (!(f.IsPublic || f.IsDefined(typeof(SerializeField), false) || (all && engine))) continue;
                     if (Serializable(f.FieldType, engine)) yield return f;
                 }
@@ -209,8 +208,6 @@ namespace UnityEngine
                     return UnityEngine.Engine.FindFirst(c => t.IsInstanceOfType(c), prefab);
                 }
                 if (t == typeof(Renderer)) t = typeof(SpriteRenderer);
-                else if (t == typeof(Graphic)) t = typeof(Image);
-                else if (t == typeof(Selectable)) t = typeof(Button);
                 if (t.IsAbstract || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)) return null;
                 if (typeof(Transform).IsAssignableFrom(t)) return Child(g, name, t == typeof(RectTransform)).transform;
                 return Child(g, name, false).AddComponent(t);
