@@ -19,7 +19,7 @@ public class CoinsController : MonoBehaviour
 	string layer;
 	int order;
 
-	public void Initialize(string _layer, int _order)
+	public void Initialize(string _layer, int _order = 1)
 	{
 		layer = _layer;
 		order = _order;

@@ -132,10 +132,11 @@ public class GameControl: UI_Backable
     /// <param name="to">To.</param>
     /// <param name="excluded">Excluded.</param>
     /// <param name="_probs">_probs.</param>
-    public static int GiveMeANumber(int from, int to, HashSet<int> excluded, float[] _probs = null) {
+    public static int GiveMeANumber(int from, int to, HashSet<int> excluded, params float[] _probs) {
         // This returns a value in [from, to] that is not in excluded, picked with weights. It
         // returns int.MinValue when every value is excluded or when _probs is given with a length
-        // other than to - from + 1.
+        // other than to - from + 1. No weights at all (an empty array) means equal weights.
+        if (_probs != null && _probs.Length == 0) _probs = null;
         List<int> possible = new List<int>(32);
         List<float> possible_probs = new List<float>(32);
 

@@ -1,4 +1,3 @@
-using MelvovexAPI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -312,6 +312,12 @@ public class StoreController : UI_Backable
 		Purchases.instance.Buy("kawaiikitchen.scenariopack");
 	}
 
+	// Opening puts the store on the back-key stack, so the back key closes it like any popup.
+	public void DoOpen()
+	{
+		Register(this);
+	}
+
 	public void Close()
 	{
 		MelvovexAudio.WEvent("button", 0, 1, 1);

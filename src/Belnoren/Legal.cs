@@ -124,7 +124,7 @@ namespace Belnoren {
 		/// Runs at most one fetch at a time and none once a reply has arrived. The callback is
 		/// skipped if the caller object has been destroyed meanwhile.
 		/// </summary>
-		public static void RefreshConsent(Action _callback, GameObject _caller) {
+		public static void RefreshConsent(Action _callback = null, GameObject _caller = null) {
 			Initialize();
 			if (!read && !reading1) {
 				reading1 = true;
