@@ -12,7 +12,9 @@ public class GameOverUI : MonoBehaviour {
 	// when it drops to 40% (Cooking calls LessThan50 there).
 	public static float angryClientPercent = 0.4f;
 
-	public RectTransform rectTransform;
+	public RectTransform rectTransform {
+		get { return (RectTransform)transform; }
+	}
 
 	public Text servedText, coinsText, onFireText, hardCoinsText, totalText;
 	// Shown when the round beats the record the main menu shows.
