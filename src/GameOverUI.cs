@@ -6,6 +6,7 @@ using UnityEngine.UI;
 /// Results panel of a round: clients served and coins, on-fire coins and gems earned, and the
 /// round's records. GameControl.ExitGameOver moves on to the clients panel.
 /// </summary>
+[RequireComponent(typeof(RectTransform))]
 public class GameOverUI : MonoBehaviour {
 
 	// Share of client time left above which a served client was not angry; clients turn angry
