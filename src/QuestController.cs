@@ -289,12 +289,12 @@ public class QuestController : MonoBehaviour {
             QuestTemplate t = Template(q);
             q.objective = t.objective;
             q.qty = t.qty;
-            if (Kind(q.objective) == 6) {
+            int kind = Kind(q.objective);
+            if (kind == 6) {
                 EvaluateQuests(0, 0, q.objective);
             }
 
             MissionPanel p = missionPanels[i];
-            int kind = Kind(q.objective);
             if (kind == 3) {
                 p.PrepareForIngredient(Subject(q.objective), -1);
             } else if (kind == 4) {
