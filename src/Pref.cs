@@ -350,7 +350,7 @@ public class PrefString : Pref<string>
 /// </summary>
 public class PrefParent : Pref
 {
-    public List<Pref> children = new List<Pref>();
+    List<Pref> children = new List<Pref>();
 
     bool load;
     bool save;
