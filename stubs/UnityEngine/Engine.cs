@@ -27,7 +27,7 @@ namespace UnityEngine
         static readonly List<PendingLoad> loads = new List<PendingLoad>();
         static LoadedScene active, building;
         static readonly FrameScheduler scheduler = new FrameScheduler();
-        static readonly Dictionary<string, MethodInfo> messages = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> messages = new Dictionary<(Type, string, int), MethodInfo>();
         internal static bool endOfFrame;   // true while end-of-frame coroutines run
 
         /// <summary>Every exception and Debug.LogError seen.</summary>
@@ -51,7 +51,7 @@ namespace UnityEngine
 
         public static void Run(float seconds)
         {
-            int n = Mathf.CeilToInt(seconds * 60);
+            int n = Mathf.CeilToInt(seconds * 60 - 1e-4f); // a float's rounding error adds no frame
             for (int i = 0; i < n; i++) Frame();
         }
 
@@ -139,7 +139,7 @@ namespace UnityEngine
         {
             foreach (var inv in invokes.ToArray())
             {
-                if (!invokes.Contains(inv) || Time.time < inv.due) continue;
+                if (!invokes.Contains(inv) || !Time.Reached(inv.due, false)) continue;
                 if (inv.repeat > 0) inv.due += inv.repeat; else invokes.Remove(inv);
                 var m = Message(inv.owner.GetType(), inv.method, 0);
                 if (m == null) Debug.LogError("Trying to Invoke method: " + inv.owner.GetType().Name + "." + inv.method + " couldn't be called.");
@@ -361,8 +361,6 @@ namespace UnityEngine
             }
         }
 
-        internal static bool Building { get { return building != null; } }
-
         /// <summary>Every object of the loaded scenes (or of one prefab's hierarchy), parents before children.</summary>
         internal static IEnumerable<GameObject> SceneObjects(GameObject within = null)
         {
@@ -398,7 +396,7 @@ namespace UnityEngine
         /// <summary>The method of that name and parameter count the object declares (private too), or null.</summary>
         internal static MethodInfo Message(Type type, string name, int parameters)
         {
-            string key = type.AssemblyQualifiedName + ":" + name + ":" + parameters;
+            var key = (type, name, parameters);
             if (messages.TryGetValue(key, out var found)) return found;
             for (var t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
                 found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
@@ -407,20 +405,20 @@ namespace UnityEngine
             return found;
         }
 
-        static void Send(MonoBehaviour b, string name, params object[] args)
+        internal static void Send(Object target, string name, params object[] args)
         {
-            var m = Message(b.GetType(), name, args.Length);
-            if (m != null) Call(b, m, args.Length == 0 ? null : args);
+            var m = Message(target.GetType(), name, args.Length);
+            if (m != null) Call(target, m, args.Length == 0 ? null : args);
         }
 
         // Calls a message method as the engine does: a returned IEnumerator runs as a coroutine, and an exception
         // is logged, not thrown.
-        internal static void Call(MonoBehaviour b, MethodInfo m, object[] args)
+        internal static void Call(Object target, MethodInfo m, object[] args)
         {
             try
             {
-                var r = m.Invoke(b, BindingFlags.DoNotWrapExceptions, null, args, null);
-                if (r is IEnumerator e) b.StartCoroutine(e);
+                var r = m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null);
+                if (r is IEnumerator e && target is MonoBehaviour b) b.StartCoroutine(e);
             }
             catch (Exception e) { LogException(e); }
         }
@@ -431,9 +429,11 @@ namespace UnityEngine
             catch (Exception e) { LogException(e); }
         }
 
+        // Logged as Unity logs it: the exception and the game's stack (without the reflection calls that reached it).
         internal static void LogException(Exception e)
         {
-            string text = e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace;
+            var stack = (e.StackTrace ?? "").Split('\n').Where(l => !l.Contains(" System.Reflection.") && !l.Contains(" InvokeStub_"));
+            string text = e.GetType().Name + ": " + e.Message + "\n" + string.Join("\n", stack);
             Console.Error.WriteLine(text);
             Errors.Add(text);
         }
@@ -467,11 +467,13 @@ namespace UnityEngine
                 finally { inline = null; }
             }
 
+            // A continuation that throws is logged like any other exception of the game's thread.
             public void RunQueued()
             {
                 var batch = queue.ToArray();
                 queue.Clear();
-                foreach (var t in batch) TryExecuteTask(t);
+                foreach (var t in batch)
+                    if (TryExecuteTask(t) && t.IsFaulted) LogException(t.Exception.InnerException ?? t.Exception);
             }
         }
     }
@@ -487,18 +489,22 @@ namespace UnityEngine
     public static class Time
     {
         const float step = 1f / 60f;
-        static float now, unscaledNow, levelStart;
+        static double now, unscaledNow, levelStart;   // kept in double so that 60 steps make a second
         static int frames;
 
         public static float timeScale { get; set; } = 1;
         public static float deltaTime { get { return step * timeScale; } }
         public static float unscaledDeltaTime { get { return step; } }
-        public static float time { get { return now; } }
-        public static float timeSinceLevelLoad { get { return now - levelStart; } }
+        public static float time { get { return (float)now; } }
+        public static float timeSinceLevelLoad { get { return (float)(now - levelStart); } }
         public static int frameCount { get { return frames; } }
-        internal static float unscaledTime { get { return unscaledNow; } }
 
-        internal static void Advance() { frames++; now += deltaTime; unscaledNow += step; }
+        // Times to wait for: reached when within a microsecond.
+        internal static double Now { get { return now; } }
+        internal static double UnscaledNow { get { return unscaledNow; } }
+        internal static bool Reached(double at, bool unscaled) { return (unscaled ? unscaledNow : now) >= at - 1e-6; }
+
+        internal static void Advance() { frames++; now += (double)step * timeScale; unscaledNow += step; }
         internal static void LevelLoaded() { levelStart = now; }
     }
 }
