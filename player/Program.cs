@@ -112,10 +112,14 @@ public static class Program {
 	static void Press(string target, string[] args) {
 		int dot = target.LastIndexOf('.');
 		string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
-		object receiver = Engine.Find(typeName);
+		Component receiver = Engine.Find(typeName);
 		System.Type type = receiver != null ? receiver.GetType() : GameType(typeName);
 		if (type == null) {
 			Console.WriteLine("no component or class " + typeName);
+			return;
+		}
+		if (receiver != null && !receiver.gameObject.activeInHierarchy) {
+			Console.WriteLine(typeName + " is not on screen");
 			return;
 		}
 		BindingFlags flags = BindingFlags.Public | BindingFlags.Static | (receiver != null ? BindingFlags.Instance : 0);
@@ -145,11 +149,19 @@ public static class Program {
 	}
 
 	/// <summary>
+	/// The scene's component of that class, if its object is active.
+	/// </summary>
+	static Component OnScreen(string typeName) {
+		Component component = Engine.Find(typeName);
+		return component != null && component.gameObject.activeInHierarchy ? component : null;
+	}
+
+	/// <summary>
 	/// Puts text into the InputField that the component's field names.
 	/// </summary>
 	static void Type(string target, string text) {
 		int dot = target.LastIndexOf('.');
-		Component component = Engine.Find(target.Substring(0, dot));
+		Component component = OnScreen(target.Substring(0, dot));
 		FieldInfo field = component?.GetType().GetField(target.Substring(dot + 1));
 		if (field == null || field.FieldType != typeof(InputField)) {
 			Console.WriteLine("no input field " + target);
@@ -162,7 +174,7 @@ public static class Program {
 	/// A drag from one screen point to another, sent as the EventSystem sends it.
 	/// </summary>
 	static void Drag(string target, Vector2 from, Vector2 to) {
-		Component component = Engine.Find(target);
+		Component component = OnScreen(target);
 		if (!(component is IDragHandler)) {
 			Console.WriteLine("no drag handler " + target);
 			return;
@@ -180,7 +192,7 @@ public static class Program {
 	}
 
 	static void Click(string target, Vector2 at) {
-		Component component = Engine.Find(target);
+		Component component = OnScreen(target);
 		if (!(component is IPointerClickHandler)) {
 			Console.WriteLine("no click handler " + target);
 			return;
