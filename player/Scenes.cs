@@ -71,7 +71,6 @@ public static class Scenes {
 		control.debugRest = Txt("Rest", log.transform);
 		control.debugRound = Txt("Round", log.transform);
 		control.debugIngredients = Txt("Ingredients", log.transform);
-		Txt("Client", log.transform);
 
 		MainHud(control, canvas.transform);
 		IngameHud(control, canvas.transform);
@@ -146,7 +145,7 @@ public static class Scenes {
 		Cooking cooking = New<Cooking>("Cooking");
 		cooking.game = Go("Game", cooking.transform);
 		cooking.clients = Txt("Clients", hud);
-		cooking.debugClient = control.logGO.transform.Find("Client").GetComponent<Text>();
+		cooking.debugClient = Txt("Client", control.logGO.transform);
 		IngameCoinsController coins = New<IngameCoinsController>("Coins", hud);
 		coins.coinsText = Txt("Coins", coins.transform);
 		coins.hardCoinsText = Txt("Gems", coins.transform);
