@@ -112,8 +112,8 @@ public static class Program {
 	static void Press(string target, string[] args) {
 		int dot = target.LastIndexOf('.');
 		string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
-		Component receiver = Engine.Find(typeName);
-		System.Type type = receiver != null ? receiver.GetType() : GameType(typeName);
+		Component receiver = Pick(typeName);
+		System.Type type = receiver != null ? receiver.GetType() : GameType(typeName.Split('#')[0]);
 		if (type == null) {
 			Console.WriteLine("no component or class " + typeName);
 			return;
@@ -149,10 +149,23 @@ public static class Program {
 	}
 
 	/// <summary>
+	/// The scene's component of that class; "Class#N" picks the N-th one on screen (from 0), as when
+	/// several tiles or slots share a class.
+	/// </summary>
+	static Component Pick(string name) {
+		string[] parts = name.Split('#');
+		if (parts.Length == 1) {
+			return Engine.Find(name);
+		}
+		return Engine.SceneObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Component>())
+			.Where(c => c.GetType().Name == parts[0]).ElementAtOrDefault(int.Parse(parts[1], CultureInfo.InvariantCulture));
+	}
+
+	/// <summary>
 	/// The scene's component of that class, if its object is active.
 	/// </summary>
 	static Component OnScreen(string typeName) {
-		Component component = Engine.Find(typeName);
+		Component component = Pick(typeName);
 		return component != null && component.gameObject.activeInHierarchy ? component : null;
 	}
 
@@ -206,7 +219,7 @@ public static class Program {
 	/// </summary>
 	public static List<string> Texts() {
 		var texts = new List<string>();
-		foreach (GameObject go in SceneObjects()) {
+		foreach (GameObject go in Engine.SceneObjects().ToList()) {
 			Text text = go.GetComponent<Text>();
 			if (text != null && text.isActiveAndEnabled && !string.IsNullOrEmpty(text.text)) {
 				texts.Add(PathOf(go.transform) + ": " + text.text.Replace("\n", " "));
@@ -215,11 +228,6 @@ public static class Program {
 		return texts;
 	}
 
-	// The engine lists the loaded scenes' objects only to itself.
-	static IEnumerable<GameObject> SceneObjects() {
-		MethodInfo all = typeof(Engine).GetMethod("SceneObjects", BindingFlags.NonPublic | BindingFlags.Static);
-		return ((IEnumerable<GameObject>)all.Invoke(null, new object[] { null })).ToList();
-	}
 
 	static string PathOf(Transform t) {
 		return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;

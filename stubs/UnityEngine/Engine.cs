@@ -362,7 +362,8 @@ namespace UnityEngine
         }
 
         /// <summary>Every object of the loaded scenes (or of one prefab's hierarchy), parents before children.</summary>
-        internal static IEnumerable<GameObject> SceneObjects(GameObject within = null)
+        /// <summary>Every object of the loaded scenes (or under within), parents before children.</summary>
+        public static IEnumerable<GameObject> SceneObjects(GameObject within = null)
         {
             var tops = within != null ? new[] { within.transform }
                                       : roots.Where(t => t.go.scene != null && t.go.scene.loaded).ToArray();
