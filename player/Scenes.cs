@@ -399,21 +399,27 @@ public static class Scenes {
 
 		SpecialEventController calendar = New<SpecialEventController>("Calendar", canvas, false);
 		calendar.timeLeft = Txt("TimeLeft", calendar.transform);
-		calendar.day5Text = Txt("Day5", calendar.transform);
-		calendar.secondPanelPrice = Txt("Price", calendar.transform);
 		calendar.hands = Many<SpriteRenderer>("Hand", calendar.transform, 2);
+		// The first panel holds the five days, today's collect and the collect-all button; the
+		// second, the collect-all offer with its four rewards and price.
+		calendar.firstPanel = Go("Days", calendar.transform);
+		Loc("Collect", calendar.firstPanel.transform, "special_event", 3);
+		calendar.collectAllButton = Go("CollectAll", calendar.firstPanel.transform);
+		calendar.secondPanel = Go("CollectAllOffer", calendar.transform, false);
+		calendar.secondPanelPrice = Txt("Price", calendar.secondPanel.transform);
 		calendar.panels = new SpecialEventDayPanel[4];
 		calendar.panelsContainers = new Transform[5];
 		for (int i = 0; i < 5; i++) {
-			calendar.panelsContainers[i] = Go("Day" + (i + 1), calendar.transform).transform;
+			calendar.panelsContainers[i] = Go("Day" + (i + 1), calendar.firstPanel.transform).transform;
 			if (i < 4) {
 				calendar.panels[i] = calendar.panelsContainers[i].gameObject.AddComponent<SpecialEventDayPanel>();
 				calendar.panels[i].topText = Txt("Title", calendar.panelsContainers[i]);
 				calendar.panels[i].bottomText = Txt("Amount", calendar.panelsContainers[i]);
 			}
 		}
-		calendar.secondPanelCurrencies = Many<Image>("Currency", calendar.transform, 4);
-		calendar.secondPanelQtys = Many<Text>("Amount", calendar.transform, 4);
+		calendar.day5Text = Txt("Title", calendar.panelsContainers[4]);
+		calendar.secondPanelCurrencies = Many<Image>("Currency", calendar.secondPanel.transform, 4);
+		calendar.secondPanelQtys = Many<Text>("Amount", calendar.secondPanel.transform, 4);
 
 		ClienchefsGameOverController clients = New<ClienchefsGameOverController>("ClientsPanel", canvas, false);
 		clients.levelBar = New<Image>("LevelBar", clients.transform);

@@ -186,7 +186,7 @@ public class SpecialEventController : UI_Backable
         // unlocks the month's skin.
         if (GeneralStats.specialEventProgression.content < prizesQty.Length)
         {
-            QuestController.instance.coinsPopup.PrepareFor(softCoin[GeneralStats.specialEventProgression.content].content, prizesQty[GeneralStats.specialEventProgression.content].content, false);
+            QuestController.instance.coinsPopup.PrepareFor(softCoin[GeneralStats.specialEventProgression.content].content, prizesQty[GeneralStats.specialEventProgression.content].content, false, false, true);
 
             if (softCoin[GeneralStats.specialEventProgression.content].content)
                 GeneralStats.AddCoins(prizesQty[GeneralStats.specialEventProgression.content].content);
