@@ -392,6 +392,8 @@ public static class Scenes {
 		options.localizedOptionsTexts = labels.ToArray();
 		Code code = New<Code>("Code", panel.transform, false);
 		panel.codes = code.gameObject;
+		panel.codesButton = Go("CodeButton", panel.transform);
+		Loc("Label", panel.codesButton.transform, "options_menu", 11);
 		code.message = Txt("Message", code.transform);
 		code.text1 = Color.white;
 		code.text2 = Color.red;
