@@ -23,6 +23,13 @@ public class Options : MonoBehaviour {
 
     public bool refresh;
 
+    private void Update() {
+        if (refresh) {
+            RefreshLocalizedOptionsText();
+            refresh = false;
+        }
+    }
+
     private void RefreshLocalizedOptionsText() {
         for (int i = localizedOptionsTextsContainer.childCount - 1; i >= 0; i--) {
             DestroyImmediate(localizedOptionsTextsContainer.GetChild(i).gameObject);

@@ -82,10 +82,6 @@ public static class StaticAnalytics
 
             initialized = true;
 
-            // The timer is set before ReturnedApplication so the first call does not count a false
-            // gap.
-            timerSession.SetValue(Tools.NowSeconds(), false);
-
             ReturnedApplication();
         }
     }

@@ -5,7 +5,8 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         internal float length = 0.5f;
-        internal AudioClip() { }
+        // A clip named in a Resources .json asset loads as a blank clip.
+        [System.Text.Json.Serialization.JsonConstructor] internal AudioClip() { }
     }
 
     public class AudioSource : Behaviour

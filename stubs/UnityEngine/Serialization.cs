@@ -29,6 +29,7 @@ namespace UnityEngine
         static bool Serializable(Type t, bool engine)
         {
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal) || typeof(Object).IsAssignableFrom(t)) return true;
+            if (typeof(Delegate).IsAssignableFrom(t)) return engine;
             if (t.IsValueType) return engine || t.IsDefined(typeof(SerializableAttribute), false);
             if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType(), engine);
             if (IsList(t)) return Serializable(t.GetGenericArguments()[0], engine);
@@ -128,6 +129,8 @@ namespace UnityEngine
         {
             if (v == null) return null;
             if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
+            // A listener on an object of the copied hierarchy calls the copy's.
+            if (v is Delegate d) return d.Target is Object target && map.TryGetValue(target, out var to) ? Delegate.CreateDelegate(d.GetType(), to, d.Method) : d;
             var t = v.GetType();
             if (t.IsValueType || v is string) return v;
             if (v is Array a)

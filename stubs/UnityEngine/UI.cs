@@ -107,7 +107,8 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent
     {
-        [NonSerialized] readonly List<UnityAction> calls = new List<UnityAction>();
+        // Kept through Instantiate, as a button's On Click list is.
+        List<UnityAction> calls = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { calls.Add(call); }
         public void Invoke() { foreach (var c in calls.ToArray()) c(); }
