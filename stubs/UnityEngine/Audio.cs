@@ -36,7 +36,10 @@ namespace UnityEngine
         public void Play() { startedAt = (float)Time.UnscaledNow; pausedFor = -1; }
         public void Pause() { if (isPlaying) pausedFor = Elapsed; }
         public void UnPause() { if (pausedFor >= 0) { startedAt = (float)Time.UnscaledNow - pausedFor; pausedFor = -1; } }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
+        // The last one-shot's clip and volume scale, for a test to read.
+        public AudioClip oneShotClip { get; private set; }
+        public float oneShotVolume { get; private set; }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { oneShotClip = clip; oneShotVolume = volumeScale; }
     }
 }
 

@@ -19,6 +19,10 @@ public class ServicesTests {
 	/// <summary>Plays the first (tutorial) round to its end, as the player's presses would.</summary>
 	static void PlayTutorialRound(GameRun game) {
 		game.Press(() => GameControl.instance.PlayButton());
+		FinishTutorialRound(game);
+	}
+
+	static void FinishTutorialRound(GameRun game) {
 		Engine.Run(3f);
 		for (int order = 0; order < 2; order++) {
 			foreach (int ingredient in new[] { 0, 7, 1 }) {
@@ -30,9 +34,30 @@ public class ServicesTests {
 			game.Press(() => Cooking.instance.Color(0));
 			Engine.Run(3f);
 		}
-		for (int i = 0; i < 120 && GameControl.instance.status == GameControl.GameStatus.playing; i++) {
-			Engine.Run(1f);
+		for (int i = 0; i < 7200 && GameControl.instance.status == GameControl.GameStatus.playing; i++) {
+			Engine.Frame();
 		}
+	}
+
+	/// <summary>What the game sends to standard error (the stand-ins' lines) while it runs.</summary>
+	static string Printed(Action during) {
+		TextWriter err = Console.Error;
+		StringWriter printed = new StringWriter();
+		Console.SetError(printed);
+		try {
+			during();
+		} finally {
+			Console.SetError(err);
+		}
+		return printed.ToString();
+	}
+
+	static GameObject Named(string path) {
+		return Engine.SceneObjects().First(g => g.activeInHierarchy && (g.transform.parent == null ? g.name : g.transform.parent.name + "/" + g.name) == path);
+	}
+
+	static MelvovexAudio.MelvovexAudioSoundEntry Sound(string trigger) {
+		return MelvovexAudio.instance.sounds.First(s => s.template.triggers[0].trigger == trigger);
 	}
 
 	[Fact]
@@ -94,6 +119,229 @@ public class ServicesTests {
 			Assert.Contains("design Played:Restaurant:0", GameAnalytics.Events);
 			Assert.Contains("design Played:Character:0", GameAnalytics.Events);
 			Assert.Empty(Engine.Errors);
+		}
+	}
+
+	[Fact]
+	public void TheConsentDialogsAnswersAreKeptCountedAndTurnAnalyticsOnAndOff() {
+		using (GameRun first = new GameRun(toMenu: false)) {
+			// The remote text asks for consent: it applies from the next start.
+			Engine.Serve(Legal.checkConsent, "y");
+			first.UntilInput();
+			Assert.True(GameAnalytics.Initialized);
+			using (GameRun second = new GameRun(first.Data)) {
+				Assert.False(GameAnalytics.Initialized);
+				Assert.False(Legal.consented);
+				second.Press(() => Beacon.instance.ShowConsent());
+				Assert.Contains("Consent(Clone)/Yes/Text: I agree", second.Texts());
+
+				string sent = Printed(() => second.Press(() => Named("Consent(Clone)/Yes").GetComponent<Button>().onClick.Invoke()));
+				Engine.Run(0.1f);
+				Assert.True(GameAnalytics.Initialized);
+				Assert.True(Beacon.instance.gameAnalytics != null);
+				Assert.Contains("WWW: GET https://functions.example/g_android_yes", sent);
+
+				sent = Printed(() => {
+					second.Press(() => Named("Consent(Clone)/No").GetComponent<Button>().onClick.Invoke());
+					Engine.Run(0.1f);
+				});
+				Assert.True(Beacon.instance.gameAnalytics == null);
+				Assert.Contains("WWW: GET https://functions.example/g_android_yes_no", sent);
+				second.Press(() => Named("Consent(Clone)/Minor").GetComponent<Button>().onClick.Invoke());
+				Assert.Empty(Engine.Errors);
+			}
+			using (GameRun third = new GameRun(first.Data)) {
+				Assert.False(Legal.consented);
+				Assert.False(GameAnalytics.Initialized);
+			}
+		}
+	}
+
+	[Fact]
+	public void SharesGoToTheShareSheetWithTheirPictureAndTheSkinShareEarnsTheDailyGem() {
+		using (GameRun game = new GameRun()) {
+			string picture = Path.Combine(Application.temporaryCachePath, "shared img.png");
+			game.Press(() => QuestController.instance.skinPopup.PrepareForSkin(45, true));
+			game.Press(() => QuestController.instance.skinPopup.Share());
+			Assert.True(AlternateShare.instance.all.activeSelf);
+			Engine.Run(1f);
+			Assert.Equal(picture, NativeShare.LastShare.File);
+			Assert.True(File.ReadAllBytes(picture).Take(4).SequenceEqual(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }));
+			Assert.Equal("Kawaii Kitchen!", NativeShare.LastShare.Subject);
+			Assert.Equal("look at my new skin! | http://www.studio.example/kawaiikitchen.html", NativeShare.LastShare.Text);
+			Assert.Contains("design Share:Skin:45 1", GameAnalytics.Events);
+			// Back from the share sheet: the share card goes and the day's share gem is paid once.
+			game.Type("focus off");
+			game.Type("focus on");
+			Assert.False(AlternateShare.instance.all.activeSelf);
+			Assert.Equal(1, GeneralStats.hardCoins.content);
+			game.Press(() => QuestController.instance.skinPopup.Share());
+			Engine.Run(1f);
+			game.Type("focus on");
+			Assert.Equal(1, GeneralStats.hardCoins.content);
+			game.Press(() => QuestController.instance.skinPopup.Close());
+
+			game.Press(() => GameControl.instance.Share());
+			Engine.Run(1f);
+			Assert.StartsWith("come and cook with me! | ", NativeShare.LastShare.Text);
+			game.Type("focus on");
+
+			PlayTutorialRound(game);
+			game.Press(() => Engine.Find<Tabulizer>().Share());
+			Assert.Null(NativeShare.LastShare.File);
+			Assert.Matches(@"^0\t\d+\t4\t", NativeShare.LastShare.Text);
+			Assert.Empty(Engine.Errors);
+		}
+	}
+
+	[Fact]
+	public void TheRoundsMusicFadesInPausesAndFadesOutEffectsPlayOnceAndTheOptionsMuteThem() {
+		using (GameRun game = new GameRun()) {
+			AudioSource shared = MelvovexAudio.instance.source;
+			Assert.Empty(MelvovexAudio.instance.GetComponentsInChildren<MelvovexAudioInstance>());
+
+			game.Press(() => GameControl.instance.PlayButton());
+			Assert.Equal("button", shared.oneShotClip.name);
+			Assert.Equal(1f, shared.oneShotVolume);
+			AudioSource music = Sound("ingame").instances.Single().source;
+			Assert.True(music.isPlaying && music.loop);
+			Assert.Equal(0, music.priority);
+			Assert.InRange(music.volume, 0f, 0.1f);
+			Engine.Run(1f);
+			Assert.Equal(1f, music.volume);
+			game.Press(() => Cooking.instance.pause.PauseButton());
+			Assert.False(music.isPlaying);
+			game.Press(() => Cooking.instance.pause.Back());
+			Assert.True(music.isPlaying);
+
+			FinishTutorialRound(game);
+			Engine.Run(0.5f);
+			Assert.True(music.enabled);
+			Assert.InRange(music.volume, 0.4f, 0.6f);
+			Engine.Run(0.6f);
+			Assert.False(music.enabled);
+			Assert.Same(music, MelvovexAudio.instance.freeInstances.Single().source);
+			Assert.Empty(Sound("ingame").instances);
+
+			game.Press(() => GameControl.instance.ExitGameOver());
+			game.Press(() => GameControl.instance.OptionsMenu());
+			game.Press(() => OptionsPanel.instance.ToggleMusicVolume());
+			game.Press(() => OptionsPanel.instance.ToggleSFXVolume());
+			Assert.Equal(0f, shared.oneShotVolume);
+			game.Type("key escape");
+			game.Press(() => GameControl.instance.PlayButton());
+			Engine.Run(1f);
+			Assert.Same(music, Sound("ingame").instances.Single().source);
+			Assert.True(music.isPlaying);
+			Assert.Equal(0f, music.volume);
+			Assert.Empty(Engine.Errors);
+		}
+	}
+
+	[Fact]
+	public void TheEditorToolsRunInThePlayerWhenTheirFlagIsTicked() {
+		using (GameRun game = new GameRun()) {
+			ChefMerger merger = Engine.Find<ChefMerger>();
+			int chefs = Engine.SceneObjects().Count(g => g.name == "Chef 0(Clone)");
+			merger.phase1 = true;
+			Engine.Frame();
+			Assert.False(merger.phase1);
+			ChefController copy = Engine.SceneObjects().Last(g => g.name == "Chef 0(Clone)").GetComponent<ChefController>();
+			Assert.Equal(chefs + 1, Engine.SceneObjects().Count(g => g.name == "Chef 0(Clone)"));
+			Assert.Same(merger.target.GetComponent<ChefController>().armUpPosition, copy.armUpPosition);
+
+			Options options = Engine.Find<Options>();
+			options.refresh = true;
+			Engine.Frame();
+			options.refresh = true;
+			Engine.Frame();
+			Assert.False(options.refresh);
+			Text[] rendered = options.localizedOptionsTextsContainer.GetComponentsInChildren<Text>(true);
+			Assert.Equal(5 * options.localizedOptionsTexts.Length, rendered.Length);
+			Assert.All(rendered, t => Assert.Equal(0f, t.color.a));
+			Assert.Null(rendered[0].GetComponent<LocalizedText>());
+
+			SkinsController skins = SkinsController.instance;
+			skins.refreshPanels = true;
+			Engine.Frame();
+			Assert.False(skins.refreshPanels);
+			Assert.False(skins.menuPages[0].panels[7].gameObject.activeSelf);
+
+			MeshColorSetter colour = Engine.Find<MeshColorSetter>();
+			colour.refresh = true;
+			game.Press(() => Engine.Find<ChestAnim>().StartAnim(null));
+			Assert.False(colour.refresh);
+			Assert.Empty(Engine.Errors);
+		}
+	}
+
+	[Fact]
+	public void TheCameraAndCanvasesFitTheScreen() {
+		using (GameRun game = new GameRun()) {
+			CanvasFix canvas = Engine.Find<CanvasFix>();
+			Assert.Contains(canvas, CameraController.canvases);
+			Assert.Equal(new Vector2(1080, 1920), canvas.canvasScaler.referenceResolution);
+			Assert.True(canvas.canvasScaler.enabled);
+			Assert.Same(Camera.main, canvas.canvas.worldCamera);
+			Assert.Equal(new Rect(0, 0, 1, 1), Camera.main.rect);
+			Assert.Equal(5f, Camera.main.orthographicSize);
+			Assert.Empty(Engine.Errors);
+		}
+	}
+
+	[Fact]
+	public void Rules() {
+		using (GameRun game = new GameRun()) {
+			// A delayed sound starts late, and on ending by itself fires its end trigger.
+			MelvovexAudioSound later = new MelvovexAudioSound { useDelay = true, delay = 0.5f, hasTriggerEnd = true, endedTrig = "popup" };
+			later.clips.Add(Sound("wee").template.clips[0]);
+			later.triggers.Add(new MelvovexAudioTrigger { trigger = "wee" });
+			MelvovexAudio.MelvovexAudioSoundEntry entry = null;
+			Engine.Do(() => {
+				MelvovexAudio.instance.sounds.Add(entry = new MelvovexAudio.MelvovexAudioSoundEntry(later));
+				MelvovexAudio.WEvent("wee");
+			});
+			AudioSource delayed = entry.instances.Single().source;
+			Engine.Run(0.45f);
+			Assert.False(delayed.isPlaying);
+			Engine.Run(0.1f);
+			Assert.True(delayed.isPlaying);
+			Engine.Run(0.5f);
+			Assert.False(delayed.enabled);
+			Assert.Equal("popup", MelvovexAudio.instance.source.oneShotClip.name);
+
+			// The first start is the first session; a pause over five minutes starts the next one
+			// and reports the last one's length.
+			PrefLong timer = (PrefLong)typeof(StaticAnalytics).GetField("timerSession", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			Action<long> awayFor = seconds => Engine.Do(() => timer.SetValue(Tools.NowSeconds() - seconds, false));
+			Assert.Equal(1, StaticAnalytics.total_sessions.content);
+			game.Press(() => GameControl.instance.Store());
+			game.Press(() => StoreController.instance.PackB());
+			Assert.Equal(50, StaticAnalytics.session_coins.content);
+			game.Type("focus off");
+			awayFor(300);
+			game.Type("focus on");
+			Assert.Equal(1, StaticAnalytics.total_sessions.content);
+			Assert.Equal(50, StaticAnalytics.session_coins.content);
+			game.Type("focus off");
+			awayFor(301);
+			game.Type("focus on");
+			Assert.Equal(2, StaticAnalytics.total_sessions.content);
+			Assert.Equal(0, StaticAnalytics.session_coins.content);
+			Assert.Contains(GameAnalytics.Events, e => e.StartsWith("design Session "));
+
+			// Consent: the same answer again sends nothing; a minor never counts as consenting.
+			string sent = Printed(() => {
+				Engine.Do(() => { Legal.HitConsent(); Legal.HitConsent(); Legal.HitMinor(); });
+				Engine.Run(0.1f);
+			});
+			Assert.Equal(new[] { "total", "yes", "yes_min" }, sent.Split('\n').Where(l => l.Contains("g_android_")).Select(l => l.Substring(l.IndexOf("g_android_") + 10).Trim()).OrderBy(l => l));
+			Engine.Do(() => Legal.consentText.SetValue("y", false));
+			Assert.False(Legal.consented);
+
+			// An unknown trigger is only logged.
+			Engine.Do(() => MelvovexAudio.WEvent("nope"));
+			Assert.Equal(new[] { "[WOLOAUDIO] Unrecognized trigger: nope" }, Engine.Errors);
 		}
 	}
 }
