@@ -7,9 +7,11 @@ using UnityEngine.UI;
 /// <summary>
 /// Missions and achievements. Three active quest slots form a set: slot 0 holds the next
 /// sequential (tutorial) quest while one is left, the others are dealt from the normal pool in
-/// order. A claimed quest keeps its slot, ticked, until the next quest cycle; claiming the whole
-/// set opens the chest. Each new cycle (or one rewarded video per cycle) deals new quests into the
-/// claimed slots.
+/// order. Claiming a finished quest pays it and ticks it; while the cycle's chest is closed the
+/// ticked quests keep their slots until the whole set is claimed and the chest is opened, which
+/// deals new quests into them. Once the chest is open, a claimed slot is dealt a new quest at
+/// once. Each new cycle (or one rewarded video per cycle) closes the chest again and deals new
+/// quests into the claimed slots.
 /// </summary>
 public class QuestController : MonoBehaviour {
 
@@ -480,8 +482,8 @@ public class QuestController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Claim button of mission row _slot. Pays a finished quest's coins; the last claim of the set
-    /// opens the chest.
+    /// Claim button of mission row _slot. Pays a finished quest's coins and ticks it; the slot is
+    /// refilled at once if the cycle's chest is open, else with the set when the chest opens.
     /// </summary>
     public void Claim(int _slot) {
         QuestInstance q = activeQuests[_slot];
@@ -510,17 +512,20 @@ public class QuestController : MonoBehaviour {
         EvaluateAchievements();
         RefreshAchievementsPanel(true);
         RefreshMissionsPanel();
-
-        if (!GeneralStats.chestClaimed.content && Array.TrueForAll(activeQuests, x => x.claimed.content)) {
-            OpenChest();
+        if (GeneralStats.chestClaimed.content) {
+            Refill(false);
         }
     }
 
     /// <summary>
-    /// The chest holds a locked skin that can be bought, or gems once none is left. The prize is
-    /// given at once and shown when the chest animation ends.
+    /// Chest button: once every quest of the set is claimed, the cycle's chest opens and the set's
+    /// slots are dealt new quests. It holds a locked skin that can be bought, or gems once none is
+    /// left; the prize is given at once and shown when the chest animation ends.
     /// </summary>
-    void OpenChest() {
+    public void OpenChest() {
+        if (GeneralStats.chestClaimed.content || !Array.TrueForAll(activeQuests, x => x.claimed.content)) {
+            return;
+        }
         GeneralStats.chestClaimed.SetValue(true, false);
         GeneralStats.claimedChests.Add(1);
         StaticAnalytics.NQuestChest("Open");
@@ -536,6 +541,7 @@ public class QuestController : MonoBehaviour {
         }
         EvaluateAchievements();
         RefreshAchievementsPanel(true);
+        Refill(false);
         chestAnimator.StartAnim(() => {
             if (skin >= 0) {
                 SkinsController.instance.RefreshPanels();
@@ -592,6 +598,13 @@ public class QuestController : MonoBehaviour {
 
     void Restart(bool _unclaimed) {
         GeneralStats.chestClaimed.SetValue(false, false);
+        Refill(_unclaimed);
+    }
+
+    /// <summary>
+    /// Deals new quests into the claimed slots and, with _unclaimed, into every normal quest's.
+    /// </summary>
+    void Refill(bool _unclaimed) {
         foreach (QuestInstance q in activeQuests) {
             if (q.claimed.content || (_unclaimed && q.extraInfo.content < 0)) {
                 q.readyToChange.SetValue(true, false);
