@@ -345,11 +345,8 @@ public class MainMenuController : MonoBehaviour, IDragHandler, IBeginDragHandler
             {
                 Destroy(spawnedCharacters[i].Item2.gameObject);
                 spawnedCharacters.Remove(spawnedCharacters[i]);
-                // Step back after Remove so the element that shifted into i is not skipped. The
-                // Max keeps i at 0 instead of -1, which means the next i++ starts at 1 and index 0
-                // is not rechecked.
+                // Step back after Remove so the element that shifted into i is checked next.
                 i--;
-                i = Mathf.Max(i, 0);
             }
         }
 
