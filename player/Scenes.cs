@@ -65,6 +65,8 @@ public static class Scenes {
 		control.exitPopup = ExitPopupPrefab();
 		control.sailorCatsPopup = Go("SailorCatsPopup", canvas.transform, false);
 		control.sailorcatsDownloadButton = Go("Download", control.sailorCatsPopup.transform);
+		Txt("Text", control.sailorCatsPopup.transform).text = "Get our other game for a free skin";
+		Txt("Label", control.sailorcatsDownloadButton.transform).text = "Download";
 		GameObject log = control.logGO = Go("Log", canvas.transform, false);
 		control.logText = Txt("Text", log.transform);
 		control.debugTotal = Txt("Total", log.transform);
@@ -114,7 +116,14 @@ public static class Scenes {
 		menu.leaderboardButton = Go("Leaderboard", hud);
 
 		control.firstTimePlayButton = Go("FirstPlay", hud, false);
-		New<IngameCurtainController>("RestaurantCurtain", hud).endAnimTime = 1f;
+		// The restaurant's curtain: closed over the restaurant, open when raised out of sight.
+		IngameCurtainController curtain = New<IngameCurtainController>("RestaurantCurtain", hud);
+		curtain.endAnimTime = 1f;
+		curtain.startCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+		curtain.curtain = Go("Curtain", curtain.transform).transform;
+		curtain.startPos = Go("Closed", curtain.transform).transform;
+		curtain.endPos = Go("Open", curtain.transform).transform;
+		curtain.endPos.localPosition = new Vector3(0f, 1920f, 0f);
 
 		// Bottom menu: skins, chefs, quests, upgrades, achievements.
 		Transform bar = Go("Menu", hud).transform;
@@ -271,7 +280,8 @@ public static class Scenes {
 			p.nextUpgradeInfo = Txt("Next", p.transform);
 			p.finalUpgradeInfo = Txt("Final", p.transform);
 			p.lvl = Txt("Level", p.transform);
-			p.price = Txt("Price", p.transform);
+			p.button = Go("Button", p.transform);
+			p.price = Txt("Price", p.button.transform);
 			p.completed = Txt("Completed", p.transform);
 		}
 
