@@ -108,7 +108,7 @@ public class DebugMenu : MonoBehaviour {
 				if (eventSystem == null) {
 					eventSystem = EventSystem.current;
 				}
-				eventSystem.enabled = showing;
+				eventSystem.enabled = !showing;
 				open = 0;
 			}
 		}
@@ -133,6 +133,9 @@ public class DebugMenu : MonoBehaviour {
 				if (showing == false) {
 					if (GUI.Button (new Rect (0, Screen.height * 0.45f, Screen.width * 0.1f, Screen.width * 0.1f), "+")) {
 						showing = true;
+						if (eventSystem == null) {
+							eventSystem = EventSystem.current;
+						}
 						eventSystem.enabled = false;
 						if (currentSection >= 0) {
 							sections [currentSection].Show ();
