@@ -1308,6 +1308,7 @@ public class GameControl: UI_Backable
 
         // This is polled every frame, whatever the status.
         Octahedron.Check();
+        NotificationsManager.Update(Time.deltaTime);
     }
 
     public void RefreshLockedPanels() {

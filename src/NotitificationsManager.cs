@@ -44,7 +44,8 @@ public static class NotificationsManager
     static float timer;
     public static void Update(float deltaTime)
     {
-        // Rechecks all notifications about once a second instead of every frame.
+        // Rechecks all notifications about once a second instead of every frame; while the option
+        // is off, pending ones are cancelled.
         timer -= deltaTime;
         if (timer < 0)
         {
@@ -52,7 +53,7 @@ public static class NotificationsManager
             // during the loop.
             for (int i = notifs.Count - 1; i >= 0; i--)
             {
-                notifs[i].Schedule(true);
+                notifs[i].Schedule(Options.notificationsEnabled.content);
             }
             timer = 1;
         }
