@@ -63,7 +63,9 @@ public static class Program {
 					Type(words[1], rest.Substring(words[1].Length).Trim());
 					break;
 				case "tap":
+					// The click is answered in the first frame's OnGUI and drawn in the second.
 					Engine.Tap(rest);
+					Engine.Frame();
 					Engine.Frame();
 					break;
 				case "key":
@@ -215,7 +217,8 @@ public static class Program {
 	}
 
 	/// <summary>
-	/// What show prints: every active Text with something in it, after its object's path.
+	/// What show prints: every active Text with something in it, after its object's path, then the
+	/// buttons the debug menu drew in the last frame.
 	/// </summary>
 	public static List<string> Texts() {
 		var texts = new List<string>();
@@ -224,6 +227,9 @@ public static class Program {
 			if (text != null && text.isActiveAndEnabled && !string.IsNullOrEmpty(text.text)) {
 				texts.Add(PathOf(go.transform) + ": " + text.text.Replace("\n", " "));
 			}
+		}
+		foreach (string label in Engine.GuiLabels) {
+			texts.Add("GUI: " + label);
 		}
 		return texts;
 	}
