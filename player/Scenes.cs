@@ -652,7 +652,10 @@ public static class Scenes {
 	static GameObject[] Switch(string name, Transform parent, int label, System.Collections.Generic.List<LocalizedText> labels) {
 		Transform row = Go(name, parent).transform;
 		labels.Add(Loc("Label", row, "options_menu", label).GetComponent<LocalizedText>());
-		return new[] { Go("Off", row), Go("On", row) };
+		GameObject[] states = { Go("Off", row), Go("On", row) };
+		Txt("Text", states[0].transform).text = "off";
+		Txt("Text", states[1].transform).text = "on";
+		return states;
 	}
 
 	// ---------------------------------------------------------------- objects
