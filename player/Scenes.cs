@@ -371,9 +371,13 @@ public static class Scenes {
 		store.coinsPrice = Many<Text>("CoinsPrice", store.storeRect, 3);
 		store.hardCoinsQty = Many<Text>("Gems", store.storeRect, 3);
 		store.hardCoinsPrice = Many<Text>("GemsPrice", store.storeRect, 3);
-		store.bannerPrice = Txt("AllRestaurantsPrice", store.storeRect);
-		store.bannerRealPrice = Txt("AllRestaurantsFullPrice", store.storeRect);
-		store.skinPrice = Txt("SkinPrice", store.storeRect);
+		// The all-restaurants banner and the day's skin offer's buy button carry their prices.
+		store.banner = Go("AllRestaurants", store.storeRect);
+		store.bannerPrice = Txt("Price", store.banner.transform);
+		store.bannerRealPrice = Txt("FullPrice", store.banner.transform);
+		store.skinPanel = Go("Skin", store.storeRect);
+		store.skinBuyButton = Go("Buy", store.skinPanel.transform);
+		store.skinPrice = Txt("Price", store.skinBuyButton.transform);
 		store.hands = Many<SpriteRenderer>("Hand", store.storeRect, 2);
 
 		GameObject optionsObject = Go("Options");
@@ -486,6 +490,9 @@ public static class Scenes {
 		pool.coinScale = 0.5f;
 		pool.randomOriginRadius = 0.5f;
 		pool.speed = 1.5f;
+		// A coin eases from its origin to its counter, bowing sideways most at mid-flight.
+		pool.speedChange = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+		pool.orthogonalDeviation = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f));
 
 		AnimationsController animations = New<AnimationsController>("Animations");
 		animations.angryHandsScaler = 0.1f;

@@ -226,6 +226,7 @@ public class Purchases : MonoBehaviour, IStoreListener {
 	}
 
 	public void RestorePurchases() {
+		m_AppleExtensions.RestoreTransactions(OnTransactionsRestored);
     }
 
     public void Start() {

@@ -1,7 +1,7 @@
 // Stands in for Unity IAP (UnityEngine.Purchasing), i.e. the store's billing: it initialises on a later frame with
 // the products the game added, at a fixed price; every purchase the game starts answers unpaid (OnPurchaseFailed)
 // on a later frame. Only a test's own UnityPurchasing.DeliverPaid(productId) delivers a paid purchase, with a
-// Google Play style receipt.
+// Google Play style receipt; a restore gives back only the non-consumables paid so.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,14 +32,19 @@ namespace UnityEngine.Purchasing
     }
 
     public interface IExtensionProvider { T GetExtension<T>(); }
-    public interface IAppleExtensions { void RegisterPurchaseDeferredListener(Action<Product> callback); }
+    public interface IAppleExtensions
+    {
+        void RegisterPurchaseDeferredListener(Action<Product> callback);
+        void RestoreTransactions(Action<bool> callback);
+    }
     public interface IGooglePlayConfiguration { void SetPublicKey(string key); }
     public interface IMicrosoftConfiguration { bool useMockBillingSystem { get; set; } }
 
     public class ProductDefinition
     {
-        internal ProductDefinition(string id) { this.id = id; }
+        internal ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
         public string id { get; }
+        internal readonly ProductType type;
     }
 
     public class ProductMetadata
@@ -86,7 +91,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            products.Add(new ProductDefinition(id));
+            products.Add(new ProductDefinition(id, type));
             return this;
         }
 
@@ -162,6 +167,18 @@ namespace UnityEngine.Purchasing
 
             public T GetExtension<T>() { return (T)(object)this; }
             public void RegisterPurchaseDeferredListener(Action<Product> callback) { }
+
+            // Gives back, on a later frame, the non-consumables paid before (those holding a receipt), then reports.
+            public void RestoreTransactions(Action<bool> callback)
+            {
+                var paid = products.all.Where(p => p.hasReceipt && p.definition.type == ProductType.NonConsumable).ToList();
+                Console.Error.WriteLine("Billing: restoring " + (paid.Count == 0 ? "nothing" : string.Join(", ", paid.Select(p => p.definition.id))));
+                Engine.Post(() =>
+                {
+                    foreach (var product in paid) listener.ProcessPurchase(new PurchaseEventArgs(product));
+                    callback(true);
+                });
+            }
         }
     }
 }
