@@ -37,7 +37,10 @@ public class StoreTests {
 
 	/// <summary>A round left to run past closing time, then the results and the clients panel.</summary>
 	static void EndRound(GameRun game) {
-		Engine.Run(200f);
+		for (int i = 0; i < 12000 && GameControl.instance.status == GameControl.GameStatus.playing; i++) {
+			Engine.Frame();
+		}
+		Engine.Run(3f);
 		game.Press(() => GameControl.instance.ExitGameOver());
 		Engine.Run(10f);
 		game.Press(() => ClienchefsGameOverController.instance.Back());
@@ -151,8 +154,10 @@ public class StoreTests {
 			UnityPurchasing.DeliverPaid("kawaiikitchen.collectall");
 			Assert.Equal(4, GeneralStats.specialEventProgression.content);
 			Assert.Equal(coins + SpecialEventController.prizesQty[0].content, GeneralStats.coins.content);
+			Assert.True(GeneralStats.skinsUnlocked.prefs[SpecialEventController.monthToSkinId[System.DateTime.Today.Month - 1]].content);
 			Assert.True(QuestController.instance.coinsPopup.gameObject.activeSelf);
 			Assert.False(SpecialEventController.instance.gameObject.activeSelf);
+			Assert.Empty(Engine.Errors);
 		}
 	}
 
@@ -217,6 +222,12 @@ public class StoreTests {
 			Engine.Run(1f);
 			Assert.False(Publi.noads);
 			Assert.Empty(Engine.Errors);
+
+			// Saved: a later start that cannot reach the backend keeps what was read.
+			using (GameRun again = new GameRun(game.Data)) {
+				Assert.True(Publi.swapInterstitial.content);
+				Assert.Equal("remote-key", PlayerPrefs.GetString("is_key"));
+			}
 		}
 	}
 
@@ -274,7 +285,11 @@ public class StoreTests {
 
 	[Fact]
 	public void InterstitialSkipsTheFirstRoundNoadsAndTheCooldown() {
-		using (GameRun game = new GameRun()) {
+		using (GameRun game = new GameRun(toMenu: false)) {
+			// The cooldown comes from the remote config.
+			Firebase.RemoteConfig.FirebaseRemoteConfig.SetValues(new System.Collections.Generic.Dictionary<string, object> { ["interstitialTime"] = 20 });
+			game.UntilInput();
+			Assert.Equal(20f, Publi.interstitialTime.content);
 			System.Action back = () => ClienchefsGameOverController.instance.Back();
 			game.Press(back);
 			Assert.Empty(IronSource.Shown);
@@ -296,6 +311,7 @@ public class StoreTests {
 			UnityPurchasing.DeliverPaid("kawaiikitchen.hardcoins0");
 			game.Press(back);
 			Assert.Equal(3, IronSource.Shown.Count);
+			Assert.Empty(Engine.Errors);
 		}
 	}
 
@@ -317,10 +333,12 @@ public class StoreTests {
 			}
 			Assert.Equal(2, paid);
 			// Closed without a reward: the close action alone.
+			closed = 0;
 			Publi.ShowRewardedAd(() => paid++, null, () => closed++);
 			Publi.RewardedVideoClose();
 			Assert.Equal(2, paid);
-			Assert.True(closed >= 3);
+			Assert.Equal(1, closed);
+			Assert.Empty(Engine.Errors);
 		}
 	}
 }
