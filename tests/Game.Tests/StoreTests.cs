@@ -90,6 +90,9 @@ public class StoreTests {
 			Engine.Run(0.5f);
 			int shown = int.Parse(game.Texts().First(t => t.StartsWith("Canvas/Store/Coins/CoinsBox/Coins: ")).Split(' ')[1]);
 			Assert.InRange(shown, 1, coins - 1);
+			// A soft refresh leaves a counter alone while coins are on their way.
+			game.Press(() => StoreController.instance.coinsController.SoftRefresh());
+			Assert.DoesNotContain("Canvas/Store/Coins/CoinsBox/Coins: " + coins, game.Texts());
 			Engine.Run(2f);
 			game.Press(() => StoreController.instance.PackB());
 			Assert.Equal(coins, GeneralStats.coins.content);
@@ -104,11 +107,20 @@ public class StoreTests {
 	public void MoneyPurchasesAreRefusedAndGrantNothing() {
 		using (GameRun game = new GameRun()) {
 			game.Press(() => GameControl.instance.Store());
-			for (int i = 0; i < 3; i++) {
-				game.Press(() => StoreController.instance.BuyHardCoinsPack(i));
+			StringWriter billing = new StringWriter();
+			TextWriter errors = System.Console.Error;
+			System.Console.SetError(billing);
+			try {
+				for (int i = 0; i < 3; i++) {
+					game.Press(() => StoreController.instance.BuyHardCoinsPack(i));
+				}
+				game.Press(() => StoreController.instance.BuyScenarioPack());
+				Engine.Run(1f);
+			} finally {
+				System.Console.SetError(errors);
 			}
-			game.Press(() => StoreController.instance.BuyScenarioPack());
-			Engine.Run(1f);
+			Assert.Contains("purchase of kawaiikitchen.hardcoins2 not paid", billing.ToString());
+			Assert.Contains("purchase of kawaiikitchen.scenariopack not paid", billing.ToString());
 			Assert.Equal(0, GeneralStats.hardCoins.content);
 			Assert.False(GeneralStats.unlockedRestaurants.prefs[1].content);
 			Assert.False(Publi.noadsPref.content);
