@@ -133,6 +133,10 @@ public class DebugMenu : MonoBehaviour {
 				if (showing == false) {
 					if (GUI.Button (new Rect (0, Screen.height * 0.45f, Screen.width * 0.1f, Screen.width * 0.1f), "+")) {
 						showing = true;
+						// The scene's event system is off when Initiate runs, as TickOpen knows.
+						if (eventSystem == null) {
+							eventSystem = EventSystem.current;
+						}
 						eventSystem.enabled = false;
 						if (currentSection >= 0) {
 							sections [currentSection].Show ();

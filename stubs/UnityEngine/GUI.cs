@@ -1,5 +1,5 @@
 // Stands in for Unity's immediate-mode GUI (GUI, GUISkin, GUIStyle): it draws nothing; GUI.Button answers true
-// once, in the next OnGUI, for a label named with Engine.Tap.
+// once, in the next OnGUI, for a label named with Engine.Tap (a label of several lines: any one of them).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -13,8 +13,9 @@ namespace UnityEngine
         public static Color color { get; set; } = Color.white;
         public static GUISkin skin { get { return currentSkin; } set { currentSkin = value ?? new GUISkin(); } }
 
-        public static bool Button(Rect position, string text) { return taps.Remove(text); }
-        public static bool Button(Rect position, string text, GUIStyle style) { return taps.Remove(text); }
+        public static bool Button(Rect position, string text) { return Tapped(text); }
+        public static bool Button(Rect position, string text, GUIStyle style) { return Tapped(text); }
+        static bool Tapped(string text) { return taps.Remove(text) || System.Array.Exists(text.Split('\n'), taps.Remove); }
         public static void Label(Rect position, string text, GUIStyle style) { }
         public static string TextField(Rect position, string text) { return text; }
 
