@@ -1265,7 +1265,9 @@ public class GameControl: UI_Backable
             QuestController.instance.RefreshAchievementsPanel(true);
             coinsController.Initialize("InGameInterface");
             // This re-runs ChangeScenario on the merged scenario index, which re-instantiates the
-            // scenario only if the index differs from the current one.
+            // scenario only if the index differs from the current one. The menu's carousel moves
+            // to it too, or its Update would set the scenario back to the page it shows.
+            MainMenuController.instance.GoToScreen(GeneralStats.actualScenario.content);
             ChangeScenario(GeneralStats.actualScenario.content);
             SkinsController.instance.Initialize();
             MainMenuController.instance.RefreshLocked();
