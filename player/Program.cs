@@ -215,7 +215,8 @@ public static class Program {
 	}
 
 	/// <summary>
-	/// What show prints: every active Text with something in it, after its object's path.
+	/// What show prints: every active Text with something in it, after its object's path; then, in
+	/// a round, the name of each picture the client's order shows.
 	/// </summary>
 	public static List<string> Texts() {
 		var texts = new List<string>();
@@ -223,6 +224,15 @@ public static class Program {
 			Text text = go.GetComponent<Text>();
 			if (text != null && text.isActiveAndEnabled && !string.IsNullOrEmpty(text.text)) {
 				texts.Add(PathOf(go.transform) + ": " + text.text.Replace("\n", " "));
+			}
+		}
+		Transform order = GameControl.instance != null ? GameControl.instance.interfaceOrderObject : null;
+		foreach (GameObject go in order != null && order.gameObject.activeInHierarchy ? Engine.SceneObjects(order.gameObject).ToList() : new List<GameObject>()) {
+			SpriteRenderer renderer = go.GetComponent<SpriteRenderer>();
+			Image image = go.GetComponent<Image>();
+			Sprite art = renderer != null && renderer.enabled ? renderer.sprite : image != null && image.isActiveAndEnabled ? image.sprite : null;
+			if (go.activeInHierarchy && art != null && !string.IsNullOrEmpty(art.name)) {
+				texts.Add(PathOf(go.transform) + ": " + art.name);
 			}
 		}
 		return texts;

@@ -150,7 +150,11 @@ public static class Scenes {
 		coins.coinsText = Txt("Coins", coins.transform);
 		coins.hardCoinsText = Txt("Gems", coins.transform);
 		coins.coinsTransform = new[] { Go("CoinIcon", coins.transform).transform, Go("GemIcon", coins.transform).transform };
-		cooking.interfaceShake = Shake("OrderShake", cooking.game.transform);
+		// The client's order: its burger, extra and shake.
+		Transform order = control.interfaceOrderObject = Go("Order", cooking.game.transform).transform;
+		cooking.interfaceBurguerParent = Go("Burger", order);
+		cooking.interfaceExtra = New<SpriteRenderer>("Extra", order);
+		cooking.interfaceShake = Shake("Shake", order);
 		cooking.ingameShake = Shake("Shake", cooking.game.transform);
 		cooking.burguerMovement = 0.3f;
 		cooking.speedScaler = 10f;
@@ -564,12 +568,14 @@ public static class Scenes {
 			GameObject prefab = Engine.Prefab("Scenario " + index + " Ingredient " + i);
 			Ingredient ingredient = prefab.AddComponent<Ingredient>();
 			ingredient.spriteRenterer = prefab.AddComponent<SpriteRenderer>();
+			ingredient.spriteRenterer.sprite = Art(IngredientArt[i]);
 			ingredient.baseTransform = prefab.transform;
 			ingredient.nextPivot = Go("Next", prefab.transform).transform;
 			ingredient.nextPivot.localPosition = new Vector3(0f, 0.2f, 0f);
 			scenario.burguerIngredientPrefabs[i] = prefab;
 		}
-		scenario.extraSprites = new Sprite[3];
+		scenario.extraSprites = new[] { Art("nuggets"), Art("fries"), Art("muffin") };
+		scenario.creamSprite = Art("cream");
 		scenario.bandeja = Go("Tray", root.transform);
 		scenario.clientStart = Go("ClientStart", root.transform).transform;
 		scenario.clientStart.localPosition = new Vector3(-4f, 1f, 0f);
@@ -623,10 +629,17 @@ public static class Scenes {
 	static Shake Shake(string name, Transform parent) {
 		Shake shake = New<Shake>(name, parent);
 		shake.toppings = Many<SpriteRenderer>("Topping", shake.transform, 1);
+		// Shakes are pictured by their colours (Shake.DoColor's order): 0 red, 1 blue, 2 yellow, 3 milk.
+		string[] colours = { "red", "blue", "yellow", "red+blue", "red+yellow", "blue+yellow", "red+blue+yellow" };
 		shake.normalShakeSprites = new Sprite[7];
 		shake.milkShakeSprites = new Sprite[7];
-		shake.bottomSirupSprites = new Sprite[1];
-		shake.topSirupSprites = new Sprite[1];
+		for (int i = 0; i < 7; i++) {
+			shake.normalShakeSprites[i] = Art(colours[i] + " shake");
+			shake.milkShakeSprites[i] = Art("milk+" + colours[i] + " shake");
+		}
+		shake.milkSprite = Art("milk shake");
+		shake.bottomSirupSprites = new[] { Art("syrup") };
+		shake.topSirupSprites = new[] { Art("syrup") };
 		shake.colorHelper = New<ColorHelper>("ColorHelp", shake.transform);
 		return shake;
 	}
@@ -653,6 +666,18 @@ public static class Scenes {
 		Transform row = Go(name, parent).transform;
 		labels.Add(Loc("Label", row, "options_menu", label).GetComponent<LocalizedText>());
 		return new[] { Go("Off", row), Go("On", row) };
+	}
+
+	// The burger layers' pictures, by ingredient number.
+	static readonly string[] IngredientArt = { "bottom bun", "top bun", "egg", "cheese", "lettuce", "bacon", "tomato", "patty", "onion" };
+
+	/// <summary>
+	/// A picture of the game's art, named after what it shows.
+	/// </summary>
+	static Sprite Art(string name) {
+		Sprite sprite = Sprite.Create(new Texture2D(1, 1, TextureFormat.RGB24, false), new Rect(0f, 0f, 1f, 1f), Vector2.zero);
+		sprite.name = name;
+		return sprite;
 	}
 
 	// ---------------------------------------------------------------- objects
