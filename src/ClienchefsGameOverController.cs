@@ -84,9 +84,9 @@ public class ClienchefsGameOverController : UI_Backable {
 				clients [clientIndex].SetBlink (true, false);
 				clientsQty [clientIndex] = clientsServed [i];
 				// Progress was already increased by this round, so subtracting clientsServed gives
-				// the value before it; the chef is listed only if it was below MaxProgress then
-				// and is unlocked now.
-				if (!GeneralStats.chefs [prefabIndex].mainChef && GeneralStats.chefs [prefabIndex].Progress () - clientsServed [i] < GeneralStats.chefs [prefabIndex].MaxProgress () && GeneralStats.chefs [prefabIndex].Unlocked ()) {
+				// the value before it; the chef is listed only if it was below MaxProgress then,
+				// reaches it now and was not unlocked otherwise (chefsState) before.
+				if (!GeneralStats.chefs [prefabIndex].mainChef && GeneralStats.chefs [prefabIndex].Progress () - clientsServed [i] < GeneralStats.chefs [prefabIndex].MaxProgress () && GeneralStats.chefs [prefabIndex].Progress () >= GeneralStats.chefs [prefabIndex].MaxProgress () && GeneralStats.chefsState.prefs [prefabIndex].content == 0) {
 					GeneralStats.chefs [prefabIndex].Unlock ();
 					GeneralStats.chefs [prefabIndex].SetNew (true);
 					chefsUnlocked.Add (prefabIndex);

@@ -771,9 +771,8 @@ public class Cooking : MonoBehaviour {
 				if (!ShakeSirupActive()) {
 					rows.Add(2);
 				}
-				// rows holds both excluded row ids and marker values 3 and 4. Only the count
-				// matters for termination, so once three entries exist no further row can be
-				// drawn.
+				// rows holds the rows excluded from the draw: locked ones and those already used.
+				// Once all three are in, no further row can be drawn.
 				while (shakeIngredientsRemainder > 0 && rows.Count < 3) {
 					switch (GameControl.GiveMeANumber(0,2,rows, lowerColorWeights, toppingProbability, sirupProbability)) {
 						case 0:
@@ -859,7 +858,7 @@ public class Cooking : MonoBehaviour {
 						case 1:
 							newOrder.toppingAdded = 0;
 							shakeIngredientsRemainder--;
-							rows.Add(3);
+							rows.Add(1);
 							newOrder.totalClientTime += secondsTopping;
 							GameControl.instance.log += "tiempo de cliente (" + newOrder.totalClientTime + ") : total + secondsTopping(" + secondsTopping + ")";
 							GameControl.instance.log += "\n\n";
@@ -867,7 +866,7 @@ public class Cooking : MonoBehaviour {
 						case 2:
 							newOrder.siropeAdded = 0;
 							shakeIngredientsRemainder--;
-							rows.Add(4);
+							rows.Add(2);
 							newOrder.totalClientTime += secondsTopping;
 							GameControl.instance.log += "tiempo de cliente (" + newOrder.totalClientTime + ") : total + secondsTopping(" + secondsTopping + ")";
 							GameControl.instance.log += "\n\n";
@@ -2566,7 +2565,7 @@ public class Cooking : MonoBehaviour {
 		CancelInvoke();
 		ActivateOnFire(false);
 		MelvovexAudio.WEvent("endgame",0,1f,1f);
-		iTween.Stop(base.gameObject);
+		iTween.Stop(GameControl.instance.actualScenario.bandeja);
 		SetPositionOut(1f);
 		GameControl.instance.HardLeave();
 		if(this.tutorialSequence != null) {
@@ -3150,7 +3149,7 @@ public class Cooking : MonoBehaviour {
 				if (order.leftClientTime / order.totalClientTime > 0.75f) {
 					greaterThanGreen++;
 				}
-				if (order.leftClientTime / order.totalClientTime > GameOverUI.angryClientPercent) {
+				if (order.leftClientTime / order.totalClientTime <= GameOverUI.angryClientPercent) {
 					angryClients++;
 				}
 				if (order.leftClientTime / order.totalClientTime > 0.25f) {
