@@ -165,6 +165,9 @@ public static class Scenes {
 		cooking.orderTableAnimScale = 0.2f;
 		cooking.clientTimeBarColors = new[] { Color.green, Color.yellow, Color.red };
 		cooking.numbers = new Sprite[10];
+		// Between clients the tray slides out to the right and the next one's comes in from the left.
+		cooking.bandejaEndPos = Go("TrayOut", cooking.transform).transform;
+		cooking.bandejaEndPos.localPosition = new Vector3(10f, 0f, 0f);
 		cooking.tutorialArrow = Go("TutorialArrow", hud).transform;
 		Go("Arrow", cooking.tutorialArrow).AddComponent<ArrowMovement>().movementScale = 0.2f;
 
@@ -669,7 +672,7 @@ public static class Scenes {
 	}
 
 	// The burger layers' pictures, by ingredient number.
-	static readonly string[] IngredientArt = { "bottom bun", "top bun", "egg", "cheese", "lettuce", "bacon", "tomato", "patty", "onion" };
+	static readonly string[] IngredientArt = { "bun", "top bun", "egg", "cheese", "lettuce", "bacon", "tomato", "patty", "onion" };
 
 	/// <summary>
 	/// A picture of the game's art, named after what it shows.
