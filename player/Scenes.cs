@@ -65,6 +65,8 @@ public static class Scenes {
 		control.exitPopup = ExitPopupPrefab();
 		control.sailorCatsPopup = Go("SailorCatsPopup", canvas.transform, false);
 		control.sailorcatsDownloadButton = Go("Download", control.sailorCatsPopup.transform);
+		Txt("Text", control.sailorCatsPopup.transform).text = "Get our other game for a free skin";
+		Txt("Label", control.sailorcatsDownloadButton.transform).text = "Download";
 		GameObject log = control.logGO = Go("Log", canvas.transform, false);
 		control.logText = Txt("Text", log.transform);
 		control.debugTotal = Txt("Total", log.transform);
@@ -114,7 +116,14 @@ public static class Scenes {
 		menu.leaderboardButton = Go("Leaderboard", hud);
 
 		control.firstTimePlayButton = Go("FirstPlay", hud, false);
-		New<IngameCurtainController>("RestaurantCurtain", hud).endAnimTime = 1f;
+		// The restaurant's curtain: closed over the restaurant, open when raised out of sight.
+		IngameCurtainController curtain = New<IngameCurtainController>("RestaurantCurtain", hud);
+		curtain.endAnimTime = 1f;
+		curtain.startCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+		curtain.curtain = Go("Curtain", curtain.transform).transform;
+		curtain.startPos = Go("Closed", curtain.transform).transform;
+		curtain.endPos = Go("Open", curtain.transform).transform;
+		curtain.endPos.localPosition = new Vector3(0f, 1920f, 0f);
 
 		// Bottom menu: skins, chefs, quests, upgrades, achievements.
 		Transform bar = Go("Menu", hud).transform;
@@ -278,7 +287,8 @@ public static class Scenes {
 			p.nextUpgradeInfo = Txt("Next", p.transform);
 			p.finalUpgradeInfo = Txt("Final", p.transform);
 			p.lvl = Txt("Level", p.transform);
-			p.price = Txt("Price", p.transform);
+			p.button = Go("Button", p.transform);
+			p.price = Txt("Price", p.button.transform);
 			p.completed = Txt("Completed", p.transform);
 		}
 
@@ -399,6 +409,8 @@ public static class Scenes {
 		options.localizedOptionsTexts = labels.ToArray();
 		Code code = New<Code>("Code", panel.transform, false);
 		panel.codes = code.gameObject;
+		panel.codesButton = Go("CodeButton", panel.transform);
+		Loc("Label", panel.codesButton.transform, "options_menu", 11);
 		code.message = Txt("Message", code.transform);
 		code.text1 = Color.white;
 		code.text2 = Color.red;
@@ -406,21 +418,27 @@ public static class Scenes {
 
 		SpecialEventController calendar = New<SpecialEventController>("Calendar", canvas, false);
 		calendar.timeLeft = Txt("TimeLeft", calendar.transform);
-		calendar.day5Text = Txt("Day5", calendar.transform);
-		calendar.secondPanelPrice = Txt("Price", calendar.transform);
 		calendar.hands = Many<SpriteRenderer>("Hand", calendar.transform, 2);
+		// The first panel holds the five days, today's collect and the collect-all button; the
+		// second, the collect-all offer with its four rewards and price.
+		calendar.firstPanel = Go("Days", calendar.transform);
+		Loc("Collect", calendar.firstPanel.transform, "special_event", 3);
+		calendar.collectAllButton = Go("CollectAll", calendar.firstPanel.transform);
+		calendar.secondPanel = Go("CollectAllOffer", calendar.transform, false);
+		calendar.secondPanelPrice = Txt("Price", calendar.secondPanel.transform);
 		calendar.panels = new SpecialEventDayPanel[4];
 		calendar.panelsContainers = new Transform[5];
 		for (int i = 0; i < 5; i++) {
-			calendar.panelsContainers[i] = Go("Day" + (i + 1), calendar.transform).transform;
+			calendar.panelsContainers[i] = Go("Day" + (i + 1), calendar.firstPanel.transform).transform;
 			if (i < 4) {
 				calendar.panels[i] = calendar.panelsContainers[i].gameObject.AddComponent<SpecialEventDayPanel>();
 				calendar.panels[i].topText = Txt("Title", calendar.panelsContainers[i]);
 				calendar.panels[i].bottomText = Txt("Amount", calendar.panelsContainers[i]);
 			}
 		}
-		calendar.secondPanelCurrencies = Many<Image>("Currency", calendar.transform, 4);
-		calendar.secondPanelQtys = Many<Text>("Amount", calendar.transform, 4);
+		calendar.day5Text = Txt("Title", calendar.panelsContainers[4]);
+		calendar.secondPanelCurrencies = Many<Image>("Currency", calendar.secondPanel.transform, 4);
+		calendar.secondPanelQtys = Many<Text>("Amount", calendar.secondPanel.transform, 4);
 
 		ClienchefsGameOverController clients = New<ClienchefsGameOverController>("ClientsPanel", canvas, false);
 		clients.levelBar = New<Image>("LevelBar", clients.transform);
