@@ -218,7 +218,8 @@ public static class Program {
 
 	/// <summary>
 	/// What show prints: every active Text with something in it, after its object's path, then the
-	/// buttons the debug menu drew in the last frame.
+	/// buttons the debug menu drew in the last frame; then, in a round, the name of each picture the
+	/// client's order shows.
 	/// </summary>
 	public static List<string> Texts() {
 		var texts = new List<string>();
@@ -230,6 +231,15 @@ public static class Program {
 		}
 		foreach (string label in Engine.GuiLabels) {
 			texts.Add("GUI: " + label);
+		}
+		Transform order = GameControl.instance != null ? GameControl.instance.interfaceOrderObject : null;
+		foreach (GameObject go in order != null && order.gameObject.activeInHierarchy ? Engine.SceneObjects(order.gameObject).ToList() : new List<GameObject>()) {
+			SpriteRenderer renderer = go.GetComponent<SpriteRenderer>();
+			Image image = go.GetComponent<Image>();
+			Sprite art = renderer != null && renderer.enabled ? renderer.sprite : image != null && image.isActiveAndEnabled ? image.sprite : null;
+			if (go.activeInHierarchy && art != null && !string.IsNullOrEmpty(art.name)) {
+				texts.Add(PathOf(go.transform) + ": " + art.name);
+			}
 		}
 		return texts;
 	}
