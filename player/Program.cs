@@ -63,7 +63,9 @@ public static class Program {
 					Type(words[1], rest.Substring(words[1].Length).Trim());
 					break;
 				case "tap":
+					// The click is answered in the first frame's OnGUI and drawn in the second.
 					Engine.Tap(rest);
+					Engine.Frame();
 					Engine.Frame();
 					break;
 				case "key":
@@ -215,7 +217,9 @@ public static class Program {
 	}
 
 	/// <summary>
-	/// What show prints: every active Text with something in it, after its object's path.
+	/// What show prints: every active Text with something in it, after its object's path, then the
+	/// buttons the debug menu drew in the last frame; then, in a round, the name of each picture the
+	/// client's order shows.
 	/// </summary>
 	public static List<string> Texts() {
 		var texts = new List<string>();
@@ -223,6 +227,18 @@ public static class Program {
 			Text text = go.GetComponent<Text>();
 			if (text != null && text.isActiveAndEnabled && !string.IsNullOrEmpty(text.text)) {
 				texts.Add(PathOf(go.transform) + ": " + text.text.Replace("\n", " "));
+			}
+		}
+		foreach (string label in Engine.GuiLabels) {
+			texts.Add("GUI: " + label);
+		}
+		Transform order = GameControl.instance != null ? GameControl.instance.interfaceOrderObject : null;
+		foreach (GameObject go in order != null && order.gameObject.activeInHierarchy ? Engine.SceneObjects(order.gameObject).ToList() : new List<GameObject>()) {
+			SpriteRenderer renderer = go.GetComponent<SpriteRenderer>();
+			Image image = go.GetComponent<Image>();
+			Sprite art = renderer != null && renderer.enabled ? renderer.sprite : image != null && image.isActiveAndEnabled ? image.sprite : null;
+			if (go.activeInHierarchy && art != null && !string.IsNullOrEmpty(art.name)) {
+				texts.Add(PathOf(go.transform) + ": " + art.name);
 			}
 		}
 		return texts;

@@ -66,6 +66,8 @@ public static class Scenes {
 		control.exitPopup = ExitPopupPrefab();
 		control.sailorCatsPopup = Go("SailorCatsPopup", canvas.transform, false);
 		control.sailorcatsDownloadButton = Go("Download", control.sailorCatsPopup.transform);
+		Txt("Text", control.sailorCatsPopup.transform).text = "Get our other game for a free skin";
+		Txt("Label", control.sailorcatsDownloadButton.transform).text = "Download";
 		GameObject log = control.logGO = Go("Log", canvas.transform, false);
 		control.logText = Txt("Text", log.transform);
 		control.debugTotal = Txt("Total", log.transform);
@@ -115,7 +117,14 @@ public static class Scenes {
 		menu.leaderboardButton = Go("Leaderboard", hud);
 
 		control.firstTimePlayButton = Go("FirstPlay", hud, false);
-		New<IngameCurtainController>("RestaurantCurtain", hud).endAnimTime = 1f;
+		// The restaurant's curtain: closed over the restaurant, open when raised out of sight.
+		IngameCurtainController curtain = New<IngameCurtainController>("RestaurantCurtain", hud);
+		curtain.endAnimTime = 1f;
+		curtain.startCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+		curtain.curtain = Go("Curtain", curtain.transform).transform;
+		curtain.startPos = Go("Closed", curtain.transform).transform;
+		curtain.endPos = Go("Open", curtain.transform).transform;
+		curtain.endPos.localPosition = new Vector3(0f, 1920f, 0f);
 
 		// Bottom menu: skins, chefs, quests, upgrades, achievements.
 		Transform bar = Go("Menu", hud).transform;
@@ -151,7 +160,11 @@ public static class Scenes {
 		coins.coinsText = Txt("Coins", coins.transform);
 		coins.hardCoinsText = Txt("Gems", coins.transform);
 		coins.coinsTransform = new[] { Go("CoinIcon", coins.transform).transform, Go("GemIcon", coins.transform).transform };
-		cooking.interfaceShake = Shake("OrderShake", cooking.game.transform);
+		// The client's order: its burger, extra and shake.
+		Transform order = control.interfaceOrderObject = Go("Order", cooking.game.transform).transform;
+		cooking.interfaceBurguerParent = Go("Burger", order);
+		cooking.interfaceExtra = New<SpriteRenderer>("Extra", order);
+		cooking.interfaceShake = Shake("Shake", order);
 		cooking.ingameShake = Shake("Shake", cooking.game.transform);
 		cooking.burguerMovement = 0.3f;
 		cooking.speedScaler = 10f;
@@ -162,6 +175,9 @@ public static class Scenes {
 		cooking.orderTableAnimScale = 0.2f;
 		cooking.clientTimeBarColors = new[] { Color.green, Color.yellow, Color.red };
 		cooking.numbers = new Sprite[10];
+		// Between clients the tray slides out to the right and the next one's comes in from the left.
+		cooking.bandejaEndPos = Go("TrayOut", cooking.transform).transform;
+		cooking.bandejaEndPos.localPosition = new Vector3(10f, 0f, 0f);
 		cooking.tutorialArrow = Go("TutorialArrow", hud).transform;
 		Go("Arrow", cooking.tutorialArrow).AddComponent<ArrowMovement>().movementScale = 0.2f;
 
@@ -272,7 +288,8 @@ public static class Scenes {
 			p.nextUpgradeInfo = Txt("Next", p.transform);
 			p.finalUpgradeInfo = Txt("Final", p.transform);
 			p.lvl = Txt("Level", p.transform);
-			p.price = Txt("Price", p.transform);
+			p.button = Go("Button", p.transform);
+			p.price = Txt("Price", p.button.transform);
 			p.completed = Txt("Completed", p.transform);
 		}
 
@@ -372,9 +389,13 @@ public static class Scenes {
 		store.coinsPrice = Many<Text>("CoinsPrice", store.storeRect, 3);
 		store.hardCoinsQty = Many<Text>("Gems", store.storeRect, 3);
 		store.hardCoinsPrice = Many<Text>("GemsPrice", store.storeRect, 3);
-		store.bannerPrice = Txt("AllRestaurantsPrice", store.storeRect);
-		store.bannerRealPrice = Txt("AllRestaurantsFullPrice", store.storeRect);
-		store.skinPrice = Txt("SkinPrice", store.storeRect);
+		// The all-restaurants banner and the day's skin offer's buy button carry their prices.
+		store.banner = Go("AllRestaurants", store.storeRect);
+		store.bannerPrice = Txt("Price", store.banner.transform);
+		store.bannerRealPrice = Txt("FullPrice", store.banner.transform);
+		store.skinPanel = Go("Skin", store.storeRect);
+		store.skinBuyButton = Go("Buy", store.skinPanel.transform);
+		store.skinPrice = Txt("Price", store.skinBuyButton.transform);
 		store.hands = Many<SpriteRenderer>("Hand", store.storeRect, 2);
 
 		GameObject optionsObject = Go("Options");
@@ -495,6 +516,9 @@ public static class Scenes {
 		pool.coinScale = 0.5f;
 		pool.randomOriginRadius = 0.5f;
 		pool.speed = 1.5f;
+		// A coin eases from its origin to its counter, bowing sideways most at mid-flight.
+		pool.speedChange = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+		pool.orthogonalDeviation = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(0.5f, 1f), new Keyframe(1f, 0f));
 
 		AnimationsController animations = New<AnimationsController>("Animations");
 		animations.angryHandsScaler = 0.1f;
@@ -573,12 +597,14 @@ public static class Scenes {
 			GameObject prefab = Engine.Prefab("Scenario " + index + " Ingredient " + i);
 			Ingredient ingredient = prefab.AddComponent<Ingredient>();
 			ingredient.spriteRenterer = prefab.AddComponent<SpriteRenderer>();
+			ingredient.spriteRenterer.sprite = Art(IngredientArt[i]);
 			ingredient.baseTransform = prefab.transform;
 			ingredient.nextPivot = Go("Next", prefab.transform).transform;
 			ingredient.nextPivot.localPosition = new Vector3(0f, 0.2f, 0f);
 			scenario.burguerIngredientPrefabs[i] = prefab;
 		}
-		scenario.extraSprites = new Sprite[3];
+		scenario.extraSprites = new[] { Art("nuggets"), Art("fries"), Art("muffin") };
+		scenario.creamSprite = Art("cream");
 		scenario.bandeja = Go("Tray", root.transform);
 		scenario.clientStart = Go("ClientStart", root.transform).transform;
 		scenario.clientStart.localPosition = new Vector3(-4f, 1f, 0f);
@@ -632,10 +658,17 @@ public static class Scenes {
 	static Shake Shake(string name, Transform parent) {
 		Shake shake = New<Shake>(name, parent);
 		shake.toppings = Many<SpriteRenderer>("Topping", shake.transform, 1);
+		// Shakes are pictured by their colours (Shake.DoColor's order): 0 red, 1 blue, 2 yellow, 3 milk.
+		string[] colours = { "red", "blue", "yellow", "red+blue", "red+yellow", "blue+yellow", "red+blue+yellow" };
 		shake.normalShakeSprites = new Sprite[7];
 		shake.milkShakeSprites = new Sprite[7];
-		shake.bottomSirupSprites = new Sprite[1];
-		shake.topSirupSprites = new Sprite[1];
+		for (int i = 0; i < 7; i++) {
+			shake.normalShakeSprites[i] = Art(colours[i] + " shake");
+			shake.milkShakeSprites[i] = Art("milk+" + colours[i] + " shake");
+		}
+		shake.milkSprite = Art("milk shake");
+		shake.bottomSirupSprites = new[] { Art("syrup") };
+		shake.topSirupSprites = new[] { Art("syrup") };
 		shake.colorHelper = New<ColorHelper>("ColorHelp", shake.transform);
 		return shake;
 	}
@@ -661,7 +694,22 @@ public static class Scenes {
 	static GameObject[] Switch(string name, Transform parent, int label, System.Collections.Generic.List<LocalizedText> labels) {
 		Transform row = Go(name, parent).transform;
 		labels.Add(Loc("Label", row, "options_menu", label).GetComponent<LocalizedText>());
-		return new[] { Go("Off", row), Go("On", row) };
+		GameObject[] states = { Go("Off", row), Go("On", row) };
+		Txt("Text", states[0].transform).text = "off";
+		Txt("Text", states[1].transform).text = "on";
+		return states;
+	}
+
+	// The burger layers' pictures, by ingredient number.
+	static readonly string[] IngredientArt = { "bun", "top bun", "egg", "cheese", "lettuce", "bacon", "tomato", "patty", "onion" };
+
+	/// <summary>
+	/// A picture of the game's art, named after what it shows.
+	/// </summary>
+	static Sprite Art(string name) {
+		Sprite sprite = Sprite.Create(new Texture2D(1, 1, TextureFormat.RGB24, false), new Rect(0f, 0f, 1f, 1f), Vector2.zero);
+		sprite.name = name;
+		return sprite;
 	}
 
 	// ---------------------------------------------------------------- objects
