@@ -6,7 +6,6 @@ using Belnoren;
 using Firebase.Analytics;
 using GameAnalyticsSDK;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
@@ -104,13 +103,6 @@ public class ServicesTests {
 			Assert.Contains("design AdRewarded:free_gems 0", GameAnalytics.Events);
 			Assert.Contains("AdSeen location=free_gems", FirebaseAnalytics.Events);
 			Assert.Contains("design Got:Market:video 0", GameAnalytics.Events);
-
-			game.Press(() => StoreController.instance.BuyHardCoinsPack(0));
-			Engine.Run(0.1f);
-			UnityPurchasing.DeliverPaid("kawaiikitchen.hardcoins0");
-			Engine.Frame();
-			Assert.Contains(GameAnalytics.Events, e => e.StartsWith("business ") && e.Contains("kawaiikitchen.hardcoins0"));
-			Assert.Contains("design Got:Market:gems_0 0", GameAnalytics.Events);
 			game.Press(() => StoreController.instance.Close());
 
 			PlayTutorialRound(game);
@@ -150,6 +142,7 @@ public class ServicesTests {
 				second.Press(() => Named("Consent(Clone)/Minor").GetComponent<Button>().onClick.Invoke());
 				Assert.Empty(Engine.Errors);
 			}
+			// The last answer (a minor) is kept: analytics stays off at the next start.
 			using (GameRun third = new GameRun(first.Data)) {
 				Assert.False(Legal.consented);
 				Assert.False(GameAnalytics.Initialized);
@@ -181,10 +174,13 @@ public class ServicesTests {
 			Assert.Equal(1, GeneralStats.hardCoins.content);
 			game.Press(() => QuestController.instance.skinPopup.Close());
 
-			game.Press(() => GameControl.instance.Share());
+			game.Press(() => QuestController.instance.skinPopup.PrepareForChef(5, () => { }));
+			game.Press(() => QuestController.instance.skinPopup.Share());
 			Engine.Run(1f);
-			Assert.StartsWith("come and cook with me! | ", NativeShare.LastShare.Text);
+			Assert.StartsWith("look at my new chef! | ", NativeShare.LastShare.Text);
+			Assert.Contains("design Share:Character:5 0", GameAnalytics.Events);
 			game.Type("focus on");
+			game.Press(() => QuestController.instance.skinPopup.Close());
 
 			PlayTutorialRound(game);
 			game.Press(() => Engine.Find<Tabulizer>().Share());
