@@ -350,9 +350,14 @@ public static class Scenes {
 
 		SkinsPopupController skinPopup = New<SkinsPopupController>("SkinPopup", popups.transform, false);
 		skinPopup.popup = skinPopup.gameObject;
-		skinPopup.priceText = Txt("Price", skinPopup.transform);
+		// The price and its currency are on the buy button (the store's skin); the label of the
+		// button that opens another game or a social page is on that button.
+		skinPopup.buyButton = Go("Buy", skinPopup.transform, false);
+		skinPopup.priceText = Txt("Price", skinPopup.buyButton.transform);
+		skinPopup.currency = New<Image>("Currency", skinPopup.buyButton.transform);
 		skinPopup.description = Txt("Description", skinPopup.transform);
-		skinPopup.freeButtonText = Txt("Free", skinPopup.transform);
+		skinPopup.installButton = Go("Get", skinPopup.transform, false);
+		skinPopup.freeButtonText = Txt("Label", skinPopup.installButton.transform);
 
 		ChefPopup chefPopup = New<ChefPopup>("ChefPopup", popups.transform, false);
 		chefPopup.popup = chefPopup.gameObject;

@@ -96,9 +96,7 @@ public class NewSkinPopupController : UI_Backable {
         if (skin) {
 
             AlternateShare.instance.PrepareForSkin(actualIndex, ShareCallback, false);
-            // Skin indices are grouped four per chef, so index / 4 selects the equipped-skin
-            // entry; e.g. index 9 reads entry 2.
-            StaticAnalytics.Share("Skin", GeneralStats.skinsEquipped.prefs[actualIndex / 4].content.ToString(), !GeneralStats.dailyShareGemClaimed.content);
+            StaticAnalytics.Share("Skin", actualIndex.ToString(), !GeneralStats.dailyShareGemClaimed.content);
 
         } else {
 

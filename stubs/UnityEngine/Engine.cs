@@ -79,8 +79,10 @@ namespace UnityEngine
         public static void Tap(string label) { GUI.pending.Add(label); }
         public static void Serve(string url, string reply) { Networking.Backend.replies[url] = reply; }
 
+        // As on a device, the change is seen in a frame and its calls come at that frame's end.
         public static void Focus(bool focused)
         {
+            Frame();
             Do(() =>
             {
                 var live = behaviours.Where(b => Live(b.go)).ToList();
