@@ -31,11 +31,7 @@ public class CalendarTests {
 	[Fact]
 	public void AfterAFirstOrderTheCalendarPaysADayAndTheMenuStillPlays() {
 		using (GameRun first = new GameRun()) {
-			first.Press(() => GameControl.instance.PlayButton());
-			Engine.Run(3f);
-			foreach (int ingredient in new[] { 0, 7, 1 }) {
-				first.Press(() => Cooking.instance.ChooseIngredient(ingredient));
-			}
+			first.PlayFirstRound(orders: 1);
 			Assert.Equal(1, GeneralStats.ordersCompleted.content);
 
 			using (GameRun second = new GameRun(first.Data)) {

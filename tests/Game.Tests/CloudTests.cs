@@ -8,25 +8,6 @@ using Xunit;
 
 public class CloudTests {
 
-	/// <summary>The first round, its four lesson orders, then back to the main screen (where syncs are allowed).</summary>
-	static void PlayFirstRound(GameRun game) {
-		game.Press(() => GameControl.instance.PlayButton());
-		Engine.Run(3f);
-		foreach (string tap in new[] { "0", "7", "1", "", "e", "", "c", "", "0", "7", "1", "e", "c" }) {
-			if (tap == "") Engine.Run(3f);
-			else game.Press(() => {
-				if (tap == "e") Cooking.instance.Extra(1);
-				else if (tap == "c") Cooking.instance.Color(0);
-				else Cooking.instance.ChooseIngredient(int.Parse(tap));
-			});
-		}
-		Engine.Run(60f);
-		game.Press(() => GameControl.instance.ExitGameOver());
-		Engine.Run(3f);
-		game.Press(() => GameControl.instance.ExitClienchefsPanel());
-		Engine.Run(3f);
-	}
-
 	static string Cloud(string data) {
 		return File.ReadAllText(Path.Combine(data, "firebase.json"));
 	}
@@ -43,7 +24,7 @@ public class CloudTests {
 				first.UntilInput();
 				first.Press(() => GameControl.instance.Store());
 				first.Press(() => StoreController.instance.PackB());
-				PlayFirstRound(first);
+				first.PlayFirstRound();
 				coins = GeneralStats.coins.content;
 				Assert.Contains("\"coins\": " + coins, Cloud(first.Data));
 				Assert.True(GeneralStats.skinsUnlocked.prefs[40].content);
@@ -55,7 +36,7 @@ public class CloudTests {
 			}
 			using (GameRun fresh = new GameRun(second)) {
 				Assert.NotNull(Octahedron.delayedResult);
-				PlayFirstRound(fresh);
+				fresh.PlayFirstRound();
 				Assert.Null(Octahedron.delayedResult);
 				Assert.Equal(coins, GeneralStats.coins.content);
 				Assert.Contains("Canvas/MainHUD/Coins/CoinsBox/Coins: " + coins, fresh.Texts());
@@ -81,7 +62,7 @@ public class CloudTests {
 	[Fact]
 	public void TheCloudWinsOrNotByMergeTypeAfterTheRoundAndShortIdsAreNotUsed() {
 		using (GameRun game = new GameRun()) {
-			PlayFirstRound(game);
+			game.PlayFirstRound();
 			int coins = GeneralStats.coins.content;
 			game.Press(() => GameControl.instance.PlayButton());
 			// Another device saved more coins and the music off, as version 40.

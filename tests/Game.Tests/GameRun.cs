@@ -47,6 +47,47 @@ public sealed class GameRun : IDisposable {
 		Engine.Frame();
 	}
 
+	/// <summary>
+	/// The first (tutorial) round through the cooking handlers: Play (unless started), its four lesson orders
+	/// (the clock stands still while one is shown), then <see cref="EndRound"/>. With fewer orders the round
+	/// is left open after them.
+	/// </summary>
+	public void PlayFirstRound(bool toMenu = true, bool started = false, int orders = 4) {
+		if (!started) {
+			Press(() => GameControl.instance.PlayButton());
+		}
+		// Each order's taps: ingredients by number, e an extra, c a colour.
+		string[] lessons = { "071", "e", "c", "071ec" };
+		for (int order = 0; order < orders; order++) {
+			Engine.Run(3f);
+			foreach (char tap in lessons[order]) {
+				Press(() => {
+					if (tap == 'e') Cooking.instance.Extra(1);
+					else if (tap == 'c') Cooking.instance.Color(0);
+					else Cooking.instance.ChooseIngredient(tap - '0');
+				});
+			}
+		}
+		if (orders == 4) {
+			EndRound(toMenu);
+		}
+	}
+
+	/// <summary>A round left to run past closing time; then, to the menu, the results, the clients panel and
+	/// its continue button.</summary>
+	public void EndRound(bool toMenu = true) {
+		for (int i = 0; i < 12000 && GameControl.instance.status == GameControl.GameStatus.playing; i++) {
+			Engine.Frame();
+		}
+		if (toMenu) {
+			Engine.Run(3f);
+			Press(() => GameControl.instance.ExitGameOver());
+			Engine.Run(10f);
+			Press(() => ClienchefsGameOverController.instance.Back());
+			Engine.Run(3f);
+		}
+	}
+
 	/// <summary>One of the player's typed commands.</summary>
 	public void Type(string command) {
 		Program.Run(command);

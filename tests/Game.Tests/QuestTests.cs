@@ -6,31 +6,6 @@ public class QuestTests {
 
 	static QuestController Quests { get { return QuestController.instance; } }
 
-	/// <summary>The first round: its four lesson orders served by their buttons, then back to the menu.</summary>
-	static void PlayFirstRound(GameRun game) {
-		game.Press(() => GameControl.instance.PlayButton());
-		Engine.Run(3f);
-		for (int order = 0; order < 4; order++) {
-			if (order != 1 && order != 2) {
-				game.Press(() => Cooking.instance.ChooseIngredient(0));
-				game.Press(() => Cooking.instance.ChooseIngredient(7));
-				game.Press(() => Cooking.instance.ChooseIngredient(1));
-			}
-			if (order == 1 || order == 3) {
-				game.Press(() => Cooking.instance.Extra(1));
-			}
-			if (order >= 2) {
-				game.Press(() => Cooking.instance.Color(0));
-			}
-			Engine.Run(3f);
-		}
-		Engine.Run(30f);
-		game.Press(() => GameControl.instance.ExitGameOver());
-		Engine.Run(3f);
-		game.Press(() => GameControl.instance.ExitClienchefsPanel());
-		Engine.Run(2f);
-	}
-
 	static string Row(GameRun game, int slot, string part) {
 		string prefix = "Canvas/MainHUD/Panels/Content/QuestsPage/Quests/Mission" + slot + "/" + part + ": ";
 		return game.Texts().Single(t => t.StartsWith(prefix)).Substring(prefix.Length);
@@ -40,7 +15,7 @@ public class QuestTests {
 	public void ARoundMeetsAQuestWhichIsClaimedForItsCoinsAndTheSetIsDealtAgainAfterItsChest() {
 		using (GameRun game = new GameRun()) {
 			Assert.Equal("Serve 3 clients", Row(game, 0, "Description"));
-			PlayFirstRound(game);
+			game.PlayFirstRound();
 			game.Press(() => GameControl.instance.Quests());
 			Assert.Equal("3/3", Row(game, 0, "Progress"));
 			Assert.True(Quests.missionPanels[0].notifIcon.enabled);

@@ -15,29 +15,6 @@ public class ServicesTests {
 		return AndroidNotificationService.Scheduled.SingleOrDefault(n => n.id == id);
 	}
 
-	/// <summary>Plays the first (tutorial) round to its end, as the player's presses would.</summary>
-	static void PlayTutorialRound(GameRun game) {
-		game.Press(() => GameControl.instance.PlayButton());
-		FinishTutorialRound(game);
-	}
-
-	static void FinishTutorialRound(GameRun game) {
-		Engine.Run(3f);
-		for (int order = 0; order < 2; order++) {
-			foreach (int ingredient in new[] { 0, 7, 1 }) {
-				game.Press(() => Cooking.instance.ChooseIngredient(ingredient));
-			}
-			Engine.Run(3f);
-			game.Press(() => Cooking.instance.Extra(1));
-			Engine.Run(3f);
-			game.Press(() => Cooking.instance.Color(0));
-			Engine.Run(3f);
-		}
-		for (int i = 0; i < 7200 && GameControl.instance.status == GameControl.GameStatus.playing; i++) {
-			Engine.Frame();
-		}
-	}
-
 	/// <summary>What the game sends to standard error (the stand-ins' lines) while it runs.</summary>
 	static string Printed(Action during) {
 		TextWriter err = Console.Error;
@@ -105,7 +82,7 @@ public class ServicesTests {
 			Assert.Contains("design Got:Market:video 0", GameAnalytics.Events);
 			game.Press(() => StoreController.instance.Close());
 
-			PlayTutorialRound(game);
+			game.PlayFirstRound(toMenu: false);
 			Assert.Contains(GameAnalytics.Events, e => e.StartsWith("design Tutorial:play "));
 			Assert.Contains("PressedPlay", FirebaseAnalytics.Events);
 			Assert.Contains("design Played:Restaurant:0", GameAnalytics.Events);
@@ -182,7 +159,7 @@ public class ServicesTests {
 			game.Type("focus on");
 			game.Press(() => QuestController.instance.skinPopup.Close());
 
-			PlayTutorialRound(game);
+			game.PlayFirstRound(toMenu: false);
 			game.Press(() => Engine.Find<Tabulizer>().Share());
 			Assert.Null(NativeShare.LastShare.File);
 			Assert.Matches(@"^0\t\d+\t4\t", NativeShare.LastShare.Text);
@@ -210,7 +187,7 @@ public class ServicesTests {
 			game.Press(() => Cooking.instance.pause.Back());
 			Assert.True(music.isPlaying);
 
-			FinishTutorialRound(game);
+			game.PlayFirstRound(toMenu: false, started: true);
 			Engine.Run(0.5f);
 			Assert.True(music.enabled);
 			Assert.InRange(music.volume, 0.4f, 0.6f);

@@ -15,37 +15,6 @@ public class StoreTests {
 		return File.ReadAllText(Path.Combine(game.Data, "prefs.json"));
 	}
 
-	/// <summary>The first round: the four tutorial orders (time stands still while one is shown), then closing time.</summary>
-	static void FirstRound(GameRun game) {
-		game.Press(() => GameControl.instance.PlayButton());
-		Engine.Run(3f);
-		foreach (int ingredient in new[] { 0, 7, 1 }) {
-			game.Press(() => Cooking.instance.ChooseIngredient(ingredient));
-		}
-		Engine.Run(3f);
-		game.Press(() => Cooking.instance.Extra(1));
-		Engine.Run(3f);
-		game.Press(() => Cooking.instance.Color(0));
-		Engine.Run(3f);
-		foreach (int ingredient in new[] { 0, 7, 1 }) {
-			game.Press(() => Cooking.instance.ChooseIngredient(ingredient));
-		}
-		game.Press(() => Cooking.instance.Extra(1));
-		game.Press(() => Cooking.instance.Color(0));
-		EndRound(game);
-	}
-
-	/// <summary>A round left to run past closing time, then the results and the clients panel.</summary>
-	static void EndRound(GameRun game) {
-		for (int i = 0; i < 12000 && GameControl.instance.status == GameControl.GameStatus.playing; i++) {
-			Engine.Frame();
-		}
-		Engine.Run(3f);
-		game.Press(() => GameControl.instance.ExitGameOver());
-		Engine.Run(10f);
-		game.Press(() => ClienchefsGameOverController.instance.Back());
-	}
-
 	[Fact]
 	public void StoreShowsTheDaysOffersAndPricesAndClosesOnBack() {
 		using (GameRun game = new GameRun()) {
@@ -154,7 +123,7 @@ public class StoreTests {
 	[Fact]
 	public void CalendarCollectAllIsPaidOnlyByTheStore() {
 		using (GameRun game = new GameRun()) {
-			FirstRound(game);
+			game.PlayFirstRound();
 			game.Press(() => GameControl.instance.SailorCatsBack());
 			game.Press(() => SpecialEventController.instance.SecondPanel());
 			game.Press(() => SpecialEventController.instance.CollectAll());
@@ -197,10 +166,10 @@ public class StoreTests {
 	[Fact]
 	public void InterstitialShowsAfterTheSecondRound() {
 		using (GameRun game = new GameRun()) {
-			FirstRound(game);
+			game.PlayFirstRound();
 			Assert.Empty(IronSource.Shown);
 			game.Press(() => GameControl.instance.PlayButton());
-			EndRound(game);
+			game.EndRound();
 			Assert.Equal(new[] { "interstitial" }, IronSource.Shown);
 			Engine.Run(1f);
 			Assert.Contains("\"analytics_total_adInterstitials\":1", Saved(game));
@@ -246,7 +215,7 @@ public class StoreTests {
 	[Fact]
 	public void CoinsPopupDoublesThroughAVideoAndCloses() {
 		using (GameRun game = new GameRun()) {
-			FirstRound(game);
+			game.PlayFirstRound();
 			game.Press(() => GameControl.instance.SailorCatsBack());
 			int coins = GeneralStats.coins.content;
 			game.Press(() => SpecialEventController.instance.Collect());
