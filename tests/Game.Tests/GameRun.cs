@@ -98,6 +98,11 @@ public sealed class GameRun : IDisposable {
 		return Program.Texts();
 	}
 
+	/// <summary>The device's saved prefs as the data folder holds them (prefs.json).</summary>
+	public string SavedPrefs() {
+		return File.ReadAllText(Path.Combine(Data, "prefs.json"));
+	}
+
 	public void Dispose() {
 		if (ownData) {
 			Directory.Delete(Data, true);

@@ -10,10 +10,6 @@ using Xunit;
 /// </summary>
 public class MenuTests {
 
-	static string Prefs(GameRun game) {
-		return File.ReadAllText(Path.Combine(game.Data, "prefs.json"));
-	}
-
 	static bool Shows(GameRun game, string start) {
 		return game.Texts().Any(t => t.StartsWith(start));
 	}
@@ -28,7 +24,7 @@ public class MenuTests {
 			game.Type("drag MainMenuController 700 900 400 900");
 			Engine.Run(1f);
 			Assert.Equal(1, GameControl.instance.actualScenario.index);
-			Assert.Contains("\"actualScenaario\":1", Prefs(game));
+			Assert.Contains("\"actualScenaario\":1", game.SavedPrefs());
 			Assert.Contains("Canvas/MainHUD/Unlock/Price: 15", game.Texts());
 			Assert.False(Shows(game, "Canvas/MainHUD/Level/"));
 
@@ -50,8 +46,8 @@ public class MenuTests {
 			Assert.Contains("Canvas/MainHUD/Play/Label: play", game.Texts());
 			Assert.Contains("Canvas/MainHUD/Level/Number: 1", game.Texts());
 			Assert.False(Shows(game, "Canvas/MainHUD/Unlock/"));
-			Assert.Contains("\"unlockedCharacters/1\":1", Prefs(game));
-			Assert.Contains("\"hardCoins\":5", Prefs(game));
+			Assert.Contains("\"unlockedCharacters/1\":1", game.SavedPrefs());
+			Assert.Contains("\"hardCoins\":5", game.SavedPrefs());
 			Assert.Empty(Engine.Errors);
 		}
 	}
@@ -64,7 +60,7 @@ public class MenuTests {
 			game.Type("press ChefsUI#1.Click");
 			Assert.Equal(1, GeneralStats.chefsEquipped.prefs[0].content);
 			Assert.Equal("Chef 1(Clone)", MainMenuController.instance.ActualSelectedChef().name);
-			Assert.Contains("\"chefsEquipped/0\":1", Prefs(game));
+			Assert.Contains("\"chefsEquipped/0\":1", game.SavedPrefs());
 
 			Engine.Run(0.5f);
 			game.Type("press ChefsUI#2.Click");
@@ -93,7 +89,7 @@ public class MenuTests {
 			game.Type("press NewUpgradePanel#2.Button");
 			Assert.Equal(0, GeneralStats.gemsUpgradeLvl.content);
 			Assert.True(Shows(game, "Canvas/Store/"));
-			string prefs = Prefs(game);
+			string prefs = game.SavedPrefs();
 			Assert.Contains("\"timeUpgradeLvl\":1", prefs);
 			Assert.Contains("\"tipsUpgradeLvl\":1", prefs);
 			Assert.Contains("\"coins\":0", prefs);
@@ -208,7 +204,7 @@ public class MenuTests {
 			game.Type("focus on");
 			Assert.Equal(1, GeneralStats.hardCoins.content);
 			Assert.False(MainMenuController.instance.shareGem.enabled);
-			Assert.Contains("\"dailyShareGemClaimed\":1", Prefs(game));
+			Assert.Contains("\"dailyShareGemClaimed\":1", game.SavedPrefs());
 
 			NativeShare.LastShare = null;
 			game.Type("press GameControl.Share");

@@ -12,10 +12,6 @@ public class OptionsTests {
 		return GameControl.instance.optionsMenu;
 	}
 
-	static string Saved(GameRun game) {
-		return File.ReadAllText(Path.Combine(game.Data, "prefs.json"));
-	}
-
 	static string Printed(Action run) {
 		TextWriter old = Console.Error;
 		StringWriter err = new StringWriter();
@@ -48,7 +44,7 @@ public class OptionsTests {
 			Assert.Contains("Canvas/OptionsPanel/Sound/Off/Text: off", texts);
 			Assert.Contains("Canvas/OptionsPanel/Notifications/Off/Text: off", texts);
 			Assert.Contains("Canvas/OptionsPanel/ColourHelp/On/Text: on", texts);
-			string saved = Saved(game);
+			string saved = game.SavedPrefs();
 			Assert.Contains("\"options_sfx\":0", saved);
 			Assert.Contains("\"options_music\":0", saved);
 			Assert.Contains("\"options_notifications\":0", saved);
@@ -87,7 +83,7 @@ public class OptionsTests {
 			// A line the file does not translate keeps the English text.
 			Assert.Equal("sound", Localization.GetText("options_menu", 1, false));
 			Assert.Contains("Canvas/OptionsPanel/Language: Español", game.Texts());
-			Assert.Contains("\"options_language\":1", Saved(game));
+			Assert.Contains("\"options_language\":1", game.SavedPrefs());
 
 			game.Press(panel.LerpToNextLanguage);
 			game.Press(panel.Close);
@@ -108,7 +104,7 @@ public class OptionsTests {
 			Assert.False(GCenter.logged);
 			Assert.Equal("", GCenter.id);
 			Assert.Contains("Canvas/OptionsPanel/Account/Off/Text: off", game.Texts());
-			Assert.Contains("\"options_connected\":0", Saved(game));
+			Assert.Contains("\"options_connected\":0", game.SavedPrefs());
 
 			Social.Calls.Clear();
 			game.Press(panel.ToggleGPALog);
@@ -116,7 +112,7 @@ public class OptionsTests {
 			Assert.Equal(id, GCenter.id);
 			Assert.Equal("Authenticate", Social.Calls[0]);
 			Assert.Contains("Canvas/OptionsPanel/Account/On/Text: on", game.Texts());
-			Assert.Contains("\"options_connected\":1", Saved(game));
+			Assert.Contains("\"options_connected\":1", game.SavedPrefs());
 
 			game.Press(panel.OpenRanking);
 			Assert.Equal("ShowAchievementsUI", Social.Calls.Last());
@@ -141,7 +137,7 @@ public class OptionsTests {
 			Assert.False(rate.gameObject.activeSelf);
 			Assert.True(GeneralStats.skinsUnlocked.prefs[42].content);
 			Assert.Equal(42, GeneralStats.skinsEquipped.prefs[GameControl.instance.chef.index].content);
-			Assert.Contains("\"wasRateMade\":1", Saved(game));
+			Assert.Contains("\"wasRateMade\":1", game.SavedPrefs());
 			Assert.Empty(Engine.Errors);
 		}
 	}
@@ -216,7 +212,7 @@ public class OptionsTests {
 				Assert.False(Engine.QuitRequested);
 				game.Type("tap ERASE LOCAL? 1");
 				Assert.True(Engine.QuitRequested);
-				Assert.Equal("{\"ints\":{},\"floats\":{},\"strings\":{}}", Saved(game));
+				Assert.Equal("{\"ints\":{},\"floats\":{},\"strings\":{}}", game.SavedPrefs());
 				Assert.Empty(Engine.Errors);
 			}
 		}

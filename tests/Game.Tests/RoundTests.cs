@@ -107,7 +107,7 @@ public class RoundTests {
 
 			Assert.Equal(pool + "", Text(game, "Canvas/MainHUD/Coins/CoinsBox/Coins"));
 			Assert.Equal("2", Text(game, "Canvas/MainHUD/Level/Number"));
-			string prefs = File.ReadAllText(Path.Combine(game.Data, "prefs.json"));
+			string prefs = game.SavedPrefs();
 			Assert.Contains("\"coins\":" + pool + ",", prefs);
 			Assert.Contains("\"zonesActualXP/0\":2,", prefs);
 			// The round's record: 13 clients came, 12 were served, none of them angry.

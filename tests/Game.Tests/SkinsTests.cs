@@ -38,7 +38,7 @@ public class SkinsTests {
 
 	/// <summary>An int as the device saved it in prefs.json.</summary>
 	static int Saved(GameRun game, string key) {
-		using (JsonDocument prefs = JsonDocument.Parse(File.ReadAllText(Path.Combine(game.Data, "prefs.json")))) {
+		using (JsonDocument prefs = JsonDocument.Parse(game.SavedPrefs())) {
 			return prefs.RootElement.GetProperty("ints").GetProperty(key).GetInt32();
 		}
 	}

@@ -11,10 +11,6 @@ using Xunit;
 /// </summary>
 public class StoreTests {
 
-	static string Saved(GameRun game) {
-		return File.ReadAllText(Path.Combine(game.Data, "prefs.json"));
-	}
-
 	[Fact]
 	public void StoreShowsTheDaysOffersAndPricesAndClosesOnBack() {
 		using (GameRun game = new GameRun()) {
@@ -66,8 +62,8 @@ public class StoreTests {
 			game.Press(() => StoreController.instance.PackB());
 			Assert.Equal(coins, GeneralStats.coins.content);
 			Assert.Contains("Canvas/Store/Coins/CoinsBox/Coins: " + coins, game.Texts());
-			Assert.Contains("\"hardCoins\":1", Saved(game));
-			Assert.Contains("\"coins\":" + coins, Saved(game));
+			Assert.Contains("\"hardCoins\":1", game.SavedPrefs());
+			Assert.Contains("\"coins\":" + coins, game.SavedPrefs());
 			Assert.Empty(Engine.Errors);
 		}
 	}
@@ -115,7 +111,7 @@ public class StoreTests {
 			Engine.Frame();
 			Assert.All(GeneralStats.unlockedRestaurants.prefs, p => Assert.True(p.content));
 			Assert.False(StoreController.instance.gameObject.activeSelf);
-			Assert.Contains("\"noads\":1", Saved(game));
+			Assert.Contains("\"noads\":1", game.SavedPrefs());
 			Assert.Empty(Engine.Errors);
 		}
 	}
@@ -172,7 +168,7 @@ public class StoreTests {
 			game.EndRound();
 			Assert.Equal(new[] { "interstitial" }, IronSource.Shown);
 			Engine.Run(1f);
-			Assert.Contains("\"analytics_total_adInterstitials\":1", Saved(game));
+			Assert.Contains("\"analytics_total_adInterstitials\":1", game.SavedPrefs());
 			Assert.Empty(Engine.Errors);
 		}
 	}
