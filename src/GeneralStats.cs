@@ -437,7 +437,7 @@ public static class GeneralStats
 
     public static void PossibleNewAchievement()
     {
-        GCenter.CalcPercents();
+        QuestController.instance.EvaluateAchievements();
     }
 
     /// <summary>

@@ -216,8 +216,9 @@ public class QuestController : MonoBehaviour {
     // Gems paid for the bronze, silver and gold tier.
     static readonly int[] achievementGems = { 5, 10, 20 };
 
-    // A quest cycle lasts four hours.
-    const int cycleSeconds = 4 * 60 * 60;
+    // A quest cycle lasts twelve hours and ends at local noon and midnight, when the "New quests"
+    // notification is due.
+    const int cycleSeconds = 12 * 60 * 60;
 
     [HideInInspector]
     public QuestInstance[] activeQuests = new QuestInstance[3];
@@ -695,6 +696,7 @@ public class QuestController : MonoBehaviour {
                 a.progression.SetValue(value, false);
             }
         }
+        GCenter.CalcPercents();
     }
 
     /// <summary>

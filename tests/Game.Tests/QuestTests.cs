@@ -72,8 +72,10 @@ public class QuestTests {
 	public void TiersPayInOrderOnlyWhenDueAndTheChestWaitsForTheLastClaimOfTheSet() {
 		using (GameRun game = new GameRun()) {
 			// Achievements: bronze, silver, gold in turn, nothing while the next target is unmet.
+			// Play Games hears the progress the gems just made, not the one before.
 			QuestController.Achievement gems = QuestController.achievements.Find(a => a.id == 2);
-			game.Press(() => { GeneralStats.AddHardCoins(100); Quests.EvaluateAchievements(); });
+			game.Press(() => GeneralStats.AddHardCoins(100));
+			Assert.Contains("ReportProgress achievement_2_1 100", Social.Calls);
 			Assert.Equal(5, Quests.DoAchievement(2));
 			Assert.Equal(10, Quests.DoAchievement(2));
 			Assert.Equal(0, Quests.DoAchievement(2));
@@ -104,6 +106,7 @@ public class QuestTests {
 			game.Press(() => Quests.OpenChest());
 			Engine.Run(3f);
 			Assert.Equal(1, GeneralStats.claimedChests.content);
+			Assert.Equal("ReportProgress achievement_6_0 100", Social.Calls.Last(c => c.Contains("achievement_6_0")));
 			Assert.True(GeneralStats.chestClaimed.content);
 			Assert.Equal(5, Quests.activeQuests[0].extraInfo.content);
 			Assert.Equal(new[] { 2, 3 }, Quests.activeQuests.Skip(1).Select(q => q.index.content));
@@ -116,6 +119,10 @@ public class QuestTests {
 			Assert.Equal(4, slot.index.content);
 			Assert.False(slot.claimed.content);
 			Assert.Equal(1, GeneralStats.claimedChests.content);
+
+			// The set is dealt again at local noon and midnight, when the "New quests" notification is due.
+			double left = System.TimeSpan.Parse(Quests.timeLeftText.text).TotalSeconds;
+			Assert.InRange(left - new ResetNotification(5, 10).GetTime(), -2, 2);
 
 			// A new cycle shuts the chest again for the next set.
 			game.Press(() => QuestController.SetNewStartTimeAndCheckIfMustUpdateQuests(true));
