@@ -3,8 +3,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Fills the Text on its object with entry id (from 1) of category index, each time it is shown
-/// and whenever the language changes.
+/// Fills the Text on its object with entry id (from 1) of category index, each time it is shown,
+/// once more at Start (after GameControl has loaded the saved language) and whenever the language
+/// changes.
 /// </summary>
 public class LocalizedText : MonoBehaviour {
     public string index;
@@ -17,6 +18,10 @@ public class LocalizedText : MonoBehaviour {
     }
 
     private void OnEnable() {
+        Refresh();
+    }
+
+    private void Start() {
         Refresh();
     }
 

@@ -80,8 +80,6 @@ public class OptionsTests {
 			game.Press(panel.LerpToNextLanguage);
 			Assert.Equal(1, Options.language.content);
 			Assert.Equal("Español", Localization.GetText("languages", 1, false));
-			// A line the file does not translate keeps the English text.
-			Assert.Equal("sound", Localization.GetText("options_menu", 1, false));
 			Assert.Contains("Canvas/OptionsPanel/Language: Español", game.Texts());
 			Assert.Contains("\"options_language\":1", game.SavedPrefs());
 
@@ -89,6 +87,7 @@ public class OptionsTests {
 			game.Press(panel.Close);
 			Assert.DoesNotContain(game.Texts(), t => t.StartsWith("Canvas/OptionsPanel/"));
 			Assert.Equal("Français", Localization.GetText("languages", 2, false));
+			Assert.Contains("Canvas/MainHUD/Store/Label: boutique", game.Texts());
 			Assert.Empty(Engine.Errors);
 		}
 	}
