@@ -89,6 +89,9 @@ public class OptionsTests {
 			Assert.Equal("Français", Localization.GetText("languages", 2, false));
 			Assert.Contains("Canvas/MainHUD/Store/Label: boutique", game.Texts());
 			Assert.Empty(Engine.Errors);
+			using (GameRun second = new GameRun(game.Data)) {
+				Assert.Contains("Canvas/MainHUD/Store/Label: boutique", second.Texts());
+			}
 		}
 	}
 
