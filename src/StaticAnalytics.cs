@@ -82,6 +82,10 @@ public static class StaticAnalytics
 
             initialized = true;
 
+            // The timer is set before ReturnedApplication so the first call does not count a false
+            // gap.
+            timerSession.SetValue(Tools.NowSeconds(), false);
+
             ReturnedApplication();
         }
     }

@@ -283,24 +283,27 @@ public class ServicesTests {
 			Assert.False(delayed.enabled);
 			Assert.Equal("popup", MelvovexAudio.instance.source.oneShotClip.name);
 
-			// The first start is the first session; a pause over five minutes starts the next one
-			// and reports the last one's length.
+			// The first start counts no session (its timer is set before the check); a pause over five
+			// minutes starts one, and each later one reports the last one's length.
 			PrefLong timer = (PrefLong)typeof(StaticAnalytics).GetField("timerSession", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-			Action<long> awayFor = seconds => Engine.Do(() => timer.SetValue(Tools.NowSeconds() - seconds, false));
-			Assert.Equal(1, StaticAnalytics.total_sessions.content);
+			Action<long> awayFor = seconds => {
+				game.Type("focus off");
+				Engine.Do(() => timer.SetValue(Tools.NowSeconds() - seconds, false));
+				game.Type("focus on");
+			};
+			Assert.Equal(0, StaticAnalytics.total_sessions.content);
 			game.Press(() => GameControl.instance.Store());
 			game.Press(() => StoreController.instance.PackB());
 			Assert.Equal(50, StaticAnalytics.session_coins.content);
-			game.Type("focus off");
 			awayFor(300);
-			game.Type("focus on");
-			Assert.Equal(1, StaticAnalytics.total_sessions.content);
+			Assert.Equal(0, StaticAnalytics.total_sessions.content);
 			Assert.Equal(50, StaticAnalytics.session_coins.content);
-			game.Type("focus off");
 			awayFor(301);
-			game.Type("focus on");
-			Assert.Equal(2, StaticAnalytics.total_sessions.content);
+			Assert.Equal(1, StaticAnalytics.total_sessions.content);
 			Assert.Equal(0, StaticAnalytics.session_coins.content);
+			Assert.DoesNotContain(GameAnalytics.Events, e => e.StartsWith("design Session "));
+			awayFor(301);
+			Assert.Equal(2, StaticAnalytics.total_sessions.content);
 			Assert.Contains(GameAnalytics.Events, e => e.StartsWith("design Session "));
 
 			// Consent: the same answer again sends nothing; a minor never counts as consenting.
