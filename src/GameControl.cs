@@ -295,7 +295,12 @@ public class GameControl: UI_Backable
         // localization and analytics, and only after that the menus that read GeneralStats.
         Application.targetFrameRate = 60;
 
-        Legal.RefreshConsent();
+        // Once the consent text is read, a player who has not answered yet is asked if it asks.
+        Legal.RefreshConsent(() => {
+            if (!Legal.hideConsent && !Legal.Initialize()) {
+                Beacon.instance.ShowConsent();
+            }
+        }, gameObject);
 
         // The merge callback only raises a flag. The actual refresh runs in Update once the main
         // screen is showing.

@@ -21,6 +21,8 @@ public class BootTests {
 			Assert.Contains("Canvas/MainHUD/Coins/GemsBox/Gems: 0", texts);
 			Assert.Contains("Canvas/MainHUD/Level/Number: 1", texts);
 			Assert.Contains("Canvas/MainHUD/Play/Label: play", texts);
+			// No consent text came, so nobody is asked.
+			Assert.DoesNotContain(texts, t => t.StartsWith("Consent(Clone)"));
 			Assert.Equal(0, GameControl.instance.actualScenario.index);
 		}
 	}

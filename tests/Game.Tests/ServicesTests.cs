@@ -94,14 +94,15 @@ public class ServicesTests {
 	[Fact]
 	public void TheConsentDialogsAnswersAreKeptCountedAndTurnAnalyticsOnAndOff() {
 		using (GameRun first = new GameRun(toMenu: false)) {
-			// The remote text asks for consent: it applies from the next start.
+			// The remote text asks for consent: the dialog opens once it is read, and analytics stop
+			// from the next start until an answer.
 			Engine.Serve(Legal.checkConsent, "y");
 			first.UntilInput();
 			Assert.True(GameAnalytics.Initialized);
+			Assert.Contains("Consent(Clone)/Yes/Text: I agree", first.Texts());
 			using (GameRun second = new GameRun(first.Data)) {
 				Assert.False(GameAnalytics.Initialized);
 				Assert.False(Legal.consented);
-				second.Press(() => Beacon.instance.ShowConsent());
 				Assert.Contains("Consent(Clone)/Yes/Text: I agree", second.Texts());
 
 				string sent = Printed(() => second.Press(() => Named("Consent(Clone)/Yes").GetComponent<Button>().onClick.Invoke()));
@@ -123,6 +124,7 @@ public class ServicesTests {
 			using (GameRun third = new GameRun(first.Data)) {
 				Assert.False(Legal.consented);
 				Assert.False(GameAnalytics.Initialized);
+				Assert.DoesNotContain(third.Texts(), t => t.StartsWith("Consent(Clone)"));
 			}
 		}
 	}
