@@ -180,6 +180,29 @@ public class SkinsTests {
 	}
 
 	[Fact]
+	public void ASwipeTurnsTheSkinPagesUpToTheLastAndThePageLeftLosesItsNewMarks() {
+		using (GameRun game = new GameRun()) {
+			Had(0, 0, 3, 8);
+			game.Press(() => GameControl.instance.Skins());
+			game.Type("drag ScreenSwipe 800 900 300 900");
+			Engine.Run(1f);
+			Assert.Equal(-1080f, SkinsController.instance.pagesController.content.localPosition.x);
+			Assert.False(GeneralStats.newSkinsUnlocked.prefs[3].content);
+			Assert.True(GeneralStats.newSkinsUnlocked.prefs[8].content);
+			game.Type("drag ScreenSwipe 300 900 800 900");
+			Engine.Run(1f);
+			Assert.Equal(0f, SkinsController.instance.pagesController.content.localPosition.x);
+			Assert.Equal(0, Saved(game, "newSkinsUnlocked/8"));
+			for (int i = 0; i < SkinsController.instance.menuPages.Length; i++) {
+				game.Type("drag ScreenSwipe 800 900 300 900");
+			}
+			Engine.Run(1f);
+			Assert.Equal(-1080f * (SkinsController.instance.menuPages.Length - 1), SkinsController.instance.pagesController.content.localPosition.x);
+			Assert.Empty(Engine.Errors);
+		}
+	}
+
+	[Fact]
 	public void PricesPopupStepsNewMarksAndTheRatingSkin() {
 		using (GameRun game = new GameRun()) {
 			Had(1000, 12, 3, 41);
