@@ -20,6 +20,12 @@ public static class Program {
 		}
 		Directory.CreateDirectory(data);
 		Application.persistentDataPath = data;
+		// The device's screen, as WIDTHxHEIGHT (1080x1920 without it).
+		string screen = Environment.GetEnvironmentVariable("KITCHEN_SCREEN");
+		if (!string.IsNullOrEmpty(screen)) {
+			string[] size = screen.Split('x');
+			Screen.SetResolution(int.Parse(size[0], CultureInfo.InvariantCulture), int.Parse(size[1], CultureInfo.InvariantCulture), true);
+		}
 
 		Scenes.Register();
 		Engine.Do(() => SceneManager.LoadScene("init"));
@@ -44,7 +50,7 @@ public static class Program {
 		string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 		string rest = words.Length > 1 ? line.Substring(line.IndexOf(words[1], words[0].Length, StringComparison.Ordinal)) : "";
 		try {
-			if (words[0] == "press" || words[0] == "type" || words[0] == "drag" || words[0] == "click") {
+			if (words[0] == "press" || words[0] == "type" && words[1] != "GUI" || words[0] == "drag" || words[0] == "click") {
 				// Buttons, fields and the menu's swipes answer only while the game's event
 				// system is on (it is off until the intro ends, and while animations block input).
 				if (EventSystem.current == null || !EventSystem.current.isActiveAndEnabled) {
@@ -60,7 +66,11 @@ public static class Program {
 					Press(words[1], words.Skip(2).ToArray());
 					break;
 				case "type":
-					Type(words[1], rest.Substring(words[1].Length).Trim());
+					if (words[1] == "GUI") {
+						Engine.TypeGui(rest.Substring(words[1].Length).Trim());
+					} else {
+						Type(words[1], rest.Substring(words[1].Length).Trim());
+					}
 					break;
 				case "tap":
 					// The click is answered in the first frame's OnGUI and drawn in the second.

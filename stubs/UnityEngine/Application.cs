@@ -1,5 +1,6 @@
-// Stands in for the Unity player's device side: Application (data folder, URLs, quitting), Screen (a fixed portrait
-// phone screen), Input (keys from Engine.Key) and Debug (logging to standard error).
+// Stands in for the Unity player's device side: Application (data folder, URLs, quitting), Screen (a portrait phone
+// screen, 1080 x 1920 unless the player sets another), Input (keys from Engine.Key) and Debug (logging to standard
+// error).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,8 +32,12 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get { return 1080; } }
-        public static int height { get { return 1920; } }
+        static int screenWidth = 1080, screenHeight = 1920;
+
+        public static int width { get { return screenWidth; } }
+        public static int height { get { return screenHeight; } }
+        /// <summary>The device's screen size; the player sets it at start from its setting.</summary>
+        public static void SetResolution(int width, int height, bool fullscreen) { screenWidth = width; screenHeight = height; }
         public static Rect safeArea { get { return new Rect(0, 0, width, height); } }
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
     }

@@ -77,6 +77,7 @@ namespace UnityEngine
 
         public static void Key(KeyCode key) { Input.pending.Add(key); }
         public static void Tap(string label) { GUI.pending.Add(label); }
+        public static void TypeGui(string text) { GUI.typed = text; }
         public static IReadOnlyList<string> GuiLabels { get { return GUI.drawn; } }
         public static void Serve(string url, string reply) { Networking.Backend.replies[url] = reply; }
 

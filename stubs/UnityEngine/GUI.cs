@@ -1,6 +1,7 @@
 // Stands in for Unity's immediate-mode GUI (GUI, GUISkin, GUIStyle): it draws nothing; GUI.Button answers true
 // once, in the next OnGUI, for a label named with Engine.Tap (a label's line breaks read as spaces, or only its
-// last line, as a status button's action); the labels of the last OnGUI pass are kept in Engine.GuiLabels.
+// last line, as a status button's action); the labels of the last OnGUI pass are kept in Engine.GuiLabels; the next
+// TextField returns the text given with Engine.TypeGui, as if typed into it.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,6 +10,7 @@ namespace UnityEngine
     {
         internal static readonly List<string> pending = new List<string>();
         internal static readonly List<string> drawn = new List<string>();
+        internal static string typed;
         static readonly List<string> taps = new List<string>();
         static GUISkin currentSkin = new GUISkin();
 
@@ -18,7 +20,12 @@ namespace UnityEngine
         public static bool Button(Rect position, string text) { return Clicked(text); }
         public static bool Button(Rect position, string text, GUIStyle style) { return Clicked(text); }
         public static void Label(Rect position, string text, GUIStyle style) { }
-        public static string TextField(Rect position, string text) { return text; }
+        public static string TextField(Rect position, string text)
+        {
+            string shown = typed ?? text;
+            typed = null;
+            return shown;
+        }
 
         static bool Clicked(string text)
         {

@@ -186,6 +186,12 @@ public class OptionsTests {
 			game.Type("tap HARD COINS 10000");
 			Assert.Contains("Canvas/MainHUD/Coins/CoinsBox/Coins: 10000", game.Texts());
 			Assert.Contains("Canvas/MainHUD/Coins/GemsBox/Gems: 10000", game.Texts());
+			// A chef's number window takes the typed progress.
+			game.Type("tap Chef 1");
+			game.Type("type GUI 50");
+			game.Type("tap OK");
+			Assert.Equal(50, GeneralStats.chefs[1].Progress());
+			Assert.Contains("\"chefProgression/1\":50", game.SavedPrefs());
 
 			game.Type("tap CLOSE");
 			Assert.True(GameRun.InputOn);

@@ -262,6 +262,18 @@ public class ServicesTests {
 			Assert.Equal(5f, Camera.main.orthographicSize);
 			Assert.Empty(Engine.Errors);
 		}
+		// A taller phone, as the player's KITCHEN_SCREEN gives it before the main scene loads.
+		using (GameRun game = new GameRun(toMenu: false)) {
+			Screen.SetResolution(1080, 2340, true);
+			game.UntilInput();
+			CanvasFix canvas = Engine.Find<CanvasFix>();
+			// The canvases grow to the screen's height; the camera sees more of the height; nothing is letterboxed.
+			Assert.Equal(new Vector2(1080, 2340), canvas.canvasScaler.referenceResolution);
+			Assert.Equal(1f, canvas.canvasScaler.matchWidthOrHeight);
+			Assert.Equal(new Rect(0, 0, 1, 1), Camera.main.rect);
+			Assert.Equal(5.897f, Camera.main.orthographicSize, 3);
+			Assert.Empty(Engine.Errors);
+		}
 	}
 
 	[Fact]
