@@ -93,6 +93,19 @@ public sealed class GameRun : IDisposable {
 		Program.Run(command);
 	}
 
+	/// <summary>What the game sends to standard error (the stand-ins' lines) while it runs.</summary>
+	public static string Printed(Action during) {
+		TextWriter err = Console.Error;
+		StringWriter printed = new StringWriter();
+		Console.SetError(printed);
+		try {
+			during();
+		} finally {
+			Console.SetError(err);
+		}
+		return printed.ToString();
+	}
+
 	/// <summary>What the player's show prints: "path: text" of every active Text.</summary>
 	public List<string> Texts() {
 		return Program.Texts();

@@ -12,18 +12,6 @@ public class OptionsTests {
 		return GameControl.instance.optionsMenu;
 	}
 
-	static string Printed(Action run) {
-		TextWriter old = Console.Error;
-		StringWriter err = new StringWriter();
-		Console.SetError(err);
-		try {
-			run();
-		} finally {
-			Console.SetError(old);
-		}
-		return err.ToString();
-	}
-
 	[Fact]
 	public void TogglesSetSoundMusicNotificationsAndColourHelp() {
 		using (GameRun game = new GameRun()) {
@@ -129,7 +117,7 @@ public class OptionsTests {
 			RateUsPoupup rate = SkinsController.instance.rateUsPopup;
 			game.Press(panel.RateApp);
 			Assert.True(rate.gameObject.activeSelf);
-			string printed = Printed(() => game.Press(rate.Rate));
+			string printed = GameRun.Printed(() => game.Press(rate.Rate));
 			Assert.Contains("OpenURL: ", printed);
 			Assert.Contains("Rate:Store:options", printed);
 			Assert.False(GeneralStats.showRateUs.content);
@@ -148,7 +136,7 @@ public class OptionsTests {
 	public void FollowingOnTwitterOpensTheWebPageWhenTheAppDoesNotTakeOver() {
 		using (GameRun game = new GameRun()) {
 			OptionsPanel panel = Open(game);
-			string printed = Printed(() => { game.Press(panel.LikeTwitter); Engine.Run(2.5f); });
+			string printed = GameRun.Printed(() => { game.Press(panel.LikeTwitter); Engine.Run(2.5f); });
 			var urls = printed.Split('\n').Where(l => l.StartsWith("OpenURL: ")).ToList();
 			Assert.Equal(2, urls.Count);
 			Assert.StartsWith("OpenURL: twitter:", urls[0]);
@@ -212,7 +200,7 @@ public class OptionsTests {
 				game.Type("tap +");
 				Assert.False(GameRun.InputOn);
 				Assert.Contains(game.Texts(), t => t.StartsWith("GUI: Next sync: ") && t.EndsWith(" SYNC NOW"));
-				Assert.Contains("[Firebase Database] read", Printed(() => { game.Type("tap SYNC NOW"); Engine.Run(0.5f); }));
+				Assert.Contains("[Firebase Database] read", GameRun.Printed(() => { game.Type("tap SYNC NOW"); Engine.Run(0.5f); }));
 				game.Type("tap ERASE LOCAL");
 				game.Type("tap ERASE LOCAL? 3");
 				game.Type("tap ERASE LOCAL? 2");

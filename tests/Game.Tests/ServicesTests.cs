@@ -15,19 +15,6 @@ public class ServicesTests {
 		return AndroidNotificationService.Scheduled.SingleOrDefault(n => n.id == id);
 	}
 
-	/// <summary>What the game sends to standard error (the stand-ins' lines) while it runs.</summary>
-	static string Printed(Action during) {
-		TextWriter err = Console.Error;
-		StringWriter printed = new StringWriter();
-		Console.SetError(printed);
-		try {
-			during();
-		} finally {
-			Console.SetError(err);
-		}
-		return printed.ToString();
-	}
-
 	static GameObject Named(string path) {
 		return Engine.SceneObjects().First(g => g.activeInHierarchy && (g.transform.parent == null ? g.name : g.transform.parent.name + "/" + g.name) == path);
 	}
@@ -105,13 +92,13 @@ public class ServicesTests {
 				Assert.False(Legal.consented);
 				Assert.Contains("Consent(Clone)/Yes/Text: I agree", second.Texts());
 
-				string sent = Printed(() => second.Press(() => Named("Consent(Clone)/Yes").GetComponent<Button>().onClick.Invoke()));
+				string sent = GameRun.Printed(() => second.Press(() => Named("Consent(Clone)/Yes").GetComponent<Button>().onClick.Invoke()));
 				Engine.Run(0.1f);
 				Assert.True(GameAnalytics.Initialized);
 				Assert.True(Beacon.instance.gameAnalytics != null);
 				Assert.Contains("WWW: GET https://functions.example/g_android_yes", sent);
 
-				sent = Printed(() => {
+				sent = GameRun.Printed(() => {
 					second.Press(() => Named("Consent(Clone)/No").GetComponent<Button>().onClick.Invoke());
 					Engine.Run(0.1f);
 				});
@@ -321,7 +308,7 @@ public class ServicesTests {
 			Assert.Contains(GameAnalytics.Events, e => e.StartsWith("design Session "));
 
 			// Consent: the same answer again sends nothing; a minor never counts as consenting.
-			string sent = Printed(() => {
+			string sent = GameRun.Printed(() => {
 				Engine.Do(() => { Legal.HitConsent(); Legal.HitConsent(); Legal.HitMinor(); });
 				Engine.Run(0.1f);
 			});
