@@ -634,13 +634,14 @@ public static class Scenes {
 	}
 
 	/// <summary>
-	/// The consent dialog: its three answers call Legal as their buttons' On Click lists.
+	/// The consent dialog: its three answers call Legal as their buttons' On Click lists, then close it.
 	/// </summary>
 	static GameObject ConsentPrefab() {
 		GameObject root = Engine.Prefab("Consent");
 		Answer(root, "Yes", "I agree").onClick.AddListener(Legal.HitConsent);
 		Answer(root, "No", "I do not agree").onClick.AddListener(Legal.HitNoConsent);
 		Answer(root, "Minor", "I am under 16").onClick.AddListener(Legal.HitMinor);
+		foreach (Button answer in root.GetComponentsInChildren<Button>(true)) answer.onClick.AddListener(root.Close);
 		return root;
 	}
 
@@ -648,6 +649,13 @@ public static class Scenes {
 		Button button = New<Button>(name, dialog.transform);
 		Txt("Text", button.transform).text = label;
 		return button;
+	}
+
+	/// <summary>
+	/// Closes a dialog. As a listener on the prefab's root, Instantiate points it at the copy's root.
+	/// </summary>
+	public static void Close(this GameObject dialog) {
+		GameObject.Destroy(dialog);
 	}
 
 	// ---------------------------------------------------------------- parts

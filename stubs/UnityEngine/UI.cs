@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
@@ -36,9 +37,12 @@ namespace UnityEngine.UI
         public bool interactable { get; set; } = true;
     }
 
-    public class Button : Selectable
+    public class Button : Selectable, IPointerClickHandler
     {
         public UnityEvent onClick { get; set; } = new UnityEvent();
+
+        // A click calls the On Click list.
+        public void OnPointerClick(PointerEventData eventData) { onClick.Invoke(); }
     }
 
     public class InputField : Selectable

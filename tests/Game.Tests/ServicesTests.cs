@@ -92,19 +92,25 @@ public class ServicesTests {
 				Assert.False(Legal.consented);
 				Assert.Contains("Consent(Clone)/Yes/Text: I agree", second.Texts());
 
-				string sent = GameRun.Printed(() => second.Press(() => Named("Consent(Clone)/Yes").GetComponent<Button>().onClick.Invoke()));
+				// An answer is a click on its button, and closes the dialog.
+				Action<string> answer = name => second.Press(() => Named("Consent(Clone)/" + name).GetComponent<Button>().OnPointerClick(null));
+				string sent = GameRun.Printed(() => answer("Yes"));
 				Engine.Run(0.1f);
 				Assert.True(GameAnalytics.Initialized);
 				Assert.True(Beacon.instance.gameAnalytics != null);
 				Assert.Contains("WWW: GET https://functions.example/g_android_yes", sent);
+				Assert.DoesNotContain(second.Texts(), t => t.StartsWith("Consent(Clone)"));
 
 				sent = GameRun.Printed(() => {
-					second.Press(() => Named("Consent(Clone)/No").GetComponent<Button>().onClick.Invoke());
+					second.Press(Beacon.instance.ShowConsent);
+					answer("No");
 					Engine.Run(0.1f);
 				});
 				Assert.True(Beacon.instance.gameAnalytics == null);
 				Assert.Contains("WWW: GET https://functions.example/g_android_yes_no", sent);
-				second.Press(() => Named("Consent(Clone)/Minor").GetComponent<Button>().onClick.Invoke());
+				second.Press(Beacon.instance.ShowConsent);
+				answer("Minor");
+				Assert.DoesNotContain(second.Texts(), t => t.StartsWith("Consent(Clone)"));
 				Assert.Empty(Engine.Errors);
 			}
 			// The last answer (a minor) is kept: analytics stays off at the next start.
