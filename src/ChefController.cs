@@ -275,7 +275,7 @@ public class ChefController : MonoBehaviour {
 
 	/// <summary>
 	/// _index is matched against each extra part's hideInSkins; a part listed there is hidden,
-	/// otherwise keeps its current enabled state.
+	/// otherwise shown.
 	/// </summary>
 	internal void SetSkin(Sprite _body, Sprite _arms, Sprite _back, Sprite _front, Sprite _behindEyes, bool _isKigurumi, int _index) {
 		skinBody.sprite = _body;
@@ -296,7 +296,7 @@ public class ChefController : MonoBehaviour {
 
 		foreach (CharacterPart part in extraParts){
 			if(part != null){
-				bool value = part.rend.enabled;
+				bool value = true;
 				for (int i = 0; i < part.hideInSkins.Length; i++){
 					if(part.hideInSkins[i] == _index){
 						value = false;

@@ -53,18 +53,27 @@ public class SkinsTests {
 	public void AnOwnedSkinIsPutOnTheChefAndTakenOff() {
 		using (GameRun game = new GameRun()) {
 			Had(0, 0, 4);
+			// An extra part of the chef that skin 4 hides.
+			CharacterPart part = null;
+			Engine.Do(() => {
+				part = GameControl.instance.chef.gameObject.AddComponent<CharacterPart>();
+				part.hideInSkins = new[] { 4 };
+				GameControl.instance.chef.extraParts = new[] { part };
+			});
 			game.Press(() => GameControl.instance.Skins());
 			game.Press(() => Tile(4).Button());
 			Assert.Equal(4, Equipped);
 			Assert.False(GeneralStats.newSkinsUnlocked.prefs[4].content);
 			// Skin 4 is a full-body suit: the chef's own eyes are hidden under it.
 			Assert.False(GameControl.instance.chef.skinBehindEyes.enabled);
+			Assert.False(part.rend.enabled);
 			Assert.True(Tile(4).tick.enabled);
 			Assert.Equal(4, Saved(game, "skinsEquipped/" + GameControl.instance.chef.index));
 
 			game.Press(() => SkinsController.instance.RemoveSkin());
 			Assert.Equal(-1, Equipped);
 			Assert.True(GameControl.instance.chef.skinBehindEyes.enabled);
+			Assert.True(part.rend.enabled);
 			Assert.False(Tile(4).tick.enabled);
 			Assert.Equal(-1, Saved(game, "skinsEquipped/" + GameControl.instance.chef.index));
 			Assert.Empty(Engine.Errors);
