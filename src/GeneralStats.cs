@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Static store of player progress and tunable game tables. LoadPrefs must run before any Pref
@@ -256,7 +257,7 @@ public static class GeneralStats
             for (int i = 0; i < upgrades.Length; i++)
             {
                 float perc = 1f;
-                if (float.TryParse(upgrades[i], out perc))
+                if (float.TryParse(upgrades[i], NumberStyles.Float, CultureInfo.InvariantCulture, out perc))
                 {
                     m_gemsUpgrades[i] = perc;
                 }
@@ -633,6 +634,7 @@ public static class GeneralStats
             // Only the prefs registered with p are saved under the slot's parent.
             p.Register(newIndex);
             p.Register(newProg);
+            p.Register(newQuestAtt);
             p.Register(newClaim);
             p.Register(newExtraInfo);
             p.Register(newReadyChange);

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -74,26 +75,38 @@ public class MenuTests {
 
 	[Fact]
 	public void UpgradesBuyLevelsWithCoinsOrOpenTheStore() {
-		using (GameRun game = new GameRun()) {
-			Give(1500, 0);
-			game.Type("press GameControl.Upgrades");
-			game.Type("press NewUpgradePanel#0.Button");
-			Assert.Equal(1, GeneralStats.timeUpgradeLvl.content);
-			Assert.Equal(1000, GeneralStats.coins.content);
-			Assert.Contains("Canvas/MainHUD/Panels/Content/UpgradesPage/Upgrades/Time/Level: Level 1", game.Texts());
-			Assert.Contains("Canvas/MainHUD/Panels/Content/UpgradesPage/Upgrades/Time/Button/Price: 1000", game.Texts());
-			game.Type("press NewUpgradePanel#1.Button");
-			Assert.Equal(1, GeneralStats.tipsUpgradeLvl.content);
-			Assert.Equal(0, GeneralStats.coins.content);
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		// A device whose numbers take a decimal comma.
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try {
+			using (GameRun game = new GameRun()) {
+				Give(1500, 0);
+				game.Type("press GameControl.Upgrades");
+				game.Type("press NewUpgradePanel#0.Button");
+				Assert.Equal(1, GeneralStats.timeUpgradeLvl.content);
+				Assert.Equal(1000, GeneralStats.coins.content);
+				Assert.Contains("Canvas/MainHUD/Panels/Content/UpgradesPage/Upgrades/Time/Level: Level 1", game.Texts());
+				Assert.Contains("Canvas/MainHUD/Panels/Content/UpgradesPage/Upgrades/Time/Button/Price: 1000", game.Texts());
+				game.Type("press NewUpgradePanel#1.Button");
+				Assert.Equal(1, GeneralStats.tipsUpgradeLvl.content);
+				Assert.Equal(0, GeneralStats.coins.content);
 
-			game.Type("press NewUpgradePanel#2.Button");
-			Assert.Equal(0, GeneralStats.gemsUpgradeLvl.content);
-			Assert.True(Shows(game, "Canvas/Store/"));
-			string prefs = game.SavedPrefs();
-			Assert.Contains("\"timeUpgradeLvl\":1", prefs);
-			Assert.Contains("\"tipsUpgradeLvl\":1", prefs);
-			Assert.Contains("\"coins\":0", prefs);
-			Assert.Empty(Engine.Errors);
+				game.Type("press NewUpgradePanel#2.Button");
+				Assert.Equal(0, GeneralStats.gemsUpgradeLvl.content);
+				Assert.True(Shows(game, "Canvas/Store/"));
+				string prefs = game.SavedPrefs();
+				Assert.Contains("\"timeUpgradeLvl\":1", prefs);
+				Assert.Contains("\"tipsUpgradeLvl\":1", prefs);
+				Assert.Contains("\"coins\":0", prefs);
+
+				game.Type("key escape");
+				Give(2500, 0);
+				game.Type("press NewUpgradePanel#2.Button");
+				Assert.Contains("Canvas/MainHUD/Panels/Content/UpgradesPage/Upgrades/Gems/Next: 1,5%", game.Texts());
+				Assert.Empty(Engine.Errors);
+			}
+		} finally {
+			CultureInfo.CurrentCulture = culture;
 		}
 	}
 

@@ -18,6 +18,8 @@ public class QuestTests {
 			game.PlayFirstRound();
 			game.Press(() => GameControl.instance.Quests());
 			Assert.Equal("3/3", Row(game, 0, "Progress"));
+			// The round counts as an attempt at each quest, saved in its slot.
+			Assert.Contains("\"activeQuests/2/questAttempts\":1", game.SavedPrefs());
 			Assert.True(Quests.missionPanels[0].notifIcon.enabled);
 			int coins = GeneralStats.coins.content;
 
