@@ -132,11 +132,11 @@ public class CameraController : MonoBehaviour
             Rect safeArea = Screen.safeArea;
             Vector2 anchorMin, anchorMax;
 
-            // Vertical bounds are flipped against the canvas height, while the horizontal anchors
-            // always span the full width. Example: height 2436, safe y 102, safe height 2202 gives
-            // anchors y ≈ 0.054 to 0.958.
-            anchorMin = new Vector2(0 , _canvas.canvas.pixelRect.height - (safeArea.size.y + safeArea.position.y));
-            anchorMax = new Vector2(_canvas.canvas.pixelRect.width, _canvas.canvas.pixelRect.height - safeArea.position.y);
+            // Vertical bounds follow the safe area, which counts from the bottom as the anchors do,
+            // while the horizontal anchors always span the full width. Example: height 2436, safe y
+            // 102, safe height 2202 gives anchors y ≈ 0.042 to 0.946.
+            anchorMin = new Vector2(0 , safeArea.position.y);
+            anchorMax = new Vector2(_canvas.canvas.pixelRect.width, safeArea.size.y + safeArea.position.y);
             anchorMin.x /= _canvas.canvas.pixelRect.width;
             anchorMin.y /= _canvas.canvas.pixelRect.height;
             anchorMax.x /= _canvas.canvas.pixelRect.width;

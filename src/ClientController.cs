@@ -74,6 +74,7 @@ public class ClientController : MonoBehaviour {
 	public void Hide () {
 		if (visible) {
 			iTween.Stop (gameObject);
+			CancelInvoke ();
 			TweenOut ();
 			visible = false;
 		}

@@ -369,9 +369,12 @@ public class MelvovexAudio : MonoBehaviour
             if (spawner)
             {
                 // result is true only when the start went through, and it then suppresses a cancel
-                // from the same trigger.
+                // from the same trigger. A trigger that also cancels starts nothing when not allowed.
                 result = allowWrite;
-                StartSound(_pan, _volume, _pitch, _trigger);
+                if (result || !canceler)
+                {
+                    StartSound(_pan, _volume, _pitch, _trigger);
+                }
             }
 
             // Cancels sounds if triggered (And allowed)

@@ -45,6 +45,7 @@ public class MelvovexAudioInstance : MonoBehaviour
 
         fadeout = 0f;
         fadein = 0f;
+        delay = 0f;
         canceled = false;
 
         for (int i = 0; i < (template.extraTriggers ? template.triggers.Count : 1); i++)
@@ -82,6 +83,7 @@ public class MelvovexAudioInstance : MonoBehaviour
     public void Replay(float _pan, float _volume, float _pitch, string _trigger)
     {
         semaphore++;
+        canceled = false;
 
         if (fadeout > 0f)
         {
@@ -153,6 +155,12 @@ public class MelvovexAudioInstance : MonoBehaviour
             {
                 fadeout = fadeTime;
                 fadeoutMax = fadeout;
+                // A running fade-in ends here; the fade-out starts from the level it reached.
+                if (fadein > 0f)
+                {
+                    fadeoutMax /= 1f - (fadein / fadeinMax);
+                    fadein = 0f;
+                }
             }
             else
             {

@@ -38,7 +38,10 @@ namespace UnityEngine
         public static int height { get { return screenHeight; } }
         /// <summary>The device's screen size; the player sets it at start from its setting.</summary>
         public static void SetResolution(int width, int height, bool fullscreen) { screenWidth = width; screenHeight = height; }
-        public static Rect safeArea { get { return new Rect(0, 0, width, height); } }
+        static Rect? screenSafeArea;
+        /// <summary>The part of the screen clear of a notch or a home indicator; a test sets it.</summary>
+        public static void SetSafeArea(Rect area) { screenSafeArea = area; }
+        public static Rect safeArea { get { return screenSafeArea ?? new Rect(0, 0, width, height); } }
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
     }
 

@@ -265,6 +265,14 @@ public class ServicesTests {
 			Assert.Equal(1f, canvas.canvasScaler.matchWidthOrHeight);
 			Assert.Equal(new Rect(0, 0, 1, 1), Camera.main.rect);
 			Assert.Equal(5.897f, Camera.main.orthographicSize, 3);
+
+			// A notch takes 138 pixels at the top and a home indicator 102 at the bottom: the safe
+			// content keeps clear of both.
+			Screen.SetSafeArea(new Rect(0, 102, 1080, 2100));
+			canvas.safeContent = new[] { GameControl.instance.mainHUD };
+			Engine.Do(() => CameraController.FixSafeArea(canvas));
+			Assert.Equal(102f / 2340, GameControl.instance.mainHUD.anchorMin.y, 4);
+			Assert.Equal(2202f / 2340, GameControl.instance.mainHUD.anchorMax.y, 4);
 			Assert.Empty(Engine.Errors);
 		}
 	}
@@ -289,6 +297,20 @@ public class ServicesTests {
 			Engine.Run(0.5f);
 			Assert.False(delayed.enabled);
 			Assert.Equal("popup", MelvovexAudio.instance.source.oneShotClip.name);
+
+			// A loop whose trigger also cancels it stops at the second one.
+			MelvovexAudioSound toggle = new MelvovexAudioSound { loop = true, cancel = true };
+			toggle.clips.Add(Sound("wee").template.clips[0]);
+			toggle.triggers.Add(new MelvovexAudioTrigger { trigger = "tick" });
+			toggle.triggerCancels.Add(new MelvovexAudioTrigger { trigger = "tick" });
+			Engine.Do(() => {
+				MelvovexAudio.instance.sounds.Add(entry = new MelvovexAudio.MelvovexAudioSoundEntry(toggle));
+				MelvovexAudio.WEvent("tick");
+			});
+			AudioSource looping = entry.instances.Single().source;
+			Assert.True(looping.isPlaying);
+			Engine.Do(() => MelvovexAudio.WEvent("tick"));
+			Assert.False(looping.enabled);
 
 			// The first start counts no session (its timer is set before the check); a pause over five
 			// minutes starts one, and each later one reports the last one's length.
