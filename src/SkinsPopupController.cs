@@ -177,6 +177,9 @@ public class SkinsPopupController : UI_Backable {
           installButton.SetActive (!pago && !monthSkin);
         }     
         priceText.color = Color.white;
+        if (pago) {
+            priceText.text = "" + precio;
+        }
         if (chef == null) {
             chef = Instantiate (GameControl.instance.characterPrefs [GeneralStats.GetChef(GeneralStats.actualScenario.content)]).GetComponent<ChefController> ();
             chef.ActivateFire(false);

@@ -257,6 +257,17 @@ public class SkinsTests {
 			Engine.Run(0.1f);
 			Assert.False(Popup.gameObject.activeSelf);
 
+			// The popup shows the skin's own price, also right after the store's skin offer.
+			game.Press(() => GameControl.instance.Store());
+			game.Press(() => StoreController.instance.SkinButton());
+			game.Press(() => Popup.Close());
+			game.Press(() => StoreController.instance.Close());
+			game.Press(() => Tile(2).Button());
+			Assert.Equal("1000", Popup.priceText.text);
+			game.Press(() => Popup.Next());
+			Assert.Equal("1500", Popup.priceText.text);
+			game.Press(() => Popup.Close());
+
 			// Skin 42 asks for a rating instead; rating earns it on coming back.
 			game.Press(() => Tile(42).Button());
 			Assert.False(Popup.gameObject.activeSelf);
