@@ -227,13 +227,12 @@ public class MainMenuController : MonoBehaviour, IDragHandler, IBeginDragHandler
     }
 
     /// <summary>
-    /// Only the skipScreen flag and a positive threshold gate skipping. The velocity argument is
-    /// not compared with the threshold. A skip of two pages needs at least two pages left in that
-    /// direction.
+    /// Skipping needs the skipScreen flag, a positive threshold and a swipe longer than that
+    /// threshold. A skip of two pages needs at least two pages left in that direction.
     /// </summary>
     private bool CanSkipScreen(float velocity, bool increase)
     {
-        if (!skipScreen || skipScreenVelocityThreshold <= 0)
+        if (!skipScreen || skipScreenVelocityThreshold <= 0 || velocity <= skipScreenVelocityThreshold)
             return false;
 
         return (increase) ? selectedPage < screenCount - 2 : selectedPage > 1;

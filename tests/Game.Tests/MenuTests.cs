@@ -300,6 +300,14 @@ public class MenuTests {
 				menu.OnPointerClick(new PointerEventData(EventSystem.current) { position = new Vector2(972, 816) });
 			});
 			Assert.Equal(1, menu.selectedPage);
+
+			// With page skipping on, a short swipe turns one page and a long one two.
+			Engine.Run(1f);
+			menu.skipScreen = true;
+			game.Type("drag MainMenuController 700 900 550 900");
+			Assert.Equal(2, menu.selectedPage);
+			game.Type("drag MainMenuController 700 900 400 900");
+			Assert.Equal(4, menu.selectedPage);
 			Assert.Empty(Engine.Errors);
 		}
 	}
