@@ -495,8 +495,8 @@ public class MainMenuController : MonoBehaviour, IDragHandler, IBeginDragHandler
             }
             else if (i == 4)
             {
-                orderedSpawnedCharacters[i].Item2.transform.localPosition = characterPositions[0].localPosition;
-                orderedSpawnedCharacters[i].Item2.transform.localScale = characterPositions[0].localScale;
+                orderedSpawnedCharacters[i].Item2.transform.localPosition = characterPositions[4].localPosition;
+                orderedSpawnedCharacters[i].Item2.transform.localScale = characterPositions[4].localScale;
             }
             else if (i == 2)
             {

@@ -316,6 +316,14 @@ public class MenuTests {
 	public void ADragTwoPagesBackLeavesFiveChefsInTheCarousel() {
 		using (GameRun game = new GameRun()) {
 			MainMenuController menu = MainMenuController.instance;
+			// Held past half a page on, the right-most chef stays at the right end.
+			Engine.Do(() => {
+				PointerEventData data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left, position = new Vector2(800, 900) };
+				menu.OnBeginDrag(data);
+				data.position = new Vector2(280, 900);
+				menu.OnDrag(data);
+			});
+			Assert.Contains(Enumerable.Range(0, menu.chefsContainer.childCount), i => menu.chefsContainer.GetChild(i).localPosition == menu.characterPositions[4].localPosition);
 			game.Type("drag MainMenuController 400 900 700 900");
 			// A second swipe while the first one still slides, held two pages on.
 			Engine.Do(() => {
