@@ -207,9 +207,9 @@ public class DebugMenu : MonoBehaviour {
 		currentWindowNumber = GUI.TextField (new Rect (Screen.width * 0.25f, Screen.height * 0.4f, Screen.width * 0.5f, Screen.height * 0.1f), currentWindowNumber);
 		if (GUI.Button (new Rect (new Rect (Screen.width * 0.25f, Screen.height * 0.5f, Screen.width * 0.25f, Screen.height * 0.1f)), "OK", DebugSection.GetDefaultStyle())) {
 			int selectedNumber = 0;
-			// The callback runs only when the text parses as an int. Otherwise the prompt stays
-			// open, and Cancel closes it without calling back.
-			if (int.TryParse (currentWindowNumber, out selectedNumber)) {
+			// The callback runs only when the text parses as an int within the prompt's minimum
+			// and maximum. Otherwise the prompt stays open, and Cancel closes it without calling back.
+			if (int.TryParse (currentWindowNumber, out selectedNumber) && selectedNumber >= numberWindowMin && selectedNumber <= numberWindowMax) {
 				onNumberWindow = false;
 				numberWindowAction.Invoke (selectedNumber);
 			}
