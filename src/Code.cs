@@ -15,8 +15,8 @@ public class Code : MonoBehaviour
     public Color text1,text2,text3;
 	
 	/// <summary>
-	/// Outside taps are ignored until this reaches zero; it only counts down in Update, so only
-	/// while the dialog is active.
+	/// Outside taps are ignored until this reaches zero; it is reset each time the dialog opens and
+	/// only counts down in Update, so only while the dialog is active.
 	/// </summary>
 	private float closeCooldown = 1;
 
@@ -45,6 +45,7 @@ public class Code : MonoBehaviour
     {
 	    // The most recently enabled dialog becomes the instance.
 	    instance = this;
+	    closeCooldown = 1;
 	    CodeStats.Initialize();
         field.text = string.Empty;
         message.text = string.Empty;
