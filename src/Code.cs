@@ -85,7 +85,7 @@ public class Code : MonoBehaviour
         // Trimming and upper-casing make surrounding spaces and letter case irrelevant to the
         // redeemed code.
         text = text.Trim();
-        text = text.ToUpper();
+        text = text.ToUpperInvariant();
         CodeStats.Redeem(text);
     }
 
