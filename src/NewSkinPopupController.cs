@@ -126,10 +126,12 @@ public class NewSkinPopupController : UI_Backable {
     System.Action endAction;
 
     /// <summary>
-    /// Unlike PrepareForSkin, this does not register with the back stack or reset startAnim and
-    /// avoidBackground, so values from an earlier skin popup persist into Close.
+    /// Unlike PrepareForSkin, this does not register with the back stack. It clears startAnim and
+    /// avoidBackground, so Close does not repeat what an earlier skin popup asked for.
     /// </summary>
     public void PrepareForChef(int nindex, System.Action _endAction = null) {
+        startAnim = false;
+        avoidBackground = false;
         skin = false;
         ConfetiController.instance.Play();
         actualIndex = nindex;
