@@ -193,7 +193,7 @@ public class NewSkinPopupController : UI_Backable {
         if (skin) {
             // Rate-us is offered only after enough chests (1 for panel 0, 2 for panel B), if
             // allowed and not yet shown, and never for skins 40, 41 and 42.
-            if (GeneralStats.claimedChests.content >= (GeneralStats.rateUsPopupPanel.content == 0 ? 1 : 2) && GeneralStats.showRateUs.content && !GeneralStats.rateUsShowed.content && actualIndex != 40 && actualIndex != 41 && actualIndex != 42) {
+            if (GeneralStats.claimedChests.content >= (p == 0 ? 1 : 2) && GeneralStats.showRateUs.content && !GeneralStats.rateUsShowed.content && actualIndex != 40 && actualIndex != 41 && actualIndex != 42) {
                 if (StoreController.instance == null || !StoreController.instance.gameObject.activeSelf) {
                     // Skipped when a start animation follows, so the rate popup does not overlap
                     // it.
@@ -201,7 +201,7 @@ public class NewSkinPopupController : UI_Backable {
                         SkinsController.instance.rateUsPopup.Prepare(true, "newSkin");
 
                         GeneralStats.rateUsPopupShowed.SetValue(GeneralStats.rateUsPopupShowed.content + 1);
-                        if (GeneralStats.rateUsPopupState.content == 1) StaticAnalytics_GameAnalytics.SendGameAnalytics("RatePopup:Visto" + (GeneralStats.rateUsPopupPanel.content == 0 ? "A" : "B"), GeneralStats.rateUsPopupShowed.content);
+                        if (GeneralStats.rateUsPopupState.content == 1) StaticAnalytics_GameAnalytics.SendGameAnalytics("RatePopup:Visto" + (p == 0 ? "A" : "B"), GeneralStats.rateUsPopupShowed.content);
                     }
                 }
             }
