@@ -82,10 +82,7 @@ public static class StaticAnalytics
 
             initialized = true;
 
-            // The timer is set before ReturnedApplication so the first call does not count a false
-            // gap.
-            timerSession.SetValue(Tools.NowSeconds(), false);
-
+            // The saved timer still holds the last pause, so a start long after it begins a new session.
             ReturnedApplication();
         }
     }

@@ -312,27 +312,25 @@ public class ServicesTests {
 			Engine.Do(() => MelvovexAudio.WEvent("tick"));
 			Assert.False(looping.enabled);
 
-			// The first start counts no session (its timer is set before the check); a pause over five
-			// minutes starts one, and each later one reports the last one's length.
+			// The first start is the first session; a pause over five minutes starts the next one
+			// and reports the last one's length.
 			PrefLong timer = (PrefLong)typeof(StaticAnalytics).GetField("timerSession", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 			Action<long> awayFor = seconds => {
 				game.Type("focus off");
 				Engine.Do(() => timer.SetValue(Tools.NowSeconds() - seconds, false));
 				game.Type("focus on");
 			};
-			Assert.Equal(0, StaticAnalytics.total_sessions.content);
+			Assert.Equal(1, StaticAnalytics.total_sessions.content);
+			Assert.DoesNotContain(GameAnalytics.Events, e => e.StartsWith("design Session "));
 			game.Press(() => GameControl.instance.Store());
 			game.Press(() => StoreController.instance.PackB());
 			Assert.Equal(50, StaticAnalytics.session_coins.content);
 			awayFor(300);
-			Assert.Equal(0, StaticAnalytics.total_sessions.content);
+			Assert.Equal(1, StaticAnalytics.total_sessions.content);
 			Assert.Equal(50, StaticAnalytics.session_coins.content);
 			awayFor(301);
-			Assert.Equal(1, StaticAnalytics.total_sessions.content);
-			Assert.Equal(0, StaticAnalytics.session_coins.content);
-			Assert.DoesNotContain(GameAnalytics.Events, e => e.StartsWith("design Session "));
-			awayFor(301);
 			Assert.Equal(2, StaticAnalytics.total_sessions.content);
+			Assert.Equal(0, StaticAnalytics.session_coins.content);
 			Assert.Contains(GameAnalytics.Events, e => e.StartsWith("design Session "));
 
 			// Consent: the same answer again sends nothing; a minor never counts as consenting.
@@ -347,6 +345,15 @@ public class ServicesTests {
 			// An unknown trigger is only logged.
 			Engine.Do(() => MelvovexAudio.WEvent("nope"));
 			Assert.Equal(new[] { "[WOLOAUDIO] Unrecognized trigger: nope" }, Engine.Errors);
+
+			// A start over five minutes after the game was left also starts a session and reports the last one.
+			game.Type("focus off");
+			Engine.Do(() => timer.SetValue(Tools.NowSeconds() - 301, false));
+			Engine.Frame();
+			using (GameRun again = new GameRun(game.Data)) {
+				Assert.Equal(3, StaticAnalytics.total_sessions.content);
+				Assert.Contains(GameAnalytics.Events, e => e.StartsWith("design Session "));
+			}
 		}
 	}
 }
