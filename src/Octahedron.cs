@@ -281,7 +281,7 @@ public static class Octahedron
 
 			CheckDelayed();
 
-			actionEndTemp												= _action;
+			actionEndTemp												+= _action;
 
 			if (GCenter.id != gc_id.content && ValidID(GCenter.id) && !ValidID(gc_id.content) && realtimeSinceStartup - lastTime < interTime - 10f)
 			{

@@ -69,9 +69,13 @@ public class CloudTests {
 			string save = "/users/" + Octahedron.id.content + "/" + Octahedron.game + "/";
 			FirebaseDatabase.DefaultInstance.RootReference.UpdateChildrenAsync(new Dictionary<string, object> {
 				{ save + "coins", coins + 500 }, { save + "options_music", false }, { save + "saveCountServer", 40 } });
-			game.Press(() => Octahedron.Check(true));
+			// A check without a callback meanwhile (as on connecting) leaves the first one's to be told.
+			bool told = false;
+			game.Press(() => Octahedron.Check(true, success => told = success));
+			game.Press(() => Octahedron.Check());
 			Engine.Run(0.5f);
 			Assert.NotNull(Octahedron.delayedResult);
+			Assert.True(told);
 			Assert.Equal(coins, GeneralStats.coins.content);
 			game.Press(() => Cooking.instance.Leave());
 			Engine.Run(0.5f);
