@@ -358,7 +358,7 @@ public static class Octahedron
 			{
 				FirebaseDatabase.DefaultInstance.GetReference("references").Child(GCenter.id).GetValueAsync().ContinueWith(task =>
 				{
-					if (task.IsCompleted)
+					if (task.IsCompleted && !task.IsFaulted && !task.IsCanceled)
 					{
 					    bool dr												= false;
 
@@ -422,7 +422,7 @@ public static class Octahedron
 		{
 			FirebaseDatabase.DefaultInstance.GetReference("users").Child(id.content).Child("devices").GetValueAsync().ContinueWith(task =>
 			{
-				if (task.IsCompleted)
+				if (task.IsCompleted && !task.IsFaulted && !task.IsCanceled)
 				{
 					bool dr												= false;
 					DataSnapshot er										= task.Result;
@@ -730,7 +730,7 @@ public static class Octahedron
 		{
 			FirebaseDatabase.DefaultInstance.GetReference("users").Child(id.content).Child(game).Child("saveCountServer").GetValueAsync().ContinueWith(task =>
 			{
-				if(task.IsCompleted)
+				if(task.IsCompleted && !task.IsFaulted && !task.IsCanceled)
 				{
 					int vers												= -1;
 
@@ -743,7 +743,7 @@ public static class Octahedron
 					{
 						FirebaseDatabase.DefaultInstance.GetReference("users").Child(id.content).Child(game).GetValueAsync().ContinueWith(task2 =>
 						{
-							if(task2.IsCompleted)
+							if(task2.IsCompleted && !task2.IsFaulted && !task2.IsCanceled)
 							{
 								if(allowed)
 								{
