@@ -117,7 +117,7 @@ public static class Octahedron
 			{
 				if (task.IsFaulted || task.IsCanceled)
 				{
-
+					return;
 				}
 				else
 				{
@@ -132,6 +132,10 @@ public static class Octahedron
 					_onEnded();
 				}
 			});
+		}
+		else if (string.IsNullOrEmpty(id.content) && _onEnded != null)
+		{
+			_onEnded();
 		}
 	}
 
