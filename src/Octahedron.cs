@@ -883,6 +883,8 @@ public static class Octahedron
 
 					GeneralStats.wasSailorInstalled.SetValue(true, false);
 				}
+
+				www.Dispose();
 			}
 
 		    Debug.Log("Check sailor " + hasSailor);
@@ -936,6 +938,8 @@ public static class Octahedron
 
 					GeneralStats.wasSailorInstalled.SetValue(true, false);
 				}
+
+				www.Dispose();
 			}
 
 		    Debug.Log("Check sailor " + hasSailor);
@@ -989,6 +993,8 @@ public static class Octahedron
 
 					GeneralStats.wasHopInstalled.SetValue(true, false);
 				}
+
+				www.Dispose();
 			}
 
 		    Coroutiner.Instance.StartCoroutine(CheckHappyHop2(_endAction));
@@ -1040,6 +1046,8 @@ public static class Octahedron
 
 					GeneralStats.wasHopInstalled.SetValue(true, false);
 				}
+
+				www.Dispose();
 			}
 
 			if (_endAction != null)

@@ -120,6 +120,9 @@ namespace Belnoren
                     _onSuccess(www.text);
             }
 
+            if (!failed)
+                www.Dispose();
+
             if (_onEnd != null)
                 _onEnd(!failed);
         }
