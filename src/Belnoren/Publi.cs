@@ -203,6 +203,9 @@ namespace Belnoren
             else
             {
                 DoEndLight();
+
+                // A reward reported after the close then runs only the success action.
+                closeAction = null;
             }
         }
 
