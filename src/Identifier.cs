@@ -12,6 +12,10 @@ public static class Identifier {
 			AndroidJavaObject contentResolver = currentActivity.Call<AndroidJavaObject>("getContentResolver");
 			AndroidJavaClass secure = new AndroidJavaClass("android.provider.Settings$Secure");
 			string deviceId = secure.CallStatic<string>("getString", contentResolver, "android_id");
+			up.Dispose();
+			currentActivity.Dispose();
+			contentResolver.Dispose();
+			secure.Dispose();
 			return deviceId;
 		}
 	}
