@@ -308,8 +308,9 @@ public static class SocialManager {
 		AndroidJavaObject intent = null;
 		AndroidJavaClass intentClass = new AndroidJavaClass ("android.content.Intent");		
 		AndroidJavaClass uriClass = new AndroidJavaClass ("android.net.Uri");		
+		AndroidJavaObject newURI = null;
 		try {
-			AndroidJavaObject newURI = uriClass.CallStatic<AndroidJavaObject> ("parse", uri);
+			newURI = uriClass.CallStatic<AndroidJavaObject> ("parse", uri);
 			// getLaunchIntentForPackage returns null when the package is missing. The next call
 			// then throws, and the catch treats that as "not found".
 			intent = packageManager.Call<AndroidJavaObject> ("getLaunchIntentForPackage", appPkg);
@@ -327,7 +328,7 @@ public static class SocialManager {
 			currentActivity.Call ("startActivity", intent);
 		}
 
-		// Releases the Java references. intentClass, uriClass and newURI are not disposed here.
+		// Releases the Java references.
 		if (unityPlayer != null)
 			unityPlayer.Dispose ();		
 		if (currentActivity != null)
@@ -336,6 +337,10 @@ public static class SocialManager {
 			packageManager.Dispose ();		
 		if (intent != null)
 			intent.Dispose ();		
+		if (newURI != null)
+			newURI.Dispose ();
+		intentClass.Dispose ();
+		uriClass.Dispose ();
 
 
 		return !instagramNotFound;
@@ -356,8 +361,9 @@ public static class SocialManager {
 		AndroidJavaObject intent = null;
 		AndroidJavaClass intentClass = new AndroidJavaClass ("android.content.Intent");		
 		AndroidJavaClass uriClass = new AndroidJavaClass ("android.net.Uri");
+		AndroidJavaObject newURI = null;
 		try {
-			AndroidJavaObject newURI = uriClass.CallStatic<AndroidJavaObject> ("parse", uri);
+			newURI = uriClass.CallStatic<AndroidJavaObject> ("parse", uri);
 			intent = packageManager.Call<AndroidJavaObject> ("getLaunchIntentForPackage", appPkg);
 			intent.Call<AndroidJavaObject> ("setAction", intentClass.GetStatic<string> ("ACTION_VIEW"));
 			intent.Call<AndroidJavaObject> ("setData", newURI);
@@ -381,6 +387,10 @@ public static class SocialManager {
 			packageManager.Dispose ();		
 		if (intent != null)
 			intent.Dispose ();		
+		if (newURI != null)
+			newURI.Dispose ();
+		intentClass.Dispose ();
+		uriClass.Dispose ();
 
 
 		return !instagramNotFound;
