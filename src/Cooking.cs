@@ -83,7 +83,7 @@ public class Cooking : MonoBehaviour {
 	public IngameCoinsController ingameCoinsController;
 	public Transform clientCoinsAnimPos;
 	public Transform burguerContainer;
-	public ShakeAdditionController shakeAdittion;
+	public ShakeAdditionController shakeAddition;
 	public ParticleSystem estellitas;
 	public ParticleSystem.EmissionModule estellitasEm;
 	public GameObject[] colorHelpObjects;
@@ -111,9 +111,9 @@ public class Cooking : MonoBehaviour {
 	private int tutorialSequenceIndex;
 	private List<IngredientInstance> spawnedIngredients = new List<IngredientInstance>();
 	public Transform comboDisplayerContainer;
-	private float onFireDiplayTimeDef;
-	public float onFireDiplayTime = 0.5f;
-	private float onFireDiplayTimer = -1f;
+	private float onFireDisplayTimeDef;
+	public float onFireDisplayTime = 0.5f;
+	private float onFireDisplayTimer = -1f;
 	public Transform burguerEndPos;
 	public Transform extraEndPos;
 	public Transform shakeEndPos;
@@ -173,13 +173,13 @@ public class Cooking : MonoBehaviour {
 			return shakeBaseTime_p.content; 
 		}
 	}
-		private ServerFloat secondsToppingk_p;
+		private ServerFloat secondsTopping_p;
 	public float secondsTopping {
 		get {
-			if( secondsToppingk_p == null) {
-				secondsToppingk_p = ServerConfigs.GetVar("server_secondsToppingk_p", 0.35f);
+			if( secondsTopping_p == null) {
+				secondsTopping_p = ServerConfigs.GetVar("server_secondsToppingk_p", 0.35f);
 			}
-			return secondsToppingk_p.content; 
+			return secondsTopping_p.content; 
 		}
 	}
 		private ServerFloat secondsExtra_p;
@@ -513,7 +513,7 @@ public class Cooking : MonoBehaviour {
 		burguerCheck.SetActive(false);
 		extraCheck.SetActive(false);
 		batidoCheck.SetActive(false);
-		shakeAdittion.ResetPanel();
+		shakeAddition.ResetPanel();
 		clientTimeBar.color = clientTimeBarColors[0];
 		endedOrder = false;
 		// Burger layers the player stacked for the last order are destroyed here. ChooseIngredient
@@ -522,11 +522,11 @@ public class Cooking : MonoBehaviour {
 			Destroy(ingredient.gameObject);
 		}
 		spawnedIngredientsIngame.Clear();
-		bool colorUnlocked = false;
+		bool easyOrder = false;
 		interfaceShake.Reset();
-		bool differentColors = true;
-		bool differentChain = true;
-		bool differentExtra = true;
+		bool sameShake = true;
+		bool sameBurguer = true;
+		bool sameExtra = true;
 		Order newOrder = null;
 		Order tutorialOrder = CheckForTutorialOrder();
 		if (tutorialOrder != null) {
@@ -535,9 +535,9 @@ public class Cooking : MonoBehaviour {
 		// A tutorial order skips this loop entirely. Otherwise the loop keeps generating random
 		// orders while the new one repeats the previous one. It counts as a repeat when the burger
 		// stack is identical, the shake uses the same colours in any order, the topping and syrup
-		// flags match, and the extra is the same. When there is no previous order, differentChain
+		// flags match, and the extra is the same. When there is no previous order, sameBurguer
 		// is false, so one pass always suffices.
-		while (tutorialOrder == null && (differentColors && differentChain && differentExtra)) {
+		while (tutorialOrder == null && (sameShake && sameBurguer && sameExtra)) {
 			newOrder = new Order();
 			this.actualOrder = newOrder;
 			newOrder.totalClientTime = orderBaseTime;
@@ -548,9 +548,9 @@ public class Cooking : MonoBehaviour {
 			// defaults and three normal orders in a row, the threshold is 0.25 + 0.15 * 3 = 0.7. A
 			// timed-out client sets forceEasyOrder, which makes the next order easy
 			// unconditionally.
-			colorUnlocked = forceEasyOrder || randomNumber < easyOrderBaseProbability + easyOrderAddedProbability * normalOrdersRow;
-			GameControl.instance.log += "Pedido facil: " + colorUnlocked + " easyOrderBaseProbability(" + easyOrderBaseProbability +") + easyOrderAddedProbability(" + easyOrderAddedProbability + ") * normales consecutivas(" + normalOrdersRow + ") es menor que (" + randomNumber + ")\n\n";
-			if (!colorUnlocked) {
+			easyOrder = forceEasyOrder || randomNumber < easyOrderBaseProbability + easyOrderAddedProbability * normalOrdersRow;
+			GameControl.instance.log += "Pedido facil: " + easyOrder + " easyOrderBaseProbability(" + easyOrderBaseProbability +") + easyOrderAddedProbability(" + easyOrderAddedProbability + ") * normales consecutivas(" + normalOrdersRow + ") es menor que (" + randomNumber + ")\n\n";
+			if (!easyOrder) {
 				// The integer overload of Random.Range excludes its upper bound, hence the + 1.
 				// With the defaults at round 4, the range is round(3 + 0.7*4) = 6 up to round(5 +
 				// 0.65*4) = 8, inclusive.
@@ -582,35 +582,34 @@ public class Cooking : MonoBehaviour {
 			remainderList.Add(newOrder.color2);
 			remainderList.Add(newOrder.color3);
 			remainderList.Add(newOrder.color4);
-			// differentChain is reused here to mean "same burger as the previous order". Despite
-			// its name, true means the stacks match, and the loop only repeats while every one of
-			// the three flags is true.
-			differentChain = orders.Count > 0 && orders[orders.Count - 1].burguerSequence.Count == newOrder.burguerSequence.Count;
-			for (int i = 0; differentChain && i < orders[orders.Count - 1].burguerSequence.Count; i++) {
+			// sameBurguer is true when the burger stacks match, and the loop only repeats while
+			// every one of the three flags is true.
+			sameBurguer = orders.Count > 0 && orders[orders.Count - 1].burguerSequence.Count == newOrder.burguerSequence.Count;
+			for (int i = 0; sameBurguer && i < orders[orders.Count - 1].burguerSequence.Count; i++) {
 				if (orders[orders.Count - 1].burguerSequence[i] != newOrder.burguerSequence[i]) {
-					differentChain = false;
+					sameBurguer = false;
 				}
 			}
-			if (differentChain) {
+			if (sameBurguer) {
 				// This compares colours as a multiset. Each matched colour is removed, so a
 				// duplicate in the previous order needs its own copy in the new one. Unused slots
 				// are -1 on both sides and match each other.
-				differentColors = remainderList.Contains(orders[orders.Count - 1].color1);
+				sameShake = remainderList.Contains(orders[orders.Count - 1].color1);
 				remainderList.Remove(orders[orders.Count - 1].color1);
-				differentColors = differentColors && remainderList.Contains(orders[orders.Count - 1].color2);
+				sameShake = sameShake && remainderList.Contains(orders[orders.Count - 1].color2);
 				remainderList.Remove(orders[orders.Count - 1].color2);
-				differentColors = differentColors && remainderList.Contains(orders[orders.Count - 1].color3);
+				sameShake = sameShake && remainderList.Contains(orders[orders.Count - 1].color3);
 				remainderList.Remove(orders[orders.Count - 1].color3);
-				differentColors = differentColors && remainderList.Contains(orders[orders.Count - 1].color4);
-				differentColors = differentColors && newOrder.toppingAdded == orders[orders.Count - 1].toppingAdded && newOrder.siropeAdded == orders[orders.Count - 1].siropeAdded;
-				differentExtra = orders[orders.Count - 1].extraAdded == newOrder.extraAdded;
+				sameShake = sameShake && remainderList.Contains(orders[orders.Count - 1].color4);
+				sameShake = sameShake && newOrder.toppingAdded == orders[orders.Count - 1].toppingAdded && newOrder.siropeAdded == orders[orders.Count - 1].siropeAdded;
+				sameExtra = orders[orders.Count - 1].extraAdded == newOrder.extraAdded;
 				GameControl.instance.log += "RESET~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~ \n\n";
 			}
 		}
 		// The order is recorded before the UI is built. The on-fire checks in Tap and CheckEnd
 		// treat the last list entry as the current order and look back from Count - 2.
 		orders.Add(newOrder);
-		if (!colorUnlocked) {
+		if (!easyOrder) {
 			// This streak counter feeds the easy-order probability above, and any easy order
 			// resets it.
 			normalOrdersRow++;
@@ -713,27 +712,27 @@ public class Cooking : MonoBehaviour {
 			float lowerColorWeights = 1f;
 			float toppingProbability = 1f;
 			float sirupProbability = 1f;
-			int tutorialStatus = QuestController.instance.ActiveShakeQuest();
+			int activeShakeQuest = QuestController.instance.ActiveShakeQuest();
 			// Each colour's weight rises to 5 when a shake using it has just been unlocked (state
 			// 2) or the active shake quest needs it. That steers fresh orders toward newly
 			// unlocked recipes.
 			if (GeneralStats.unlockedShakeState.prefs[1].content == 2 || GeneralStats.unlockedShakeState.prefs[3].content == 2 || GeneralStats.unlockedShakeState.prefs[4].content == 2 || GeneralStats.unlockedShakeState.prefs[5].content == 2 || GeneralStats.unlockedShakeState.prefs[8].content == 2 || GeneralStats.unlockedShakeState.prefs[10].content == 2 || GeneralStats.unlockedShakeState.prefs[11].content == 2 ||
-			    tutorialStatus == 0 || tutorialStatus == 3 || tutorialStatus == 5 || tutorialStatus == 6 || tutorialStatus == 7 || tutorialStatus == 10 || tutorialStatus == 12 || tutorialStatus == 13) {
+			    activeShakeQuest == 0 || activeShakeQuest == 3 || activeShakeQuest == 5 || activeShakeQuest == 6 || activeShakeQuest == 7 || activeShakeQuest == 10 || activeShakeQuest == 12 || activeShakeQuest == 13) {
 				colorWeights[0] = 5f;
 				lowerColorWeights = 5f;
 			}
 			if (GeneralStats.unlockedShakeState.prefs[2].content == 2 || GeneralStats.unlockedShakeState.prefs[3].content == 2 || GeneralStats.unlockedShakeState.prefs[4].content == 2 || GeneralStats.unlockedShakeState.prefs[7].content == 2 || GeneralStats.unlockedShakeState.prefs[9].content == 2 || GeneralStats.unlockedShakeState.prefs[10].content == 2 || GeneralStats.unlockedShakeState.prefs[11].content == 2 ||
-			    tutorialStatus == 2 || tutorialStatus == 4 || tutorialStatus == 5 || tutorialStatus == 6 || tutorialStatus == 9 || tutorialStatus == 11 || tutorialStatus == 12 || tutorialStatus == 13) {
+			    activeShakeQuest == 2 || activeShakeQuest == 4 || activeShakeQuest == 5 || activeShakeQuest == 6 || activeShakeQuest == 9 || activeShakeQuest == 11 || activeShakeQuest == 12 || activeShakeQuest == 13) {
 				colorWeights[1] = 5f;
 				lowerColorWeights = 5f;
 			}
 			if (GeneralStats.unlockedShakeState.prefs[2].content == 2 || GeneralStats.unlockedShakeState.prefs[1].content == 2 || GeneralStats.unlockedShakeState.prefs[4].content == 2 || GeneralStats.unlockedShakeState.prefs[6].content == 2 || GeneralStats.unlockedShakeState.prefs[9].content == 2 || GeneralStats.unlockedShakeState.prefs[8].content == 2 || GeneralStats.unlockedShakeState.prefs[11].content == 2 ||
-			    tutorialStatus == 1 || tutorialStatus == 3 || tutorialStatus == 4 || tutorialStatus == 6 || tutorialStatus == 8 || tutorialStatus == 10 || tutorialStatus == 11 || tutorialStatus == 13) {
+			    activeShakeQuest == 1 || activeShakeQuest == 3 || activeShakeQuest == 4 || activeShakeQuest == 6 || activeShakeQuest == 8 || activeShakeQuest == 10 || activeShakeQuest == 11 || activeShakeQuest == 13) {
 				colorWeights[2] = 5f;
 				lowerColorWeights = 5f;
 			}
 			if (GeneralStats.unlockedShakeState.prefs[5].content == 2 || GeneralStats.unlockedShakeState.prefs[7].content == 2 || GeneralStats.unlockedShakeState.prefs[0].content == 2 || GeneralStats.unlockedShakeState.prefs[6].content == 2 || GeneralStats.unlockedShakeState.prefs[10].content == 2 ||  GeneralStats.unlockedShakeState.prefs[2].content == 2 || GeneralStats.unlockedShakeState.prefs[1].content == 2 || GeneralStats.unlockedShakeState.prefs[11].content == 2 ||
-			    tutorialStatus == 7 || tutorialStatus == 8 || tutorialStatus == 9 || tutorialStatus == 10 || tutorialStatus == 11 || tutorialStatus == 12 || tutorialStatus == 13 || tutorialStatus == 14) {
+			    activeShakeQuest == 7 || activeShakeQuest == 8 || activeShakeQuest == 9 || activeShakeQuest == 10 || activeShakeQuest == 11 || activeShakeQuest == 12 || activeShakeQuest == 13 || activeShakeQuest == 14) {
 				colorWeights[3] = 5f;
 				lowerColorWeights = 5f;
 			}
@@ -789,24 +788,24 @@ public class Cooking : MonoBehaviour {
 							// A step gets weight Length + 2 when a recently unlocked recipe or the
 							// active quest needs that many colours. Indexes beyond Length are
 							// skipped by the bounds checks.
-							if (GeneralStats.unlockedShakeState.prefs[0].content == 2 || tutorialStatus == 14 || tutorialStatus == 0 || tutorialStatus == 1 || tutorialStatus == 2) {
+							if (GeneralStats.unlockedShakeState.prefs[0].content == 2 || activeShakeQuest == 14 || activeShakeQuest == 0 || activeShakeQuest == 1 || activeShakeQuest == 2) {
 								if (shakeProbability.Length > 0) {
 									shakeProbability[0] = shakeProbability.Length + 2;
 								}
 							}
 							if (GeneralStats.unlockedShakeState.prefs[5].content == 2 || GeneralStats.unlockedShakeState.prefs[6].content == 2 || GeneralStats.unlockedShakeState.prefs[7].content == 2 || GeneralStats.unlockedShakeState.prefs[1].content == 2 || GeneralStats.unlockedShakeState.prefs[3].content == 2 || GeneralStats.unlockedShakeState.prefs[2].content == 2
-								   || tutorialStatus == 3 || tutorialStatus == 4 || tutorialStatus == 5 || tutorialStatus == 7 || tutorialStatus == 8 || tutorialStatus == 9) {
+								   || activeShakeQuest == 3 || activeShakeQuest == 4 || activeShakeQuest == 5 || activeShakeQuest == 7 || activeShakeQuest == 8 || activeShakeQuest == 9) {
 								if (shakeProbability.Length > 1) {
 									shakeProbability[1] = shakeProbability.Length + 2;
 								}
 							}
 							if (GeneralStats.unlockedShakeState.prefs[4].content == 2 || GeneralStats.unlockedShakeState.prefs[8].content == 2 || GeneralStats.unlockedShakeState.prefs[3].content == 2 || GeneralStats.unlockedShakeState.prefs[9].content == 2 
-								|| tutorialStatus == 6 || tutorialStatus == 10 || tutorialStatus == 11 || tutorialStatus == 12) {
+								|| activeShakeQuest == 6 || activeShakeQuest == 10 || activeShakeQuest == 11 || activeShakeQuest == 12) {
 								if (shakeProbability.Length > 2) {
 									shakeProbability[2] = shakeProbability.Length + 2;
 								}
 							}
-							if (GeneralStats.unlockedShakeState.prefs[11].content == 2 || tutorialStatus == 13) {
+							if (GeneralStats.unlockedShakeState.prefs[11].content == 2 || activeShakeQuest == 13) {
 								if (shakeProbability.Length > 3) {
 									shakeProbability[3] = shakeProbability.Length + 2;
 								}
@@ -898,16 +897,16 @@ public class Cooking : MonoBehaviour {
 		newOrder.extraAdded = -1;
 		newOrder.extraDone = false;
 		if (extraIngredients > 0) {
-			float colorProbability = 1f;
+			float nuggetsProbability = 1f;
 			float fritasProbability = 1f;
-			float calabazuelaProbabilty = 1f;
+			float calabazuelaProbability = 1f;
 			if (GeneralStats.unlockedZoneIngredients[GeneralStats.actualScenario.content].prefs[5].content == 2) {
-				colorProbability = 2f;
+				nuggetsProbability = 2f;
 			}
 			if (GeneralStats.unlockedZoneIngredients[GeneralStats.actualScenario.content].prefs[6].content == 2) {
-				calabazuelaProbabilty = 2f;
+				calabazuelaProbability = 2f;
 			}
-			newOrder.extraAdded = GameControl.GiveMeANumber(0,2,new HashSet<int>(ExtrasExcluded()), colorProbability,fritasProbability,calabazuelaProbabilty);
+			newOrder.extraAdded = GameControl.GiveMeANumber(0,2,new HashSet<int>(ExtrasExcluded()), nuggetsProbability,fritasProbability,calabazuelaProbability);
 			newOrder.extraDone = false;
 			newOrder.totalClientTime += secondsExtra;
 			GameControl.instance.log += "tiempo de cliente (" + newOrder.totalClientTime + ") : total + secondsExtra(" + secondsExtra + ")";
@@ -1494,7 +1493,7 @@ public class Cooking : MonoBehaviour {
 				this.tutorialSequenceIndex = 0;
 				this.tutorialLimits.Add(this.milkButtonLimit);
 				this.tutorialSequence.Add("Color" + 3);
-				this.shakeAdittion.PrepareFor(new int[]{3, -1, -1, -1}, false, false);
+				this.shakeAddition.PrepareFor(new int[]{3, -1, -1, -1}, false, false);
 				this.tutorialsCompleted.Add(new Tuple<string, int>("Tutorial:batido_blanco",(int)StaticAnalytics.GetTime()));
 			}
 			if (batidoTutorialIndex == 1) {
@@ -1512,7 +1511,7 @@ public class Cooking : MonoBehaviour {
 				this.tutorialSequence.Add("Color" + 0);
 				this.tutorialLimits.Add(this.colorButtonsLimit[2]);
 				this.tutorialSequence.Add("Color" + 2);
-				this.shakeAdittion.PrepareFor(new int[]{0,2, -1, -1}, false, false);
+				this.shakeAddition.PrepareFor(new int[]{0,2, -1, -1}, false, false);
 				this.tutorialsCompleted.Add(new Tuple<string, int>("Tutorial:batido_naranja",(int)StaticAnalytics.GetTime()));
 			}
 			if (batidoTutorialIndex == 2) {
@@ -1530,7 +1529,7 @@ public class Cooking : MonoBehaviour {
 				this.tutorialSequence.Add("Color" + 1);
 				this.tutorialLimits.Add(this.colorButtonsLimit[2]);
 				this.tutorialSequence.Add("Color" + 2);
-				this.shakeAdittion.PrepareFor(new int[]{1,2, -1, -1}, false, false);
+				this.shakeAddition.PrepareFor(new int[]{1,2, -1, -1}, false, false);
 				this.tutorialsCompleted.Add(new Tuple<string, int>("Tutorial:batido_verde",(int)StaticAnalytics.GetTime()));
 			}
 			if (batidoTutorialIndex == 3) {
@@ -1548,7 +1547,7 @@ public class Cooking : MonoBehaviour {
 				this.tutorialSequence.Add("Color" + 0);
 				this.tutorialLimits.Add(this.colorButtonsLimit[1]);
 				this.tutorialSequence.Add("Color" + 1);
-				this.shakeAdittion.PrepareFor(new int[]{0,1, -1, -1}, false, false);
+				this.shakeAddition.PrepareFor(new int[]{0,1, -1, -1}, false, false);
 				this.tutorialsCompleted.Add(new Tuple<string, int>("Tutorial:batido_violeta",(int)StaticAnalytics.GetTime()));
 			}
 			if (batidoTutorialIndex == 5) {
@@ -1566,7 +1565,7 @@ public class Cooking : MonoBehaviour {
 				this.tutorialSequence.Add("Color" + 0);
 				this.tutorialLimits.Add(this.milkButtonLimit);
 				this.tutorialSequence.Add("Color" + 3);
-				this.shakeAdittion.PrepareFor(new int[]{0,3, -1, -1}, false, false);
+				this.shakeAddition.PrepareFor(new int[]{0,3, -1, -1}, false, false);
 				this.tutorialsCompleted.Add(new Tuple<string, int>("Tutorial:batido_rojomilkshake",(int)StaticAnalytics.GetTime()));
 			}
 			if (batidoTutorialIndex == 6) {
@@ -1584,7 +1583,7 @@ public class Cooking : MonoBehaviour {
 				this.tutorialSequence.Add("Color" + 2);
 				this.tutorialLimits.Add(this.milkButtonLimit);
 				this.tutorialSequence.Add("Color" + 3);
-				this.shakeAdittion.PrepareFor(new int[]{2,3, -1, -1}, false, false);
+				this.shakeAddition.PrepareFor(new int[]{2,3, -1, -1}, false, false);
 				this.tutorialsCompleted.Add(new Tuple<string, int>("Tutorial:batido_amarillomilkshake",(int)StaticAnalytics.GetTime()));
 			}
 			if (batidoTutorialIndex == 7) {
@@ -1602,7 +1601,7 @@ public class Cooking : MonoBehaviour {
 				this.tutorialSequence.Add("Color" + 1);
 				this.tutorialLimits.Add(this.milkButtonLimit);
 				this.tutorialSequence.Add("Color" + 3);
-				this.shakeAdittion.PrepareFor(new int[]{1,3, -1, -1}, false, false);
+				this.shakeAddition.PrepareFor(new int[]{1,3, -1, -1}, false, false);
 				this.tutorialsCompleted.Add(new Tuple<string, int>("Tutorial:batido_azulmilkshake",(int)StaticAnalytics.GetTime()));
 			}
 			if (batidoTutorialIndex == 8) {
@@ -1623,7 +1622,7 @@ public class Cooking : MonoBehaviour {
 				this.tutorialSequence.Add("Color" + 2);
 				this.tutorialLimits.Add(this.milkButtonLimit);
 				this.tutorialSequence.Add("Color" + 3);
-				this.shakeAdittion.PrepareFor(new int[]{0,2,3, -1}, false, false);
+				this.shakeAddition.PrepareFor(new int[]{0,2,3, -1}, false, false);
 				this.tutorialsCompleted.Add(new Tuple<string, int>("Tutorial:batido_naranjamilkshake",(int)StaticAnalytics.GetTime()));
 			}
 			if (batidoTutorialIndex == 9) {
@@ -1644,7 +1643,7 @@ public class Cooking : MonoBehaviour {
 				this.tutorialSequence.Add("Color" + 2);
 				this.tutorialLimits.Add(this.milkButtonLimit);
 				this.tutorialSequence.Add("Color" + 3);
-				this.shakeAdittion.PrepareFor(new int[]{1,2,3, -1}, false, false);
+				this.shakeAddition.PrepareFor(new int[]{1,2,3, -1}, false, false);
 				this.tutorialsCompleted.Add(new Tuple<string, int>("Tutorial:batido_verdemilkshake",(int)StaticAnalytics.GetTime()));
 			}
 			if (batidoTutorialIndex == 10) {
@@ -1665,7 +1664,7 @@ public class Cooking : MonoBehaviour {
 				this.tutorialSequence.Add("Color" + 1);
 				this.tutorialLimits.Add(this.milkButtonLimit);
 				this.tutorialSequence.Add("Color" + 3);
-				this.shakeAdittion.PrepareFor(new int[]{0,1,3, -1}, false, false);
+				this.shakeAddition.PrepareFor(new int[]{0,1,3, -1}, false, false);
 				this.tutorialsCompleted.Add(new Tuple<string, int>("Tutorial:batido_violetamilkshake",(int)StaticAnalytics.GetTime()));
 			}
 			if (batidoTutorialIndex == 4) {
@@ -1686,7 +1685,7 @@ public class Cooking : MonoBehaviour {
 				this.tutorialSequence.Add("Color" + 2);
 				this.tutorialLimits.Add(this.colorButtonsLimit[1]);
 				this.tutorialSequence.Add("Color" + 1);
-				this.shakeAdittion.PrepareFor(new int[]{0,2, 1,-1}, false, false);
+				this.shakeAddition.PrepareFor(new int[]{0,2, 1,-1}, false, false);
 				this.tutorialsCompleted.Add(new Tuple<string, int>("Tutorial:batido_marron",(int)StaticAnalytics.GetTime()));
 			}
 			if (batidoTutorialIndex == 11) {
@@ -1710,7 +1709,7 @@ public class Cooking : MonoBehaviour {
 				this.tutorialSequence.Add("Color" + 1);
 				this.tutorialLimits.Add(this.milkButtonLimit);
 				this.tutorialSequence.Add("Color" + 3);
-				this.shakeAdittion.PrepareFor(new int[]{0,2, 1, 3}, false, false);
+				this.shakeAddition.PrepareFor(new int[]{0,2, 1, 3}, false, false);
 				this.tutorialsCompleted.Add(new Tuple<string, int>("Tutorial:batido_marronmilkshake",(int)StaticAnalytics.GetTime()));
 			}
 			order.color1Done = -1;
@@ -1736,7 +1735,7 @@ public class Cooking : MonoBehaviour {
 				this.tutorialSequence.Add("Color" + 0);
 				this.tutorialLimits.Add(this.toppingButtonLimit);
 				this.tutorialSequence.Add("Topping" + 0);
-				this.shakeAdittion.PrepareFor(new int[]{0, -1, -1, -1}, true, false);
+				this.shakeAddition.PrepareFor(new int[]{0, -1, -1, -1}, true, false);
 			}
 			if (batidoTutorialIndex == 13) {
 				tutorialsDone.Add(GeneralStats.unlockedShakeState.prefs[13]);
@@ -1753,7 +1752,7 @@ public class Cooking : MonoBehaviour {
 				this.tutorialSequence.Add("Sirope" + 0);
 				this.tutorialLimits.Add(this.colorButtonsLimit[0]);
 				this.tutorialSequence.Add("Color" + 0);
-				this.shakeAdittion.PrepareFor(new int[]{0, -1, -1, -1}, false, true);
+				this.shakeAddition.PrepareFor(new int[]{0, -1, -1, -1}, false, true);
 			}
 			this.RefreshVeil();
 			return order;
@@ -1790,7 +1789,7 @@ public class Cooking : MonoBehaviour {
 		for (int i = 0; i < clientsServed.Length; i++) {
 			clientsServed[i] = 0;
 		}
-		shakeAdittion.ResetPanel();
+		shakeAddition.ResetPanel();
 		this.tutorialsDone.Clear();
 		ingameCoinsController.Initialize("InGameInterface",1);
 		GameControl.instance.timeAddedTimer = -1f;
@@ -2128,7 +2127,7 @@ public class Cooking : MonoBehaviour {
 				if (index == actualOrder.siropeAdded && actualOrder.siropeDone == -1) {
 					ingameShake.DoSirup(index);
 					actualOrder.siropeDone = index;
-					shakeAdittion.Tapped();
+					shakeAddition.Tapped();
 					Tap(true);
 					MelvovexAudio.WEvent("sirup",0,1f,1f);
 					this.shakeAnimTimer = this.ingredientAnimTime;
@@ -2164,14 +2163,14 @@ public class Cooking : MonoBehaviour {
 				// Once the burger is complete, any further burger tap counts as a miss.
 				if (!burguerCheck.activeSelf) {
 					if (actualOrder.burguerSequence.Count > 0 && actualOrder.burguerSequence[burguerSequenceIndex] == index) {
-						Ingredient ingredient2 = Instantiate(GameControl.instance.actualScenario.burguerIngredientPrefabs[actualOrder.burguerSequence[burguerSequenceIndex]]).GetComponent<Ingredient>();
-						ingredient2.transform.SetParent(burguerContainer);
-						spawnedIngredientsIngame.Add(ingredient2);
-						ingredient2.spriteRenterer.sortingOrder = burguerSequenceIndex;
+						Ingredient ingredient = Instantiate(GameControl.instance.actualScenario.burguerIngredientPrefabs[actualOrder.burguerSequence[burguerSequenceIndex]]).GetComponent<Ingredient>();
+						ingredient.transform.SetParent(burguerContainer);
+						spawnedIngredientsIngame.Add(ingredient);
+						ingredient.spriteRenterer.sortingOrder = burguerSequenceIndex;
 						if (burguerSequenceIndex == 0) {
-							ingredient2.transform.position = ingameBurguerStart.position;
+							ingredient.transform.position = ingameBurguerStart.position;
 						} else {
-							ingredient2.transform.position = spawnedIngredientsIngame[burguerSequenceIndex - 1].nextPivot.transform.position;
+							ingredient.transform.position = spawnedIngredientsIngame[burguerSequenceIndex - 1].nextPivot.transform.position;
 						}
 						burguerSequenceIndex++;
 						burguerAnimTimer = ingredientAnimTime;
@@ -2234,7 +2233,7 @@ public class Cooking : MonoBehaviour {
 				if (index == actualOrder.toppingAdded && actualOrder.toppingDone == -1 && actualOrder.color1 == actualOrder.color1Done && actualOrder.color2 == actualOrder.color2Done && actualOrder.color3 == actualOrder.color3Done && actualOrder.color4 == actualOrder.color4Done) {
 					ingameShake.DoTopping(index);
 					actualOrder.toppingDone = index;
-					shakeAdittion.Tapped();
+					shakeAddition.Tapped();
 					Tap(true);
 					MelvovexAudio.WEvent("cream",0,1f,1f);
 					this.shakeAnimTimer = this.ingredientAnimTime;
@@ -2274,7 +2273,7 @@ public class Cooking : MonoBehaviour {
 						if (actualOrder.color1 == color && actualOrder.color1Done == -1) {
 							actualOrder.color1Done = color;
 							ingameShake.DoColor(actualOrder.color1Done, actualOrder.color2Done, actualOrder.color3Done,actualOrder.color4Done);
-							shakeAdittion.Tapped();
+							shakeAddition.Tapped();
 							Tap(true);
 							MelvovexAudio.WEvent("shake",0,1f,1f);
 							this.shakeAnimTimer = this.ingredientAnimTime;
@@ -2282,7 +2281,7 @@ public class Cooking : MonoBehaviour {
 						} else if (actualOrder.color2 == color && actualOrder.color2Done == -1) {
 							actualOrder.color2Done = color;
 							ingameShake.DoColor(actualOrder.color1Done, actualOrder.color2Done, actualOrder.color3Done,actualOrder.color4Done);
-							shakeAdittion.Tapped();
+							shakeAddition.Tapped();
 							Tap(true);
 							MelvovexAudio.WEvent("shake",0,1f,1f);
 							this.shakeAnimTimer = this.ingredientAnimTime;
@@ -2290,7 +2289,7 @@ public class Cooking : MonoBehaviour {
 						} else if (actualOrder.color3 == color && actualOrder.color3Done == -1) {
 							actualOrder.color3Done = color;
 							ingameShake.DoColor(actualOrder.color1Done, actualOrder.color2Done, actualOrder.color3Done,actualOrder.color4Done);
-							shakeAdittion.Tapped();
+							shakeAddition.Tapped();
 							Tap(true);
 							MelvovexAudio.WEvent("shake",0,1f,1f);
 							this.shakeAnimTimer = this.ingredientAnimTime;
@@ -2298,7 +2297,7 @@ public class Cooking : MonoBehaviour {
 						} else if (actualOrder.color4 == color && actualOrder.color4Done == -1) {
 							actualOrder.color4Done = color;
 							ingameShake.DoColor(actualOrder.color1Done, actualOrder.color2Done, actualOrder.color3Done,actualOrder.color4Done);
-							shakeAdittion.Tapped();
+							shakeAddition.Tapped();
 							Tap(true);
 							MelvovexAudio.WEvent("shake",0,1f,1f);
 							this.shakeAnimTimer = this.ingredientAnimTime;
@@ -2416,8 +2415,8 @@ public class Cooking : MonoBehaviour {
 		if (activate) {
 			actualOrder.onFire = true;
 			onFireDisplaySpriteRenderer.enabled = true;
-			onFireDiplayTimeDef = onFireDiplayTime;
-			onFireDiplayTimer = onFireDiplayTimeDef;
+			onFireDisplayTimeDef = onFireDisplayTime;
+			onFireDisplayTimer = onFireDisplayTimeDef;
 		}
 		comboDisplaySpriteRendererBase.sprite = !activate ? xSprite : fireSprite;
 		GameControl.instance.chef.ActivateFire(activate);
@@ -2604,7 +2603,7 @@ public class Cooking : MonoBehaviour {
 				newRoundsForXP++;
 			}
 		}
-		int initialZoneLevel = GeneralStats.zonesActualXP.prefs[GeneralStats.actualScenario.content].content;
+		int initialXP = GeneralStats.zonesActualXP.prefs[GeneralStats.actualScenario.content].content;
 		List<Reward> allPrizes;
 		ManageXP(newRoundsForXP, out allPrizes);
 		StaticAnalytics.Played("Skins",string.Empty + GeneralStats.skinsEquipped.prefs[GameControl.instance.chef.index].content);
@@ -2619,7 +2618,7 @@ public class Cooking : MonoBehaviour {
 		for (int i = 0; i < clientsServed.Length; i++) {
 			GeneralStats.chefs[GeneralStats.actualScenario.content*4+i].AddProgress(clientsServed[i]);
 		}
-		GameControl.instance.clienchefsPanel.PrepareFor(initialZoneLevel, allPrizes, clientsServed,newRoundsForXP,false);
+		GameControl.instance.clienchefsPanel.PrepareFor(initialXP, allPrizes, clientsServed,newRoundsForXP,false);
 		ChefsUI.RefreshAll(GeneralStats.actualScenario.content);
 		EnterGameOver();
 	}
@@ -3008,10 +3007,10 @@ public class Cooking : MonoBehaviour {
 	/// </summary>
 	private void Update() {
 		comboDisplayerContainer.localScale = Vector3.Lerp(comboDisplayerContainer.localScale,Vector3.one,Time.deltaTime*10f);
-		if (onFireDiplayTimer > 0f) {
-			onFireTransform.localPosition = Vector3.Lerp(new Vector3(0,1.51f,0), new Vector3(0, 2.34f, 0), 1f - (onFireDiplayTimer / onFireDiplayTimeDef));
-			onFireDiplayTimer -= Time.deltaTime;
-			if (onFireDiplayTimer < 0f) {
+		if (onFireDisplayTimer > 0f) {
+			onFireTransform.localPosition = Vector3.Lerp(new Vector3(0,1.51f,0), new Vector3(0, 2.34f, 0), 1f - (onFireDisplayTimer / onFireDisplayTimeDef));
+			onFireDisplayTimer -= Time.deltaTime;
+			if (onFireDisplayTimer < 0f) {
 				onFireDisplaySpriteRenderer.enabled = false;
 			}
 		}
@@ -3033,13 +3032,11 @@ public class Cooking : MonoBehaviour {
 		}
 		if (shakeAnimTimer > 0f) {
 			shakeAnimTimer -= Time.deltaTime;
-			GameObject go = ingameShake.gameObject;
-			go.transform.localScale = new Vector3(1 + ingredientAnim.Evaluate((ingredientAnimTime - shakeAnimTimer) / ingredientAnimTime) * ingredientAnimScaler, 1 - ingredientAnim.Evaluate((ingredientAnimTime - shakeAnimTimer) / ingredientAnimTime) * ingredientAnimScaler, 1);
+			ingameShake.transform.localScale = new Vector3(1 + ingredientAnim.Evaluate((ingredientAnimTime - shakeAnimTimer) / ingredientAnimTime) * ingredientAnimScaler, 1 - ingredientAnim.Evaluate((ingredientAnimTime - shakeAnimTimer) / ingredientAnimTime) * ingredientAnimScaler, 1);
 		}
 		if(extraAnimTimer > 0f) {
 			extraAnimTimer -= Time.deltaTime;
-			GameObject go = ingameExtra.gameObject;
-			go.transform.localScale = new Vector3(1 + ingredientAnim.Evaluate((ingredientAnimTime - extraAnimTimer) / ingredientAnimTime) * ingredientAnimScaler, 1 - ingredientAnim.Evaluate((ingredientAnimTime - extraAnimTimer) / ingredientAnimTime) * ingredientAnimScaler, 1);
+			ingameExtra.transform.localScale = new Vector3(1 + ingredientAnim.Evaluate((ingredientAnimTime - extraAnimTimer) / ingredientAnimTime) * ingredientAnimScaler, 1 - ingredientAnim.Evaluate((ingredientAnimTime - extraAnimTimer) / ingredientAnimTime) * ingredientAnimScaler, 1);
 		}
 		if (GameControl.instance.status == GameControl.GameStatus.playing) {
 			comboDisplaySpriteRendererBase.transform.localScale = onFire ? new Vector3(comboDisplaySpriteRendererBase.transform.localScale.x, 1.08f - Mathf.PingPong(Time.timeSinceLevelLoad * 4f, 1f) * 0.32000005f, comboDisplaySpriteRendererBase.transform.localScale.z) : Vector3.one;
@@ -3124,7 +3121,7 @@ public class Cooking : MonoBehaviour {
 	private void DoTesting() {
 
 		int ordersCount = orders.Count;
-		int fullFilledOrders = 0;
+		int fulfilledOrders = 0;
 		int coins = prizePoolNormal;
 		int onFireCoins = prizePoolOnFire;
 		int tipCoins = prizePoolTip;
@@ -3144,7 +3141,7 @@ public class Cooking : MonoBehaviour {
 			Order order = orders[i];
 			ingredients += order.ingredients;
 			if (order.finished) {
-				fullFilledOrders++;
+				fulfilledOrders++;
 				timeExtra += Mathf.RoundToInt(order.leftClientTime*extraTimePercent);
 				if (order.leftClientTime / order.totalClientTime > 0.75f) {
 					greaterThanGreen++;
@@ -3157,7 +3154,7 @@ public class Cooking : MonoBehaviour {
 				}
 			}
 		}
-		Tabulizer.AddRecord(ordersCount,fullFilledOrders,coins,onFireCoins,tipCoins,ingredients,status,time,timeExtra,greaterThanGreen,angryClients,tipsClients);
+		Tabulizer.AddRecord(ordersCount,fulfilledOrders,coins,onFireCoins,tipCoins,ingredients,status,time,timeExtra,greaterThanGreen,angryClients,tipsClients);
 	}
 
 	/// <summary>
