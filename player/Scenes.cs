@@ -255,8 +255,7 @@ public static class Scenes {
 			drag.panels[i] = Rect(names[i], content);
 			drag.panels[i].localPosition = new Vector3((i - 2) * 1080f, 0f, 0f);
 		}
-		// The skins page is the one the code names upgradesPanel.
-		control.upgradesPanel = drag.panels[0].gameObject;
+		control.skinsPanel = drag.panels[0].gameObject;
 		control.skinsPanelRect = drag.panels[0];
 		control.chefsPanel = drag.panels[1].gameObject;
 		control.questsPanel = drag.panels[2].gameObject;

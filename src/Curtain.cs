@@ -44,7 +44,7 @@ public class Curtain : MonoBehaviour {
 				state = 0;
 				// Hidden once open, so it no longer sits over the game.
 				gameObject.SetActive(false);
-				GameControl.instance.AllowItneraction();
+				GameControl.instance.AllowInteraction();
 			}
 		} else if (state == 2 && finished) {
 			timer = 0f;

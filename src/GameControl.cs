@@ -21,7 +21,7 @@ public class GameControl: UI_Backable
 
     public RectTransform panelsContainer;
 
-    public Material harcodeMaskMaterial;
+    public Material hardcodeMaskMaterial;
 
     public Transform topLine;
     public Transform bottomLine;
@@ -166,12 +166,12 @@ public class GameControl: UI_Backable
             // This is a roulette pick. With weights {1, 3}, sum = 4, and any point up to 1 picks
             // the first value while anything above picks the second.
             float point = UnityEngine.Random.Range(0f, sum);
-            float status = 0f;
+            float cumulative = 0f;
             // The loop stops at the first cumulative sum that reaches the point. The <= comparison
             // makes a point exactly equal to sum land on the last entry.
             for (int i = 0; i < possible_probs.Count && index < 0; i++) {
-                status += possible_probs[i];
-                if (point <= status) {
+                cumulative += possible_probs[i];
+                if (point <= cumulative) {
                     index = i;
                 }
             }
@@ -387,14 +387,14 @@ public class GameControl: UI_Backable
         // With no curtain present, interaction is enabled here; otherwise enabling is left to
         // whatever runs after the curtain.
         if(Curtain.instance == null) {
-            AllowItneraction();
+            AllowInteraction();
         }
 
         MainMenuController.avoidSFX = false;
         NotificationsManager.Initialize();
     }
 
-    public void RefreshLocalizetdTexts() {
+    public void RefreshLocalizedTexts() {
         RefreshRecord();
         UpgradesPanelController.instance.RefreshLocalizedTexts();
         SkinsController.instance.RefreshPanelsText();
@@ -415,7 +415,7 @@ public class GameControl: UI_Backable
     /// first see the sailor popup until skin 40 is unlocked, then the special event. The menu
     /// animation plays only if that event does not start.
     /// </summary>
-    public void AllowItneraction() {
+    public void AllowInteraction() {
         Invoke("EnableEventSystem", 0.5f);
         if (GeneralStats.ordersCompleted.content <= 0) {
             StartAnim();
@@ -856,7 +856,7 @@ public class GameControl: UI_Backable
     public RectTransform achievementsPanelRect;
     public Transform achievementsScroller;
     public ScrollRect achievementsScrollRect;
-    public GameObject upgradesPanel;
+    public GameObject skinsPanel;
     public GameObject newUpgradesPanel;
     public GameObject chefsPanel;
     public RectTransform skinsPanelRect;
@@ -867,7 +867,7 @@ public class GameControl: UI_Backable
     internal static bool panelVeilActive = false;
 
     // Quit detection variable
-    private long rTime;
+    private long focusLostTime;
 
     private static Action<string> ir;
 
@@ -928,9 +928,7 @@ public class GameControl: UI_Backable
         MelvovexAudio.WEvent("button");
         if (activePanel != -2) {
             iTween.Stop(gameObject);
-            // This slides to the position of upgradesPanel, the object assigned for the skins
-            // page.
-            TweenPanelsContainer(panelsContainer.transform.localPosition.x, -upgradesPanel.transform.localPosition.x, 0.2f, iTween.EaseType.easeInOutCubic);
+            TweenPanelsContainer(panelsContainer.transform.localPosition.x, -skinsPanel.transform.localPosition.x, 0.2f, iTween.EaseType.easeInOutCubic);
         }
         activePanel = -2;
         SkinsController.instance.CheckNew();
@@ -1027,7 +1025,7 @@ public class GameControl: UI_Backable
         if (focus && eventSystem.activeSelf) {
             // After more than 150 seconds away, unlocks are re-synced with the server. Shorter
             // absences re-check only local flags.
-            if (Tools.NowSeconds() - rTime > 150) {
+            if (Tools.NowSeconds() - focusLostTime > 150) {
                 Octahedron.CheckUnlocks(() => {
                     CheckUnlocks();
                 });
@@ -1037,7 +1035,7 @@ public class GameControl: UI_Backable
         } else {
             // This records when focus was lost. It also runs on regaining focus while the event
             // system is off, which restarts the away timer.
-            rTime = Tools.NowSeconds();
+            focusLostTime = Tools.NowSeconds();
         }
     }
 
@@ -1198,7 +1196,7 @@ public class GameControl: UI_Backable
     public RectTransform xpBarInitPos;
     public RectTransform xpBarEndPos;
     private bool showXP = false;
-    private bool disapear = false;
+    private bool disappear = false;
     private float showXPTimer = 0f;
     private float showXPTime = 0.14f;
     private float hideXPTime = 0.04f;
@@ -1214,7 +1212,7 @@ public class GameControl: UI_Backable
         if (showXP) {
             showXP = false;
             showXPTimer = 0f;
-            disapear = true;
+            disappear = true;
         }
     }
 
@@ -1231,19 +1229,19 @@ public class GameControl: UI_Backable
         if (showXP) {
             if (showXPTimer < (showXPTime + 0.5f)) {
                 showXPTimer += Time.deltaTime;
-                if (disapear && showXPTimer >= hideXPTime) {
+                if (disappear && showXPTimer >= hideXPTime) {
                     float dt = Time.deltaTime / hideXPTime;
                     xpBar.alpha = Mathf.Clamp01(xpBar.alpha - dt);
-                    disapear = false;
+                    disappear = false;
                 }
                 // The bar's position follows its alpha, so a half-faded bar sits halfway between
                 // the init and end markers.
                 if (showXPTimer > 0.5f) {
                     float dt = Time.deltaTime / showXPTime;
                     xpBar.alpha = Mathf.Clamp01(xpBar.alpha + dt);
-                    disapear = false;
+                    disappear = false;
                     xpBar.transform.localPosition = Vector3.Lerp(xpBarInitPos.localPosition, xpBarEndPos.localPosition, xpBar.alpha);
-                } else if (disapear) {
+                } else if (disappear) {
                     if (showXPTimer < hideXPTime) {
                         float dt = Time.deltaTime / hideXPTime;
                         xpBar.alpha = Mathf.Clamp01(xpBar.alpha - dt);
@@ -1296,8 +1294,8 @@ public class GameControl: UI_Backable
         // moves, the material is not updated.
         if (topLine.transform.position.y != lastToplineY) {
             lastToplineY = topLine.transform.position.y;
-            harcodeMaskMaterial.SetFloat("_Linetop", topLine.transform.position.y);
-            harcodeMaskMaterial.SetFloat("_Linebottom", bottomLine.transform.position.y);
+            hardcodeMaskMaterial.SetFloat("_Linetop", topLine.transform.position.y);
+            hardcodeMaskMaterial.SetFloat("_Linebottom", bottomLine.transform.position.y);
         }
 
         if (firstTimePlayButton.activeSelf) {

@@ -237,7 +237,7 @@ public class OptionsPanel : UI_Backable {
     public void Close() {
         MelvovexAudio.WEvent("button", 0, 1, 1);
 		LocalizedText.RefreshAll();
-		GameControl.instance.RefreshLocalizetdTexts();
+		GameControl.instance.RefreshLocalizedTexts();
         QuestController.instance.LoadQuests();
 		QuestController.instance.RefreshAchievementsPanel(false);
         gameObject.SetActive(false);
