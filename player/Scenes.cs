@@ -600,8 +600,8 @@ public static class Scenes {
 		for (int i = 0; i < 9; i++) {
 			GameObject prefab = Engine.Prefab("Scenario " + index + " Ingredient " + i);
 			Ingredient ingredient = prefab.AddComponent<Ingredient>();
-			ingredient.spriteRenterer = prefab.AddComponent<SpriteRenderer>();
-			ingredient.spriteRenterer.sprite = Art(IngredientArt[i]);
+			ingredient.spriteRenderer = prefab.AddComponent<SpriteRenderer>();
+			ingredient.spriteRenderer.sprite = Art(IngredientArt[i]);
 			ingredient.baseTransform = prefab.transform;
 			ingredient.nextPivot = Go("Next", prefab.transform).transform;
 			ingredient.nextPivot.localPosition = new Vector3(0f, 0.2f, 0f);

@@ -695,7 +695,7 @@ public class Cooking : MonoBehaviour {
 			}
 			spawnedIngredients.Add(ing);
 			// The sorting order equals the stack index, so higher layers draw over lower ones.
-			ing.ingredient.spriteRenterer.sortingOrder = i;
+			ing.ingredient.spriteRenderer.sortingOrder = i;
 		}
 	}
 
@@ -1835,8 +1835,8 @@ public class Cooking : MonoBehaviour {
 				ingredient.transform.localScale = Vector3.one;
 				ingredient.transform.localPosition = Vector3.zero;
 				ingredient.transform.localRotation = Quaternion.identity;
-				ingredient.spriteRenterer.sortingLayerName = "InGameInterfaceSpriteRenderers";
-				ingredient.spriteRenterer.sortingOrder = 0;
+				ingredient.spriteRenderer.sortingLayerName = "InGameInterfaceSpriteRenderers";
+				ingredient.spriteRenderer.sortingOrder = 0;
 			}
 			burguerIngredientsButtonsImage[i].sprite = active ? unlockedButtonSprite : closedButtonSprite;
 			burguerIngredientsButtonLock[i].enabled = !active;
@@ -2166,7 +2166,7 @@ public class Cooking : MonoBehaviour {
 						Ingredient ingredient = Instantiate(GameControl.instance.actualScenario.burguerIngredientPrefabs[actualOrder.burguerSequence[burguerSequenceIndex]]).GetComponent<Ingredient>();
 						ingredient.transform.SetParent(burguerContainer);
 						spawnedIngredientsIngame.Add(ingredient);
-						ingredient.spriteRenterer.sortingOrder = burguerSequenceIndex;
+						ingredient.spriteRenderer.sortingOrder = burguerSequenceIndex;
 						if (burguerSequenceIndex == 0) {
 							ingredient.transform.position = ingameBurguerStart.position;
 						} else {

@@ -7,6 +7,6 @@ public class Ingredient : MonoBehaviour {
 
 	public Transform baseTransform;
 	public Transform nextPivot;
-	public SpriteRenderer spriteRenterer;
+	public SpriteRenderer spriteRenderer;
 
 }

@@ -27,7 +27,7 @@ public class IngredientPopup : UI_Backable {
 		}
 
 		// The ingredient index selects a prefab in the zone's scenario and must be in range there.
-		ingredientSpriteRenderer.sprite = GameControl.instance.scenarios[zone].GetComponent<ScenarioContoller>().burguerIngredientPrefabs[ingredient].GetComponent<Ingredient>().spriteRenterer.sprite;
+		ingredientSpriteRenderer.sprite = GameControl.instance.scenarios[zone].GetComponent<ScenarioContoller>().burguerIngredientPrefabs[ingredient].GetComponent<Ingredient>().spriteRenderer.sprite;
 		extraSpriteRenderer.sprite = null;
 
 		shake.Reset();

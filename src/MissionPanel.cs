@@ -54,8 +54,8 @@ public class MissionPanel : MonoBehaviour {
         // that scenario's prefab list or this throws.
         ingredient = GameObject.Instantiate(zone < 0 ? GameControl.instance.actualScenario.burguerIngredientPrefabs[index] : GameControl.instance.scenarios[zone].GetComponent<ScenarioContoller>().burguerIngredientPrefabs[index], ingredientTransform).GetComponent<Ingredient>();
         // Put on the interface sorting layer so the world-space sprite draws over the panel's UI.
-        ingredient.spriteRenterer.sortingLayerName = "InGameInterface";
-        ingredient.spriteRenterer.sortingOrder = 1;
+        ingredient.spriteRenderer.sortingLayerName = "InGameInterface";
+        ingredient.spriteRenderer.sortingOrder = 1;
         // Reset local transform so the prefab's own offset, rotation or scale does not shift it
         // inside the panel slot.
         ingredient.transform.localPosition = Vector3.zero;
