@@ -59,9 +59,9 @@ public static class Scenes {
 		for (int i = 0; i < Restaurants; i++) {
 			control.scenarios[i] = ScenarioPrefab(i);
 		}
-		control.characterPrefs = new GameObject[Restaurants * GeneralStats.chefsPerRestaurant];
-		for (int i = 0; i < control.characterPrefs.Length; i++) {
-			control.characterPrefs[i] = Character(Engine.Prefab("Chef " + i).transform, i / GeneralStats.chefsPerRestaurant).gameObject;
+		control.characterPrefabs = new GameObject[Restaurants * GeneralStats.chefsPerRestaurant];
+		for (int i = 0; i < control.characterPrefabs.Length; i++) {
+			control.characterPrefabs[i] = Character(Engine.Prefab("Chef " + i).transform, i / GeneralStats.chefsPerRestaurant).gameObject;
 		}
 		control.exitPopup = ExitPopupPrefab();
 		control.sailorCatsPopup = Go("SailorCatsPopup", canvas.transform, false);
@@ -550,8 +550,8 @@ public static class Scenes {
 
 		// The editor's chef tool, pointed at two chef prefabs as it was left.
 		ChefMerger merger = New<ChefMerger>("ChefMerger");
-		merger.stubChef = control.characterPrefs[0].GetComponent<ChefController>();
-		merger.target = control.characterPrefs[1];
+		merger.stubChef = control.characterPrefabs[0].GetComponent<ChefController>();
+		merger.target = control.characterPrefabs[1];
 	}
 
 	// ---------------------------------------------------------------- prefabs

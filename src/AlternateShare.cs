@@ -42,7 +42,7 @@ public class AlternateShare : MonoBehaviour
 
 		if (chef == null)
 		{
-			chef = Instantiate(GameControl.instance.characterPrefs[GeneralStats.GetChef(GeneralStats.actualScenario.content)]).GetComponent<ChefController>();
+			chef = Instantiate(GameControl.instance.characterPrefabs[GeneralStats.GetChef(GeneralStats.actualScenario.content)]).GetComponent<ChefController>();
 
 			chef.ActivateFire(false);
 
@@ -100,7 +100,7 @@ public class AlternateShare : MonoBehaviour
 
 		if (chef == null)
 		{
-			chef = Instantiate(GameControl.instance.characterPrefs[nindex]).GetComponent<ChefController>();
+			chef = Instantiate(GameControl.instance.characterPrefabs[nindex]).GetComponent<ChefController>();
 
 			chef.ActivateFire(false);
 

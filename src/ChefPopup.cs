@@ -24,7 +24,7 @@ public class ChefPopup : UI_Backable {
 			Destroy (chef.gameObject);
 			chef = null;
 		}
-		chef = (Instantiate (GameControl.instance.characterPrefs [index]) as GameObject).GetComponent <ChefController>();
+		chef = Instantiate (GameControl.instance.characterPrefabs [index]).GetComponent <ChefController>();
 		chef.ActivateFire (false);
 		chef.SetLocked (false);
 		// The popup sorting layer draws the chef above the popup canvas.

@@ -68,7 +68,7 @@ public class ChefsUI : MonoBehaviour {
 			}
 			tname.text = GeneralStats.chefs [chefId].Name ();
 			qty.text = GeneralStats.chefs [chefId].Progress () + "/" + GeneralStats.chefs [chefId].MaxProgress ();
-			chef = Instantiate (GameControl.instance.characterPrefs [chefId]) as GameObject;
+			chef = Instantiate (GameControl.instance.characterPrefabs [chefId]);
 			chef.transform.parent = characterParent;
 			chef.transform.localScale = Vector3.one;
 			chef.transform.localPosition = Vector3.zero;

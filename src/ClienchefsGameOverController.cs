@@ -73,7 +73,7 @@ public class ClienchefsGameOverController : UI_Backable {
 				// Character prefabs are grouped four per scenario: scenario 2, slot 1 gives index
 				// 9.
 				int prefabIndex = GeneralStats.actualScenario.content * 4 + i;
-				clients [clientIndex] = Instantiate (GameControl.instance.characterPrefs [prefabIndex]).GetComponent<ChefController> ();
+				clients [clientIndex] = Instantiate (GameControl.instance.characterPrefabs [prefabIndex]).GetComponent<ChefController> ();
 				clients [clientIndex].ActivateFire (false);
 				clients [clientIndex].SetLocked (false);
 				clients [clientIndex].SetLayer ("InGameInterfaceSpriteRenderers");

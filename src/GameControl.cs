@@ -860,7 +860,7 @@ public class GameControl: UI_Backable
     public GameObject newUpgradesPanel;
     public GameObject chefsPanel;
     public RectTransform skinsPanelRect;
-    public GameObject[] characterPrefs;
+    public GameObject[] characterPrefabs;
 
     public RectTransform[] lockedPanelVeils;
     public static int activePanel = 0;

@@ -382,7 +382,7 @@ public static class GeneralStats
     {
         get
         {
-            return GameControl.instance.characterPrefs.Length / 4;
+            return GameControl.instance.characterPrefabs.Length / 4;
         }
     }
 
@@ -496,14 +496,14 @@ public static class GeneralStats
         SaveCentral.AddPref(chefsEquipped);
         // Incremental merge is used for chef progression, unlike the other chef arrays, which use
         // Greater or UploadChanges.
-        chefsProgression = new PrefIntArray("chefProgression", Pref.MergeType.Incremental, 0, GameControl.instance.characterPrefs.Length, true);
+        chefsProgression = new PrefIntArray("chefProgression", Pref.MergeType.Incremental, 0, GameControl.instance.characterPrefabs.Length, true);
         SaveCentral.AddPref(chefsProgression);
-        chefsState = new PrefIntArray("chefsState", Pref.MergeType.Greater, 0, GameControl.instance.characterPrefs.Length, true);
+        chefsState = new PrefIntArray("chefsState", Pref.MergeType.Greater, 0, GameControl.instance.characterPrefabs.Length, true);
         SaveCentral.AddPref(chefsState);
         // Built after chefsProgression and chefsState are registered, because each Chef wraps the
         // pref at the same index.
-        chefs = new Chef[GameControl.instance.characterPrefs.Length];
-        for (int i = 0; i < GameControl.instance.characterPrefs.Length; i++)
+        chefs = new Chef[GameControl.instance.characterPrefabs.Length];
+        for (int i = 0; i < GameControl.instance.characterPrefabs.Length; i++)
         {
             // Reading defaultchefMaxProgressions here triggers its lazy server lookup.
             chefs[i] = new Chef(chefsProgression.prefs[i], defaultchefMaxProgressions[i], i, chefsState.prefs[i]);

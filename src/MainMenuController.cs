@@ -370,7 +370,7 @@ public class MainMenuController : MonoBehaviour, IDragHandler, IBeginDragHandler
                 {
                     Debug.Log("asd");
                 }
-                var aux = Instantiate(GameControl.instance.characterPrefs[GeneralStats.GetChef(charactersSpawnedAux[i])], chefsContainer).GetComponent<ChefController>();
+                var aux = Instantiate(GameControl.instance.characterPrefabs[GeneralStats.GetChef(charactersSpawnedAux[i])], chefsContainer).GetComponent<ChefController>();
                 spawnedCharacters.Add(new Tuple<int, ChefController>(charactersSpawnedAux[i], aux));
                 aux.SetLayerSoft(spawnedCharacters.Count == 3 ? "PlayerFront" : "PlayerBack");
               
@@ -398,7 +398,7 @@ public class MainMenuController : MonoBehaviour, IDragHandler, IBeginDragHandler
                 {
                     Debug.Log("asd");
                 }
-                var aux = Instantiate(GameControl.instance.characterPrefs[GeneralStats.GetChef(charactersSpawnedAux[i])], chefsContainer).GetComponent<ChefController>();
+                var aux = Instantiate(GameControl.instance.characterPrefabs[GeneralStats.GetChef(charactersSpawnedAux[i])], chefsContainer).GetComponent<ChefController>();
                 spawnedCharacters.Insert(0, new Tuple<int, ChefController>(charactersSpawnedAux[i], aux));
                 aux.SetLayerSoft(spawnedCharacters.Count == 3 ? "PlayerFront" : "PlayerBack");
               
@@ -548,7 +548,7 @@ public class MainMenuController : MonoBehaviour, IDragHandler, IBeginDragHandler
             {index = i;}
         }
             var aux = spawnedCharacters[index].Item2;
-            var change = Instantiate(GameControl.instance.characterPrefs[GeneralStats.GetChef(_index)], chefsContainer).GetComponent<ChefController>();
+            var change = Instantiate(GameControl.instance.characterPrefabs[GeneralStats.GetChef(_index)], chefsContainer).GetComponent<ChefController>();
             spawnedCharacters[index] = new Tuple<int, ChefController>(_index, change);
             // Count is normally five here, so this sets the back layer. The ResetPos2 call below
             // reassigns layers and positions.

@@ -112,7 +112,7 @@ public class MissionPanel : MonoBehaviour {
             GameObject.Destroy(chef.gameObject);
         }
         // The index is a restaurant, mapped to its chef prefab through GeneralStats.GetChef.
-        chef = GameObject.Instantiate(GameControl.instance.characterPrefs[GeneralStats.GetChef(index)], chefTransform).GetComponent<ChefController>();
+        chef = GameObject.Instantiate(GameControl.instance.characterPrefabs[GeneralStats.GetChef(index)], chefTransform).GetComponent<ChefController>();
         chef.SetLayer("InGameInterfaceSpriteRenderers");
         chef.transform.localPosition = Vector3.zero;
         chef.transform.localRotation = Quaternion.identity;

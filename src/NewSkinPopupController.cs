@@ -69,7 +69,7 @@ public class NewSkinPopupController : UI_Backable {
         if (chef == null) {
             // The skin preview uses the chef of the current scenario, not the skin index; the skin
             // is then applied on top.
-            chef = GameObject.Instantiate(GameControl.instance.characterPrefs[GeneralStats.GetChef(GeneralStats.actualScenario.content)]).GetComponent<ChefController>();
+            chef = GameObject.Instantiate(GameControl.instance.characterPrefabs[GeneralStats.GetChef(GeneralStats.actualScenario.content)]).GetComponent<ChefController>();
             chef.ActivateFire(false);
             chef.SetLocked(false);
             chef.SetLayer("PopupSpriteRenderers");
@@ -149,7 +149,7 @@ public class NewSkinPopupController : UI_Backable {
         }
 
         if (chef == null) {
-            chef = GameObject.Instantiate(GameControl.instance.characterPrefs[nindex]).GetComponent<ChefController>();
+            chef = GameObject.Instantiate(GameControl.instance.characterPrefabs[nindex]).GetComponent<ChefController>();
             chef.ActivateFire(false);
             chef.SetLocked(false);
             chef.SetLayer("PopupSpriteRenderers");

@@ -91,7 +91,7 @@ public class SkinsPopupController : UI_Backable {
 
 
         if (chef == null) {
-            chef = Instantiate (GameControl.instance.characterPrefs [GeneralStats.GetChef(GeneralStats.actualScenario.content)]).GetComponent<ChefController> ();
+            chef = Instantiate (GameControl.instance.characterPrefabs [GeneralStats.GetChef(GeneralStats.actualScenario.content)]).GetComponent<ChefController> ();
             chef.ActivateFire(false);
             chef.SetLocked (false);
             chef.SetLayer ("PopupSpriteRenderers");
@@ -181,7 +181,7 @@ public class SkinsPopupController : UI_Backable {
             priceText.text = "" + precio;
         }
         if (chef == null) {
-            chef = Instantiate (GameControl.instance.characterPrefs [GeneralStats.GetChef(GeneralStats.actualScenario.content)]).GetComponent<ChefController> ();
+            chef = Instantiate (GameControl.instance.characterPrefabs [GeneralStats.GetChef(GeneralStats.actualScenario.content)]).GetComponent<ChefController> ();
             chef.ActivateFire(false);
             chef.SetLocked (false);
             chef.SetLayer ("PopupSpriteRenderers");
