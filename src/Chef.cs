@@ -15,7 +15,7 @@ public class Chef
         maxProgress = _maxProgress;
         // Every fourth index, starting at 0, is a main chef: it is always unlocked and always
         // shows full progress.
-        m_mainChef = (index % 4) == 0;
+        m_mainChef = (index % GeneralStats.chefsPerRestaurant) == 0;
         state = _state;
     }
 

@@ -27,7 +27,7 @@ public class ChefsUI : MonoBehaviour {
 
 	void Awake(){
 		if (instances == null) {
-			instances = new ChefsUI[4];
+			instances = new ChefsUI[GeneralStats.chefsPerRestaurant];
 		}
 		instances [index] = this;
 	}
@@ -44,7 +44,7 @@ public class ChefsUI : MonoBehaviour {
 		MelvovexAudio.WEvent ("button");
 
 		// Chef ids are scenario * 4 + slot, e.g. scenario 2 slot 1 is chef 9.
-		int chefId = GeneralStats.actualScenario.content * 4 + index;
+		int chefId = GeneralStats.actualScenario.content * GeneralStats.chefsPerRestaurant + index;
 		if (GeneralStats.chefs[chefId].Unlocked()) {
 			GeneralStats.chefs[chefId].SetNew (false);
 			// Equipping stores the slot index, not the chef id, under the selected chef's entry.
@@ -59,7 +59,7 @@ public class ChefsUI : MonoBehaviour {
 	}
 
 	public void Refresh(int _scenario){
-		int chefId = _scenario * 4 + index;
+		int chefId = _scenario * GeneralStats.chefsPerRestaurant + index;
 		// The preview character is rebuilt only when the scenario changes; state icons update
 		// every call.
 		if (_scenario != lastScenarioLoaded) {

@@ -72,7 +72,7 @@ public class ClienchefsGameOverController : UI_Backable {
 			if (GeneralStats.chefsEquipped.prefs[MainMenuController.instance.ActualSelectedChef().index].content != i) {
 				// Character prefabs are grouped four per scenario: scenario 2, slot 1 gives index
 				// 9.
-				int prefabIndex = GeneralStats.actualScenario.content * 4 + i;
+				int prefabIndex = GeneralStats.actualScenario.content * GeneralStats.chefsPerRestaurant + i;
 				clients [clientIndex] = Instantiate (GameControl.instance.characterPrefabs [prefabIndex]).GetComponent<ChefController> ();
 				clients [clientIndex].ActivateFire (false);
 				clients [clientIndex].SetLocked (false);
@@ -349,7 +349,7 @@ public class ClienchefsGameOverController : UI_Backable {
 		int actualXP=GeneralStats.zonesActualXP.prefs [GeneralStats.actualScenario.content].content;
 		Cooking.instance.ManageXP (totalXPgiven, out _rewards);
 		for (int i = 0; i < clientsServed.Length; i++) {
-			GeneralStats.chefs [GeneralStats.actualScenario.content * 4 + i].AddProgress (clientsServed [i]);
+			GeneralStats.chefs [GeneralStats.actualScenario.content * GeneralStats.chefsPerRestaurant + i].AddProgress (clientsServed [i]);
 		}
 		ChefsUI.RefreshAll (GeneralStats.actualScenario.content);
 		PrepareFor (actualXP, _rewards, clientsServed, totalXPgiven, true);

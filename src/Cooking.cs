@@ -2616,7 +2616,7 @@ public class Cooking : MonoBehaviour {
 		GameControl.instance.EndGame();
 		MelvovexAudio.WEvent("endgame", 0, 1f, 1f);
 		for (int i = 0; i < clientsServed.Length; i++) {
-			GeneralStats.chefs[GeneralStats.actualScenario.content*4+i].AddProgress(clientsServed[i]);
+			GeneralStats.chefs[GeneralStats.actualScenario.content*GeneralStats.chefsPerRestaurant+i].AddProgress(clientsServed[i]);
 		}
 		GameControl.instance.clienchefsPanel.PrepareFor(initialXP, allPrizes, clientsServed,newRoundsForXP,false);
 		ChefsUI.RefreshAll(GeneralStats.actualScenario.content);

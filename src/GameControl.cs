@@ -608,10 +608,10 @@ public class GameControl: UI_Backable
         // Chefs
         menuNotifications[1].enabled = false;
         if (activePanel != -1) {
-            for (int i = 0; i < 4; i++) {
+            for (int i = 0; i < GeneralStats.chefsPerRestaurant; i++) {
                 // Each scenario owns four consecutive chef slots. Example: scenario 2 checks chefs
                 // 8 to 11.
-                if (GeneralStats.chefs[GeneralStats.actualScenario.content * 4 + i].NewChef()) {
+                if (GeneralStats.chefs[GeneralStats.actualScenario.content * GeneralStats.chefsPerRestaurant + i].NewChef()) {
                     menuNotifications[1].enabled = true;
                 }
             }
