@@ -14,7 +14,7 @@ public class ClientController : MonoBehaviour {
 	/// actualT holds the last value so a new tween carries on from the current point instead of
 	/// jumping.
 	/// </summary>
-	void TweenPage (float to, iTween.EaseType easeType,string onEnd=null) {
+	void TweenPosition (float to, iTween.EaseType easeType,string onEnd=null) {
 		iTween.ValueTo (gameObject, iTween.Hash (
 			"from", actualT,
 			"to", to,
@@ -29,15 +29,15 @@ public class ClientController : MonoBehaviour {
 	public void Null () {}
 
 	public void TweenOutIn () {
-		TweenPage (0, iTween.EaseType.easeInBack,"TweenIn");
+		TweenPosition (0, iTween.EaseType.easeInBack,"TweenIn");
 	}
 
 	public void TweenIn () {
-		TweenPage (1, iTween.EaseType.easeOutBack);
+		TweenPosition (1, iTween.EaseType.easeOutBack);
 	}
 
 	public void TweenOut () {
-		TweenPage (0, iTween.EaseType.easeInBack);
+		TweenPosition (0, iTween.EaseType.easeInBack);
 	}
 
 	void Awake () {

@@ -40,7 +40,7 @@ public class DragController: MonoBehaviour, IDragHandler, IBeginDragHandler, IEn
 		// Converts the pixel delta to world units as the difference of two ScreenToWorldPoint
 		// calls, then into this transform's space. This keeps the content under the finger
 		// whatever the camera or canvas scale.
-		SetPosition(content.localPosition.x + this.transform.worldToLocalMatrix.MultiplyVector(Camera.main.ScreenToWorldPoint((Vector3)eventData.delta) - Camera.main.ScreenToWorldPoint(Vector2.zero)).x);
+		SetPosition(content.localPosition.x + this.transform.worldToLocalMatrix.MultiplyVector(Camera.main.ScreenToWorldPoint(eventData.delta) - Camera.main.ScreenToWorldPoint(Vector2.zero)).x);
 	}
 
 	private bool SwipeValidator(Vector2 currentPosition) {

@@ -34,10 +34,7 @@ public class HeartsController : MonoBehaviour
             startPercent = lvlBar.fillAmount;
             offset = 0;
         }
-        float coinValue = 1;
-        int qty = _qty;
-        coinValue = value;
-        coinsAnim.AddRange(CoinsPool.instance.NewCoins(qty, coinValue, 2, _origin, true, heartDelay, "InGameInterfaceOverSpriteRenderers",10,_index));
+        coinsAnim.AddRange(CoinsPool.instance.NewCoins(_qty, value, 2, _origin, true, heartDelay, "InGameInterfaceOverSpriteRenderers",10,_index));
     }
 
     void Update()
