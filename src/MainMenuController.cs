@@ -208,21 +208,17 @@ public class MainMenuController : MonoBehaviour, IDragHandler, IBeginDragHandler
             Debug.Log("is swipe");
             float xVelocity = Mathf.Abs(velocity.x);
             float yVelocity = Mathf.Abs(velocity.y);
-            int selected = -1;
             bool increase = velocity.x < 0;
 
             bool skipValidation = CanSkipScreen(xVelocity, increase);
             int modifier = (skipValidation) ? 2 : 1;
 
-            selected = (increase) ? selectedPage + modifier : selectedPage - modifier;
-            selectedPage = selected;
+            selectedPage = (increase) ? selectedPage + modifier : selectedPage - modifier;
         }
         else
         {
             Debug.Log("is not swipe");
-            int rounded = Mathf.RoundToInt(pagePos);
-            int selected = rounded;
-            selectedPage = selected;
+            selectedPage = Mathf.RoundToInt(pagePos);
         }
     }
 
@@ -255,9 +251,9 @@ public class MainMenuController : MonoBehaviour, IDragHandler, IBeginDragHandler
         float yVelocity = Mathf.Abs(velocity.y);
         swipeDistanceOk = (xVelocity > yVelocity && xVelocity > swipeVelocityThreshold);
 
-        bool first_check = (Mathf.Abs(Camera.main.ScreenToWorldPoint(currentPosition).x - Camera.main.ScreenToWorldPoint(dragStartPos).x) < Mathf.Abs(characterPositions[0].position.x));
+        bool withinOnePage = (Mathf.Abs(Camera.main.ScreenToWorldPoint(currentPosition).x - Camera.main.ScreenToWorldPoint(dragStartPos).x) < Mathf.Abs(characterPositions[0].position.x));
 
-        return swipeTimeOk && swipeDistanceOk && first_check;
+        return swipeTimeOk && swipeDistanceOk && withinOnePage;
     }
 
     private void DragContent(PointerEventData eventData)
@@ -275,8 +271,8 @@ public class MainMenuController : MonoBehaviour, IDragHandler, IBeginDragHandler
         
         // Dragging left moves pagePos forward. One page equals the world-space x distance of
         // characterPositions[0], so the chefs track the finger.
-        float align2 = (localCursor.x - pointerStartLocalCursor.x) * -1;
-        pagePos = selectedPage + (align2 / size);
+        float dragOffset = (localCursor.x - pointerStartLocalCursor.x) * -1;
+        pagePos = selectedPage + (dragOffset / size);
         SetContentAnchoredPosition(pagePos);
     }
 
@@ -424,12 +420,12 @@ public class MainMenuController : MonoBehaviour, IDragHandler, IBeginDragHandler
         // The 0.1 bias in the direction of travel makes the tick fire once when crossing a whole
         // page, not again when the value settles exactly on it. The sign test catches crossing
         // zero, where (int) truncation gives 0 on both sides.
-        var okk = 0.1f;
+        var bias = 0.1f;
         if(pos < lastPos)
         {
-            okk = - 0.1f;
+            bias = - 0.1f;
         }
-        if( (int)(lastPos + okk) != (int)(pos + okk) || System.Math.Sign(lastPos + okk) != System.Math.Sign(pos + okk))
+        if( (int)(lastPos + bias) != (int)(pos + bias) || System.Math.Sign(lastPos + bias) != System.Math.Sign(pos + bias))
         {
             if (!avoidSFX)
             {
