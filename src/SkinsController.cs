@@ -150,9 +150,7 @@ public class SkinsController : MonoBehaviour
             }
         }
 
-        int page1 = 0;
-        page1 = equippedSkinIndex / 8;
-        pagesController.GoToScreen(page1);
+        pagesController.GoToScreen(equippedSkinIndex / 8);
 
         return equippedSkinIndex;
     }
@@ -176,9 +174,7 @@ public class SkinsController : MonoBehaviour
 
         if (newSkinIndex != -1)
         {
-            int page1 = 0;
-            page1 = newSkinIndex / 8;
-            pagesController.GoToScreen(page1);
+            pagesController.GoToScreen(newSkinIndex / 8);
         }
     }
 

@@ -27,7 +27,7 @@ public class SkinsPopupController : UI_Backable {
     public ParticleSystem estrellitas; 
     ParticleSystem.EmissionModule estrellitasEm;
 
-    bool loadedEstellitas = false;
+    bool loadedEstrellitas = false;
     
     /// <summary>
     /// Store mode. index is used directly as the skin id, not as a list position.
@@ -37,8 +37,8 @@ public class SkinsPopupController : UI_Backable {
     public void PrepareForStoreSkin (int index) {
         storeSkin = true;
         // The emission module is cached once, on first use, and reused on every later call.
-        if (!loadedEstellitas) {
-            loadedEstellitas = true;
+        if (!loadedEstrellitas) {
+            loadedEstrellitas = true;
             estrellitasEm = estrellitas.emission;
         }
         estrellitasEm.enabled = false;
@@ -67,7 +67,7 @@ public class SkinsPopupController : UI_Backable {
         }
 
 
-        int a = index;
+        int skinId = index;
 
         currency.sprite = hardCurrency;
         littleBackground.enabled = true;
@@ -99,26 +99,26 @@ public class SkinsPopupController : UI_Backable {
             chef.transform.localPosition = Vector3.zero;
             chef.transform.localScale = Vector3.one;
         }
-        chef.SetSkin (SkinsController.instance.skinsBodiesDictionary [a], 
-            SkinsController.instance.skinsArmsDictionary [a], 
-            SkinsController.instance.skinsBackDictionary [a], 
-            SkinsController.instance.skinsFrontDictionary [a], 
-            SkinsController.instance.skinsBehindEyesDictionary [a], 
-            SkinsController.instance.isKigurumiDictionary [a], a);
+        chef.SetSkin (SkinsController.instance.skinsBodiesDictionary [skinId], 
+            SkinsController.instance.skinsArmsDictionary [skinId], 
+            SkinsController.instance.skinsBackDictionary [skinId], 
+            SkinsController.instance.skinsFrontDictionary [skinId], 
+            SkinsController.instance.skinsBehindEyesDictionary [skinId], 
+            SkinsController.instance.isKigurumiDictionary [skinId], skinId);
         // The buy button pulses in Update only when index is 0.
         parpadeo = index == 0;
     }
 
     /// <summary>
     /// List mode. index is a position in skinPositionDictionary, not a skin id. Every lookup below
-    /// goes through the mapped id a.
+    /// goes through the mapped skinId.
     /// </summary>
     public void PrepareForSkin (int index) {
 
       storeSkin = false;
       
-        if (!loadedEstellitas) {
-            loadedEstellitas = true;
+        if (!loadedEstrellitas) {
+            loadedEstrellitas = true;
             estrellitasEm = estrellitas.emission;
         }
         estrellitasEm.enabled = false;
@@ -143,20 +143,20 @@ public class SkinsPopupController : UI_Backable {
         }
 
 
-        int a = SkinsController.instance.skinPositionDictionary [actualSkinPosition];
+        int skinId = SkinsController.instance.skinPositionDictionary [actualSkinPosition];
         // A negative price marks a skin that cannot be bought. It is unlocked by an outside action
         // such as a social page or another game.
-        bool pago = SkinsController.instance.skinsPricesDictionary [a] >= 0;
+        bool pago = SkinsController.instance.skinsPricesDictionary [skinId] >= 0;
         //soft currency = true
-        bool moneda = SkinsController.instance.priceIsSoftDictionary [a];
-        int precio = SkinsController.instance.skinsPricesDictionary [a];
+        bool moneda = SkinsController.instance.priceIsSoftDictionary [skinId];
+        int precio = SkinsController.instance.skinsPricesDictionary [skinId];
 
         bool monthSkin = false;
         int monthSkinIndex = -1;
         // Checks whether the skin is a monthly event skin. If the id appears more than once, the
         // last month found wins.
         for (int i = 0; i < SpecialEventController.monthToSkinId.Length; i++) {
-            if (SpecialEventController.monthToSkinId [i] == a) {
+            if (SpecialEventController.monthToSkinId [i] == skinId) {
                 monthSkin = true;
                 monthSkinIndex = i;
             }
@@ -189,16 +189,16 @@ public class SkinsPopupController : UI_Backable {
             chef.transform.localPosition = Vector3.zero;
             chef.transform.localScale = Vector3.one;
         }
-        chef.SetSkin (SkinsController.instance.skinsBodiesDictionary [a], 
-            SkinsController.instance.skinsArmsDictionary [a], 
-            SkinsController.instance.skinsBackDictionary [a], 
-            SkinsController.instance.skinsFrontDictionary [a], 
-            SkinsController.instance.skinsBehindEyesDictionary [a], 
-            SkinsController.instance.isKigurumiDictionary [a], a);
+        chef.SetSkin (SkinsController.instance.skinsBodiesDictionary [skinId], 
+            SkinsController.instance.skinsArmsDictionary [skinId], 
+            SkinsController.instance.skinsBackDictionary [skinId], 
+            SkinsController.instance.skinsFrontDictionary [skinId], 
+            SkinsController.instance.skinsBehindEyesDictionary [skinId], 
+            SkinsController.instance.isKigurumiDictionary [skinId], skinId);
 
         // These ids are the free skins tied to external links. Button opens the matching link for
         // the same ids, so the two switches must stay in step.
-        switch (a) {
+        switch (skinId) {
          case 41:
             freeButtonText.text = Localization.GetText ("skin_popup", 0);
             description.text = Localization.GetText ("skin_popup", 1);
@@ -308,27 +308,27 @@ public class SkinsPopupController : UI_Backable {
             }
         } else {
             // Only valid when actualSkinPosition came from PrepareForSkin. In store mode it is -1.
-            int a = SkinsController.instance.skinPositionDictionary [actualSkinPosition];
+            int skinId = SkinsController.instance.skinPositionDictionary [actualSkinPosition];
 
-            bool pago = SkinsController.instance.skinsPricesDictionary [a] >= 0;
-            bool moneda = SkinsController.instance.priceIsSoftDictionary [a];
-            int precio = SkinsController.instance.skinsPricesDictionary [a];
+            bool pago = SkinsController.instance.skinsPricesDictionary [skinId] >= 0;
+            bool moneda = SkinsController.instance.priceIsSoftDictionary [skinId];
+            int precio = SkinsController.instance.skinsPricesDictionary [skinId];
 
             if (pago) {
                 if (moneda == true && GeneralStats.coins.content >= precio) {
                     GeneralStats.coins.Add (-precio);
-                    GeneralStats.skinsUnlocked.prefs [a].SetValue (true, false);
+                    GeneralStats.skinsUnlocked.prefs [skinId].SetValue (true, false);
                     GameControl.instance.RefreshCoins ();
                     // Buying also equips the skin on the current chef and shows it straight away.
-                    GeneralStats.skinsEquipped.prefs [GameControl.instance.chef.index].SetValue (a, false);
-                    GameControl.instance.chef.SetSkin (SkinsController.instance.skinsBodiesDictionary [a], 
-                        SkinsController.instance.skinsArmsDictionary [a], 
-                        SkinsController.instance.skinsBackDictionary [a], 
-                        SkinsController.instance.skinsFrontDictionary [a], 
-                        SkinsController.instance.skinsBehindEyesDictionary [a], 
-                        SkinsController.instance.isKigurumiDictionary [a], a);
+                    GeneralStats.skinsEquipped.prefs [GameControl.instance.chef.index].SetValue (skinId, false);
+                    GameControl.instance.chef.SetSkin (SkinsController.instance.skinsBodiesDictionary [skinId], 
+                        SkinsController.instance.skinsArmsDictionary [skinId], 
+                        SkinsController.instance.skinsBackDictionary [skinId], 
+                        SkinsController.instance.skinsFrontDictionary [skinId], 
+                        SkinsController.instance.skinsBehindEyesDictionary [skinId], 
+                        SkinsController.instance.isKigurumiDictionary [skinId], skinId);
                     SkinsController.instance.RefreshPanels ();
-                    StaticAnalytics.Got ("Skins", "" + a, GeneralStats.TotalOrders ());
+                    StaticAnalytics.Got ("Skins", "" + skinId, GeneralStats.TotalOrders ());
                     GameControl.instance.RefreshTexts ();
                     Close ();
                     ConfetiController.instance.Play ();
@@ -339,17 +339,17 @@ public class SkinsPopupController : UI_Backable {
                     GameControl.instance.RefreshNotified ();
                 } else if (moneda == false && GeneralStats.hardCoins.content >= precio) {
                     GeneralStats.hardCoins.Add (-precio);
-                    GeneralStats.skinsUnlocked.prefs [a].SetValue (true, false);
+                    GeneralStats.skinsUnlocked.prefs [skinId].SetValue (true, false);
                     GameControl.instance.RefreshHardCoins ();
-                    GeneralStats.skinsEquipped.prefs [GameControl.instance.chef.index].SetValue (a, false);
-                    GameControl.instance.chef.SetSkin (SkinsController.instance.skinsBodiesDictionary [a], 
-                        SkinsController.instance.skinsArmsDictionary [a], 
-                        SkinsController.instance.skinsBackDictionary [a], 
-                        SkinsController.instance.skinsFrontDictionary [a], 
-                        SkinsController.instance.skinsBehindEyesDictionary [a], 
-                        SkinsController.instance.isKigurumiDictionary [a], a);
+                    GeneralStats.skinsEquipped.prefs [GameControl.instance.chef.index].SetValue (skinId, false);
+                    GameControl.instance.chef.SetSkin (SkinsController.instance.skinsBodiesDictionary [skinId], 
+                        SkinsController.instance.skinsArmsDictionary [skinId], 
+                        SkinsController.instance.skinsBackDictionary [skinId], 
+                        SkinsController.instance.skinsFrontDictionary [skinId], 
+                        SkinsController.instance.skinsBehindEyesDictionary [skinId], 
+                        SkinsController.instance.isKigurumiDictionary [skinId], skinId);
                     SkinsController.instance.RefreshPanels ();
-                    StaticAnalytics.Got ("Skins", "" + a, GeneralStats.TotalOrders ());
+                    StaticAnalytics.Got ("Skins", "" + skinId, GeneralStats.TotalOrders ());
                     GameControl.instance.RefreshTexts ();
 
                     Close ();
@@ -366,7 +366,7 @@ public class SkinsPopupController : UI_Backable {
                 }      
             } else {
                 MelvovexAudio.WEvent ("button");
-                switch (a) {
+                switch (skinId) {
                case 41:
                         Application.OpenURL (SocialManager.happyhopUrl);
                     break;
@@ -460,8 +460,7 @@ public class SkinsPopupController : UI_Backable {
     /// Valid only in list mode, since position -1 would fail the lookup.
     /// </summary>
     public int GetActualSkin () {
-        int a = SkinsController.instance.skinPositionDictionary [actualSkinPosition];
-        return a;
+        return SkinsController.instance.skinPositionDictionary [actualSkinPosition];
     }
 
     public void Close () {
