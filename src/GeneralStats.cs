@@ -382,7 +382,7 @@ public static class GeneralStats
     {
         get
         {
-            return GameControl.instance.characterPrefabs.Length / 4;
+            return GameControl.instance.characterPrefabs.Length / chefsPerRestaurant;
         }
     }
 
@@ -396,21 +396,21 @@ public static class GeneralStats
     {
         // Takes an affordability snapshot before the coins change. Slot 0 is time, slot 1 is tips
         // and slot 2 is gems.
-        bool[] anyFree = new bool[3];
+        bool[] wasAffordable = new bool[3];
         // The bound check skips an upgrade already at its last level, so the next index never runs
         // past the price table.
-        if(timeUpgradeLvl.content + 1 < timeUpgradesPrice.Length && timeUpgradesPrice [timeUpgradeLvl.content + 1].content <= coins.content){ anyFree [0] = true; }
-        if(tipsUpgradeLvl.content + 1 < tipsUpgradesPrice.Length && tipsUpgradesPrice [tipsUpgradeLvl.content + 1].content <= coins.content){ anyFree [1] = true;}
-        if(gemsUpgradeLvl.content + 1 < gemsUpgradesPrice.Length && gemsUpgradesPrice [gemsUpgradeLvl.content + 1].content <= coins.content){ anyFree [2] = true;}
+        if(timeUpgradeLvl.content + 1 < timeUpgradesPrice.Length && timeUpgradesPrice [timeUpgradeLvl.content + 1].content <= coins.content){ wasAffordable [0] = true; }
+        if(tipsUpgradeLvl.content + 1 < tipsUpgradesPrice.Length && tipsUpgradesPrice [tipsUpgradeLvl.content + 1].content <= coins.content){ wasAffordable [1] = true;}
+        if(gemsUpgradeLvl.content + 1 < gemsUpgradesPrice.Length && gemsUpgradesPrice [gemsUpgradeLvl.content + 1].content <= coins.content){ wasAffordable [2] = true;}
 
         StaticAnalytics.AddCoins(_qty);
         coins.Add(_qty);
         totalCoins.Add(_qty);
         // Resets only when an upgrade is affordable now and was not before. An upgrade that was
         // already affordable does not fire the notice again.
-        if(timeUpgradeLvl.content + 1 < timeUpgradesPrice.Length && timeUpgradesPrice [timeUpgradeLvl.content + 1].content <= coins.content && !anyFree[0]){ GameControl.upgradeNotified = false; }
-        if(tipsUpgradeLvl.content + 1 < tipsUpgradesPrice.Length && tipsUpgradesPrice [tipsUpgradeLvl.content + 1].content <= coins.content && !anyFree[1]){ GameControl.upgradeNotified = false;}
-        if(gemsUpgradeLvl.content + 1 < gemsUpgradesPrice.Length && gemsUpgradesPrice [gemsUpgradeLvl.content + 1].content <= coins.content && !anyFree[2]){ GameControl.upgradeNotified = false;}
+        if(timeUpgradeLvl.content + 1 < timeUpgradesPrice.Length && timeUpgradesPrice [timeUpgradeLvl.content + 1].content <= coins.content && !wasAffordable[0]){ GameControl.upgradeNotified = false; }
+        if(tipsUpgradeLvl.content + 1 < tipsUpgradesPrice.Length && tipsUpgradesPrice [tipsUpgradeLvl.content + 1].content <= coins.content && !wasAffordable[1]){ GameControl.upgradeNotified = false;}
+        if(gemsUpgradeLvl.content + 1 < gemsUpgradesPrice.Length && gemsUpgradesPrice [gemsUpgradeLvl.content + 1].content <= coins.content && !wasAffordable[2]){ GameControl.upgradeNotified = false;}
         PossibleNewAchievement();
     }
 

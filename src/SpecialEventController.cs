@@ -74,7 +74,7 @@ public class SpecialEventController : UI_Backable
 
     int month;
     float timer = -1;
-    int collectAllCallback;
+    int collectAllIndex;
 
     public bool Initialize()
     {
@@ -224,7 +224,7 @@ public class SpecialEventController : UI_Backable
     {
         Purchases.instance.Buy("kawaiikitchen.collectall");
         // Resets the chain so the popups start from the first prize.
-        collectAllCallback = 0;
+        collectAllIndex = 0;
     }
 
     public void CollectAllCallback()
@@ -232,16 +232,16 @@ public class SpecialEventController : UI_Backable
         StaticAnalytics.CalendarCollectAll(GeneralStats.specialEventProgression.content);
         // 4 marks every coin day as collected.
         GeneralStats.specialEventProgression.SetValue(4, false);
-        QuestController.instance.coinsPopup.PrepareFor(softCoin[collectAllCallback].content, prizesQty[collectAllCallback].content, true, false, false);
+        QuestController.instance.coinsPopup.PrepareFor(softCoin[collectAllIndex].content, prizesQty[collectAllIndex].content, true, false, false);
         int id = monthToSkinId[month];
         // The skin is unlocked before the coin popups, but it is only flagged as new at the end of
         // the chain in PopupCallback.
         GeneralStats.skinsUnlocked.prefs[id].SetValue(true, false);
 
-        if (softCoin[collectAllCallback].content)
-            GeneralStats.AddCoins(prizesQty[collectAllCallback].content);
+        if (softCoin[collectAllIndex].content)
+            GeneralStats.AddCoins(prizesQty[collectAllIndex].content);
         else
-            GeneralStats.AddHardCoins(prizesQty[collectAllCallback].content);
+            GeneralStats.AddHardCoins(prizesQty[collectAllIndex].content);
 
         GameControl.instance.RefreshTexts();
         QuestController.instance.EvaluateAchievements();
@@ -254,14 +254,14 @@ public class SpecialEventController : UI_Backable
     {
         // The chain grants index 0 in CollectAllCallback, then 1 to 3 here. Once the index reaches
         // prizesQty.Length, the skin celebration plays instead.
-        collectAllCallback += 1;
-        if (collectAllCallback < prizesQty.Length)
+        collectAllIndex += 1;
+        if (collectAllIndex < prizesQty.Length)
         {
-            QuestController.instance.coinsPopup.PrepareFor(softCoin[collectAllCallback].content, prizesQty[collectAllCallback].content, true, false, false);
-            if (softCoin[collectAllCallback].content)
-                GeneralStats.AddCoins(prizesQty[collectAllCallback].content);
+            QuestController.instance.coinsPopup.PrepareFor(softCoin[collectAllIndex].content, prizesQty[collectAllIndex].content, true, false, false);
+            if (softCoin[collectAllIndex].content)
+                GeneralStats.AddCoins(prizesQty[collectAllIndex].content);
             else
-                GeneralStats.AddHardCoins(prizesQty[collectAllCallback].content);
+                GeneralStats.AddHardCoins(prizesQty[collectAllIndex].content);
 
             GameControl.instance.RefreshTexts();
             QuestController.instance.EvaluateAchievements();
@@ -292,9 +292,9 @@ public class SpecialEventController : UI_Backable
             // Month % 12 + 1 rolls December over to January and adds a year. For November (11) it
             // gives December 1 of the same year.
             DateTime firstDayOfNextMonth = new DateTime(DateTime.Now.Year + (DateTime.Now.Month == 12 ? 1 : 0), DateTime.Now.Month % 12 + 1, 1, 0, 0, 0, 0);
-            TimeSpan timeLeft_ = firstDayOfNextMonth - DateTime.Now;
+            TimeSpan remaining = firstDayOfNextMonth - DateTime.Now;
             // Fractional seconds are dropped by the cast.
-            timeLeft.text = QuestController.TimeLeftToStringLong((long)timeLeft_.TotalSeconds);
+            timeLeft.text = QuestController.TimeLeftToStringLong((long)remaining.TotalSeconds);
             // The text refreshes once per second.
             timer = 1;
         }

@@ -132,17 +132,17 @@ public class StoreController : UI_Backable
 			bigRectHeight = storeRect.rect.height;
 		}
 
-		bool allUnlocked = false;
+		bool anyLocked = false;
 		for (int i = 0; i < GeneralStats.unlockedRestaurants.prefs.Length; i++)
 		{
 			if (!GeneralStats.unlockedRestaurants.prefs[i].content)
 			{
-				allUnlocked = true;
+				anyLocked = true;
 			}
 		}
 		// The banner is hidden and the rect cut by 383 only when every entry in
 		// unlockedRestaurants is true.
-		if (!allUnlocked)
+		if (!anyLocked)
 		{
 			banner.SetActive(false);
 			storeRect.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, bigRectHeight - 383);
