@@ -421,9 +421,9 @@ public static class Scenes {
 		panel.codesButton = Go("CodeButton", panel.transform);
 		Loc("Label", panel.codesButton.transform, "options_menu", 11);
 		code.message = Txt("Message", code.transform);
-		code.text1 = Color.white;
-		code.text2 = Color.red;
-		code.text3 = Color.green;
+		code.messageColor = Color.white;
+		code.failureColor = Color.red;
+		code.successColor = Color.green;
 
 		SpecialEventController calendar = New<SpecialEventController>("Calendar", canvas, false);
 		calendar.timeLeft = Txt("TimeLeft", calendar.transform);

@@ -12,7 +12,7 @@ public class Code : MonoBehaviour
     public InputField field;
     public Text message;
 
-    public Color text1,text2,text3;
+    public Color messageColor,failureColor,successColor;
 	
 	/// <summary>
 	/// Outside taps are ignored until this reaches zero; it is reset each time the dialog opens and
@@ -49,7 +49,7 @@ public class Code : MonoBehaviour
 	    CodeStats.Initialize();
         field.text = string.Empty;
         message.text = string.Empty;
-        message.color = text1;
+        message.color = messageColor;
     }
 
     public void Failure(int _error)
@@ -57,7 +57,7 @@ public class Code : MonoBehaviour
         if (message != null)
         {
             message.text = Localization.GetText("codeerrors", _error);
-            message.color = text2;
+            message.color = failureColor;
         }
     }
 
@@ -66,7 +66,7 @@ public class Code : MonoBehaviour
         if (message != null)
         {
             message.text = Localization.GetText("codeerrors", 3);
-            message.color = text3;
+            message.color = successColor;
         }
         // With a popup, the dialog closes, so the success text is not seen.
         if (_hasPopup)

@@ -135,7 +135,7 @@ public static class CodeStats {
 				popup = 1;
 				actions.Add (() => {
 					// Each restaurant's first chef is shown, at four prefab slots per restaurant.
-					QuestController.instance.skinPopup.PrepareForChef (num * 4, CheckPopups);
+					QuestController.instance.skinPopup.PrepareForChef (num * GeneralStats.chefsPerRestaurant, CheckPopups);
 				});
 			}
 			break;
@@ -152,10 +152,10 @@ public static class CodeStats {
 		case "exp":
 			// Value is "zone&level", as in "2&5", which sets zone 2 to level 5.
 			string[] nums = _num.Split ('&');
-			int n0 = 0;
-			int n1 = 0;
-			if (int.TryParse (nums [0], out n0) && int.TryParse (nums [1], out n1)) {
-				GeneralStats.zonesLevel.prefs [n0].SetValue (n1, false);
+			int zone = 0;
+			int level = 0;
+			if (int.TryParse (nums [0], out zone) && int.TryParse (nums [1], out level)) {
+				GeneralStats.zonesLevel.prefs [zone].SetValue (level, false);
 				AllRefresh ();
 			}
 			break;

@@ -95,7 +95,7 @@ public class CodeTests {
 			foreach (string[] failure in failures) {
 				Redeem(game, failure[0]);
 				Assert.Equal(failure[1], Message());
-				Assert.Equal(Code.instance.text2, Code.instance.message.color);
+				Assert.Equal(Code.instance.failureColor, Code.instance.message.color);
 			}
 			Assert.Equal(17, GeneralStats.coins.content);
 			Assert.Empty(Engine.Errors);
