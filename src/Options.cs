@@ -36,12 +36,10 @@ public class Options : MonoBehaviour {
         }
 
         for (int l = 5; l < 10; l++) {
-            int lang = l;
-            string file = Localization.FileName(lang);
+            string file = Localization.FileName(l);
 
             TextAsset resource = Resources.Load("Localization/" + file) as TextAsset;
-            string original = resource.text;
-            string[] data = original.Split('\n');
+            string[] data = resource.text.Split('\n');
 
             Dictionary<string, int> categories = new Dictionary<string, int>();
             for (int i = 0; i < data.Length; i++) {
@@ -65,8 +63,7 @@ public class Options : MonoBehaviour {
                 text.color = new Color(1f, 1f, 1f, 0f);
 
                 int dataPos = categories[localizedOptionsTexts[i].index];
-                file = data[dataPos + localizedOptionsTexts[i].id - 1];
-                text.text = file;
+                text.text = data[dataPos + localizedOptionsTexts[i].id - 1];
             }
 
         }
@@ -168,9 +165,7 @@ public class Options : MonoBehaviour {
     }
 
     public static string Gcen() {
-        string str;
-        str = Localization.GetText("options_menu", 7, false);
-        return str;
+        return Localization.GetText("options_menu", 7, false);
     }
 
     public static string ControlString() {

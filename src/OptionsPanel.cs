@@ -50,7 +50,7 @@ public class OptionsPanel : UI_Backable {
 		UpdateOptionsBoard();
 	}
     
-    public void Restoress(){
+    public void RestorePurchases(){
         MelvovexAudio.WEvent("button", 0, 1, 1);
         Purchases.instance.RestorePurchases();
     }
@@ -220,9 +220,9 @@ public class OptionsPanel : UI_Backable {
         ExternalWebPlayerInteraction("web");
 	}
 
-	public static void ExternalWebPlayerInteraction(string likeURL) {
+	public static void ExternalWebPlayerInteraction(string socialApp) {
         if(Application.internetReachability != NetworkReachability.NotReachable) {
-            SocialManager.UrlClick(likeURL);
+            SocialManager.UrlClick(socialApp);
         }
 	}
 

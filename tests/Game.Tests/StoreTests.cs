@@ -142,14 +142,14 @@ public class StoreTests {
 	public void RestoreFromOptionsGivesBackOnlyPaidNonConsumables() {
 		using (GameRun game = new GameRun()) {
 			game.Press(() => GameControl.instance.OptionsMenu());
-			game.Press(() => OptionsPanel.instance.Restoress());
+			game.Press(() => OptionsPanel.instance.RestorePurchases());
 			Engine.Run(1f);
 			Assert.False(Publi.noadsPref.content);
 			Assert.False(GeneralStats.unlockedRestaurants.prefs[1].content);
 
 			UnityPurchasing.DeliverPaid("kawaiikitchen.hardcoins0");
 			UnityPurchasing.DeliverPaid("kawaiikitchen.scenariopack");
-			game.Press(() => OptionsPanel.instance.Restoress());
+			game.Press(() => OptionsPanel.instance.RestorePurchases());
 			Engine.Run(1f);
 			var paid = GameAnalyticsSDK.GameAnalytics.Events.Where(e => e.Contains("business")).ToList();
 			Assert.Equal(1, paid.Count(e => e.Contains("hardcoins0")));
