@@ -77,17 +77,17 @@ public class DebugMenu_Kitchen : DebugSection
             }
         }
 
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < GeneralStats.chefsPerRestaurant; i++)
         {
             // The four chef buttons target the current scenario's chefs: scenario content 2 with
             // button 1 edits chefs[9].
             if (Button(ref x, ref y, w, h, "Chef " + i))
             {
-                int index = GeneralStats.actualScenario.content * 4 + i;
+                int index = GeneralStats.actualScenario.content * GeneralStats.chefsPerRestaurant + i;
                 // The lambda captures the loop-local index, so each button edits its own chef.
-                DebugMenu.StartNumberWindow(0, int.MaxValue, GeneralStats.chefs[index].Progress(), (int newProrgess) =>
+                DebugMenu.StartNumberWindow(0, int.MaxValue, GeneralStats.chefs[index].Progress(), (int newProgress) =>
                 {
-                    GeneralStats.chefs[index].SetProgress(newProrgess);
+                    GeneralStats.chefs[index].SetProgress(newProgress);
                 });
             }
         }

@@ -104,8 +104,8 @@ public class NewSkinPopupController : UI_Backable {
             StaticAnalytics.Share("Character", actualIndex.ToString(), !GeneralStats.dailyShareGemClaimed.content);
             // A character whose group index / 4 equals the newly unlocked scenario also logs a
             // restaurant share.
-            if (MainMenuController.newScenario == actualIndex / 4) {
-                StaticAnalytics.Share("Restaurant", (actualIndex / 4).ToString(), !GeneralStats.dailyShareGemClaimed.content);
+            if (MainMenuController.newScenario == actualIndex / GeneralStats.chefsPerRestaurant) {
+                StaticAnalytics.Share("Restaurant", (actualIndex / GeneralStats.chefsPerRestaurant).ToString(), !GeneralStats.dailyShareGemClaimed.content);
             }
         }
 
@@ -129,12 +129,12 @@ public class NewSkinPopupController : UI_Backable {
     /// Unlike PrepareForSkin, this does not register with the back stack. It clears startAnim and
     /// avoidBackground, so Close does not repeat what an earlier skin popup asked for.
     /// </summary>
-    public void PrepareForChef(int nindex, System.Action _endAction = null) {
+    public void PrepareForChef(int chefIndex, System.Action _endAction = null) {
         startAnim = false;
         avoidBackground = false;
         skin = false;
         ConfetiController.instance.Play();
-        actualIndex = nindex;
+        actualIndex = chefIndex;
 
         if (!popup.activeSelf) {
             popup.SetActive(true);
@@ -149,7 +149,7 @@ public class NewSkinPopupController : UI_Backable {
         }
 
         if (chef == null) {
-            chef = GameObject.Instantiate(GameControl.instance.characterPrefabs[nindex]).GetComponent<ChefController>();
+            chef = GameObject.Instantiate(GameControl.instance.characterPrefabs[chefIndex]).GetComponent<ChefController>();
             chef.ActivateFire(false);
             chef.SetLocked(false);
             chef.SetLayer("PopupSpriteRenderers");
