@@ -109,11 +109,11 @@ public static class Octahedron
 	{
 		if (firebaseDeps && !string.IsNullOrEmpty(id.content))
 		{
-			Dictionary<string, object> dr									= new Dictionary<string, object>();
+			Dictionary<string, object> updates									= new Dictionary<string, object>();
 
-			dr["/users/" + id.content + "/kawaiikitchen"]					= null;
+			updates["/users/" + id.content + "/kawaiikitchen"]					= null;
 
-			reference.UpdateChildrenAsync(dr).ContinueWith((task) =>
+			reference.UpdateChildrenAsync(updates).ContinueWith((task) =>
 			{
 				if (task.IsFaulted || task.IsCanceled)
 				{
@@ -268,9 +268,9 @@ public static class Octahedron
 	{
 		get
 		{
-			TimeSpan dr													= DateTime.Now.Subtract(startTime);
+			TimeSpan elapsed													= DateTime.Now.Subtract(startTime);
 
-			return (float)dr.TotalSeconds;
+			return (float)elapsed.TotalSeconds;
 		}
 	}
 
@@ -292,15 +292,15 @@ public static class Octahedron
 				lastTime												= realtimeSinceStartup - (interTime - 10f);
 			}
 
-			bool er														= false;
+			bool result														= false;
 
 			if (!logging && logged && !processing && (force || realtimeSinceStartup - lastTime >= interTime) && Application.internetReachability != NetworkReachability.NotReachable)					
 			{
 				SetProcessing(true, false);
 
-				CoroutineCaller dr										= CoroutineCaller.Create();
+				CoroutineCaller caller										= CoroutineCaller.Create();
 
-				dr.StartCoroutine(DeadTrigger(dr));
+				caller.StartCoroutine(DeadTrigger(caller));
 
 				if(CheckIDs())
 				{
@@ -315,7 +315,7 @@ public static class Octahedron
 				}
 			}
 
-			return er;
+			return result;
 		}
 		else
 		{
@@ -364,27 +364,27 @@ public static class Octahedron
 				{
 					if (task.IsCompleted && !task.IsFaulted && !task.IsCanceled)
 					{
-					    bool dr												= false;
+					    bool found												= false;
 
-						DataSnapshot ka										= task.Result;
+						DataSnapshot snapshot										= task.Result;
 
-						if(ka != null && ka.Value != null && !string.IsNullOrEmpty(ka.Value.ToString()))
+						if(snapshot != null && snapshot.Value != null && !string.IsNullOrEmpty(snapshot.Value.ToString()))
 						{
-							string ha										= ka.Value.ToString();
+							string cloudId										= snapshot.Value.ToString();
 
-							if(ha != id.content)
+							if(cloudId != id.content)
 							{
 								hasCloudID_device.SetValue(false, false);
 							}
 
-							id.SetValue(ha, false);
+							id.SetValue(cloudId, false);
 							gc_id.SetValue(GCenter.id, false);
 							hasCloudID.SetValue(true, false);
 
-							dr												= true;
+							found												= true;
 						}
 
-						if(!dr)
+						if(!found)
 						{
 							UpdateGooglePlayReference();
 						}
@@ -428,18 +428,18 @@ public static class Octahedron
 			{
 				if (task.IsCompleted && !task.IsFaulted && !task.IsCanceled)
 				{
-					bool dr												= false;
-					DataSnapshot er										= task.Result;
+					bool found												= false;
+					DataSnapshot devices										= task.Result;
 
-					foreach (DataSnapshot r in er.Children) 
+					foreach (DataSnapshot r in devices.Children) 
 					{
 						if(r.Key == Identifier.unique)
 						{
-							dr											= true;
+							found											= true;
 						}
 					}
 
-					if (!dr)
+					if (!found)
 					{
 						Dictionary<string, object> updates						= new Dictionary<string, object>();
 
@@ -529,11 +529,11 @@ public static class Octahedron
 	{
 		if (ValidID(id.content) && hasCloudID_device.content)
 		{
-			Dictionary<string, object> dr									= new Dictionary<string, object>();
+			Dictionary<string, object> updates									= new Dictionary<string, object>();
 
-			dr["/references/" + GCenter.id]									= id.content;
+			updates["/references/" + GCenter.id]									= id.content;
 
-			reference.UpdateChildrenAsync(dr).ContinueWith((task) =>
+			reference.UpdateChildrenAsync(updates).ContinueWith((task) =>
 			{
 				if (task.IsCompleted)
 				{
@@ -565,11 +565,11 @@ public static class Octahedron
 	{
 		if(ValidID(id.content) && hasCloudID.content)
 		{
-			Dictionary<string, object> dr									= new Dictionary<string, object>();
+			Dictionary<string, object> updates									= new Dictionary<string, object>();
 
-			dr["/references_devices/" + Identifier.unique]							= id.content;
+			updates["/references_devices/" + Identifier.unique]							= id.content;
 
-			reference.UpdateChildrenAsync(dr).ContinueWith((task) =>
+			reference.UpdateChildrenAsync(updates).ContinueWith((task) =>
 			{
 				if (task.IsCompleted)
 				{
@@ -605,19 +605,19 @@ public static class Octahedron
 
 			if(!string.IsNullOrEmpty(key))
 			{
-				Dictionary<string, object> dr									= new Dictionary<string, object>();
+				Dictionary<string, object> updates									= new Dictionary<string, object>();
 
 				if(ValidID(Identifier.unique))
 				{
-					dr["/references_devices/" + Identifier.unique]						= key;
+					updates["/references_devices/" + Identifier.unique]						= key;
 				}
 
 				if(ValidID(GCenter.id))
 				{
-					dr["/references/" + GCenter.id]					= key;
+					updates["/references/" + GCenter.id]					= key;
 				}
 
-				reference.UpdateChildrenAsync(dr).ContinueWith((task) =>
+				reference.UpdateChildrenAsync(updates).ContinueWith((task) =>
 				{
 					if (task.IsCompleted)
 					{
@@ -666,38 +666,38 @@ public static class Octahedron
 	{
 		if(firebaseDeps)
 		{
-			bool dr															= false;
+			bool resetIds															= false;
 
 		    Debug.Log("OCTAHEDRON UPLOAD");
 
-            Dictionary<string, object> er									= new Dictionary<string, object>();
+            Dictionary<string, object> updates									= new Dictionary<string, object>();
 
 			if(_data != null)
 			{
 				if(_data.HasChild("?"))
 				{
-					er["/users/" + id.content + "/" + game + "/?"]			= null;
+					updates["/users/" + id.content + "/" + game + "/?"]			= null;
 				}
 
 				if(_data.HasChild("!"))
 				{
-					er["/users/" + id.content + "/" + game + "/!"]			= null;
+					updates["/users/" + id.content + "/" + game + "/!"]			= null;
 				}
 
 				if(_data.HasChild("@"))
 				{
-					er["/users/" + id.content + "/" + game + "/@"]			= null;
+					updates["/users/" + id.content + "/" + game + "/@"]			= null;
 
-					dr														= true;
+					resetIds														= true;
 				}
 			}
 
-			foreach(Pref ka in SaveCentral.prefs.Values)
+			foreach(Pref pref in SaveCentral.prefs.Values)
 			{
-				ka.UploadReq(er, "/users/" + id.content + "/" + game + "/", false);
+				pref.UploadReq(updates, "/users/" + id.content + "/" + game + "/", false);
 			}
 
-			reference.UpdateChildrenAsync(er).ContinueWith((task) =>
+			reference.UpdateChildrenAsync(updates).ContinueWith((task) =>
 			{
 				if (task.IsFaulted || task.IsCanceled)
 				{
@@ -713,7 +713,7 @@ public static class Octahedron
 				}
 			});
 
-			if(dr)
+			if(resetIds)
 			{
 				id.SetValue(string.Empty, false);
 				hasCloudID.SetValue(false, false);
@@ -846,18 +846,18 @@ public static class Octahedron
 	{
 		if (!hasSailor && !GeneralStats.wasSailorInstalled.content)
 		{
-			string er														= sailorCheck;
-			er																= er.Replace("{0}", gc_id.content);
-			er																= er.Replace("{1}", id.content);
+			string url														= sailorCheck;
+			url																= url.Replace("{0}", gc_id.content);
+			url																= url.Replace("{1}", id.content);
 
-			WWW www															= new WWW(er);
+			WWW www															= new WWW(url);
 
-			float dr														= 0;
+			float elapsed														= 0;
 			bool failed														= false;
 
 			while (!www.isDone)
 			{
-				if (dr > timeOut)
+				if (elapsed > timeOut)
 				{
 					failed													= true;
 
@@ -865,7 +865,7 @@ public static class Octahedron
 				}
 				else
 				{
-					dr														+= Time.deltaTime;
+					elapsed														+= Time.deltaTime;
 				}
 
 				yield return null;
@@ -901,18 +901,18 @@ public static class Octahedron
 	{
 		if (!hasSailor && !GeneralStats.wasSailorInstalled.content)
 		{
-			string er														= sailorCheck2;
-			er																= er.Replace("{0}", rd_id.content);
-			er																= er.Replace("{1}", id.content);
+			string url														= sailorCheck2;
+			url																= url.Replace("{0}", rd_id.content);
+			url																= url.Replace("{1}", id.content);
 
-			WWW www															= new WWW(er);
+			WWW www															= new WWW(url);
 
-			float dr														= 0;
+			float elapsed														= 0;
 			bool failed														= false;
 
 			while (!www.isDone)
 			{
-				if (dr > timeOut)
+				if (elapsed > timeOut)
 				{
 					failed													= true;
 
@@ -920,7 +920,7 @@ public static class Octahedron
 				}
 				else
 				{
-					dr														+= Time.deltaTime;
+					elapsed														+= Time.deltaTime;
 				}
 
 				yield return null;
@@ -956,18 +956,18 @@ public static class Octahedron
 	{
 		if (!hasHop && !GeneralStats.wasHopInstalled.content)
 		{
-			string er														= hopCheck;
-			er																= er.Replace("{0}", gc_id.content);
-			er																= er.Replace("{1}", id.content);
+			string url														= hopCheck;
+			url																= url.Replace("{0}", gc_id.content);
+			url																= url.Replace("{1}", id.content);
 
-			WWW www															= new WWW(er);
+			WWW www															= new WWW(url);
 
-			float dr														= 0;
+			float elapsed														= 0;
 			bool failed														= false;
 
 			while (!www.isDone)
 			{
-				if (dr > timeOut)
+				if (elapsed > timeOut)
 				{
 					failed													= true;
 
@@ -975,7 +975,7 @@ public static class Octahedron
 				}
 				else
 				{
-					dr														+= Time.deltaTime;
+					elapsed														+= Time.deltaTime;
 				}
 
 				yield return null;
@@ -1009,18 +1009,18 @@ public static class Octahedron
 	{
 		if (!hasHop && !GeneralStats.wasHopInstalled.content)
 		{
-			string er														= hopCheck2;
-			er																= er.Replace("{0}", rd_id.content);
-			er																= er.Replace("{1}", id.content);
+			string url														= hopCheck2;
+			url																= url.Replace("{0}", rd_id.content);
+			url																= url.Replace("{1}", id.content);
 
-			WWW www															= new WWW(er);
+			WWW www															= new WWW(url);
 
-			float dr														= 0;
+			float elapsed														= 0;
 			bool failed														= false;
 
 			while (!www.isDone)
 			{
-				if (dr > timeOut)
+				if (elapsed > timeOut)
 				{
 					failed													= true;
 
@@ -1028,7 +1028,7 @@ public static class Octahedron
 				}
 				else
 				{
-					dr														+= Time.deltaTime;
+					elapsed														+= Time.deltaTime;
 				}
 
 				yield return null;
