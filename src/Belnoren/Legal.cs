@@ -45,7 +45,7 @@ namespace Belnoren {
 
 		private const float timeOut = 3f;
 		public static bool read = false;
-		private static bool reading1 = false;
+		private static bool reading = false;
 		public const string checkConsent = "https://functions.example/activeG_ANDROID";
 		private const string stats_base = "https://functions.example/g_android_";
 
@@ -126,8 +126,8 @@ namespace Belnoren {
 		/// </summary>
 		public static void RefreshConsent(Action _callback = null, GameObject _caller = null) {
 			Initialize();
-			if (!read && !reading1) {
-				reading1 = true;
+			if (!read && !reading) {
+				reading = true;
 				Beacon.ReadFirebaseWS(checkConsent,
 					(string text) => {
 						read = true;
@@ -136,7 +136,7 @@ namespace Belnoren {
 					(bool success) => {
 						// Clears the in-flight flag on success and failure alike, so a failed
 						// fetch can be retried.
-						reading1 = false;
+						reading = false;
 						if (_caller != null && _callback != null)
 							_callback();
 					}, timeOut);
@@ -157,15 +157,15 @@ namespace Belnoren {
 				}, timeOut);
 		}
 
-		private static void SendChange(LegalState _state, LegalState _state2) {
+		private static void SendChange(LegalState _oldState, LegalState _newState) {
 			// Sends nothing when the state did not change, so repeating the same answer adds no
 			// transition hit.
-			if (_state2 == _state)
+			if (_newState == _oldState)
 				return;
 			Initialize();
 			string pathG = stats_base;
-			pathG += LegalStateToString(_state);
-			pathG += "_" + LegalStateToString(_state2);
+			pathG += LegalStateToString(_oldState);
+			pathG += "_" + LegalStateToString(_newState);
 			Beacon.ReadFirebaseWS(pathG, (string text) => { }, (bool success) => { }, timeOut);
 		}
 

@@ -38,7 +38,7 @@ namespace Belnoren
 			instance = this;
 		}
 
-		public const string checkSwap = "https://backend.example/is_key_ANDROID";
+		public const string checkKey = "https://backend.example/is_key_ANDROID";
 
 		private static bool readingKey = false;
 		private static bool readKey = false;
@@ -50,7 +50,7 @@ namespace Belnoren
 				readingKey = true;
 
 				// The remote reply is stored as the app key as it stands.
-				Beacon.ReadFirebaseWS(checkSwap, (string content) =>
+				Beacon.ReadFirebaseWS(checkKey, (string content) =>
 				{
 					pref_irsrcAppKey.SetValue(content, false);
 				}, (bool success) =>
@@ -173,7 +173,7 @@ namespace Belnoren
 			IronSource.Agent.onApplicationPause(isPaused);
 		}
 
-		void RewardedVideoAdRewardedEvent(IronSourcePlacement ssp)
+		void RewardedVideoAdRewardedEvent(IronSourcePlacement placement)
 		{
 			Publi.RewardedVideoFinished();
 		}

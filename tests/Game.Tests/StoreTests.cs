@@ -178,7 +178,7 @@ public class StoreTests {
 		using (GameRun game = new GameRun(toMenu: false)) {
 			Engine.Serve(Publi.checkSwap, "1");
 			Engine.Serve(Publi.checkRemoveInterstitials, "1");
-			Engine.Serve(Publi_IronSource.checkSwap, "remote-key");
+			Engine.Serve(Publi_IronSource.checkKey, "remote-key");
 			game.UntilInput();
 			Assert.True(Publi.swapInterstitial.content);
 			Assert.True(Publi.noads);
