@@ -67,7 +67,7 @@ public class DebugMenu : MonoBehaviour {
 		}
 	}
 
-	static int open;
+	static int openTaps;
 	static EventSystem eventSystem;
 	static int page;
 
@@ -101,15 +101,15 @@ public class DebugMenu : MonoBehaviour {
 			Initiate ();
 		}
 		if (debugEnabled) {
-			open++;
-			if (open >= 10) {
+			openTaps++;
+			if (openTaps >= 10) {
 				debugActive.SetValue( !debugActive.content);
 				showing = showing && debugActive.content;
 				if (eventSystem == null) {
 					eventSystem = EventSystem.current;
 				}
 				eventSystem.enabled = !showing;
-				open = 0;
+				openTaps = 0;
 			}
 		}
 	}
@@ -165,7 +165,7 @@ public class DebugMenu : MonoBehaviour {
 					int width = Screen.width / maxPerPage;
 					// Read before the tab buttons so that a tab clicked this frame is noticed
 					// below.
-					int selected = currentSection;
+					int previousSection = currentSection;
 					int n = 0, counted = 0;
 					for (int index = 0; index < sections.Count && n < itemCount; index++) {
 						if (debugEnabledAll.content || sections [index].sectionEnabled.content) {
@@ -186,15 +186,15 @@ public class DebugMenu : MonoBehaviour {
 					}
 					// The first time the open menu is drawn with no section chosen, section 0 is
 					// selected and entered.
-					if (selected < 0) {
-						selected = 0;
+					if (previousSection < 0) {
+						previousSection = 0;
 						currentSection = 0;
 						sections [0].Enter ();
 					}
 					// The newly chosen section enters before the old one exits.
-					if (selected != currentSection) {
+					if (previousSection != currentSection) {
 						sections [currentSection].Enter ();
-						sections [selected].Exit ();
+						sections [previousSection].Exit ();
 					}
 					if (debugEnabledAll.content || sections [currentSection].sectionEnabled.content) {
 						sections [currentSection].Draw (Screen.height * 0.125f);
