@@ -48,7 +48,7 @@ public static class Scenes {
 		GameObject canvas = Go("Canvas");
 		CanvasFix canvasFix = canvas.AddComponent<CanvasFix>();
 		canvasFix.canvas = canvas.AddComponent<Canvas>();
-		canvasFix.camer = camera;
+		canvasFix.canvasCamera = camera;
 		canvasFix.canvasScaler = canvas.AddComponent<CanvasScaler>();
 		canvasFix.canvasScaler.referenceResolution = new Vector2(1080, 1920);
 		corrector.canvasScaler = canvasFix.canvasScaler;

@@ -22,7 +22,6 @@ public class AspectRatioCorrector : MonoBehaviour
         float aspect = (float)Screen.width/(float)Screen.height;
 		float	start = (float)startingWidth/(float)startingLength, 		//start aspect
 						end = (float)inflexWidth/(float)inflexLength;		//end aspect
-		float clampedAspect = Mathf.Clamp(aspect, start, end);
 		// Proportion is 0 at the starting aspect and 1 at the inflex aspect. Lerp clamps it, so
 		// the size always stays between referenceSize and inflexSize.
 		float proportion = (aspect - start) / (end - start);

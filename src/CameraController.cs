@@ -268,7 +268,7 @@ public class CameraController : MonoBehaviour
             float maxPortraitAspect = portraitMaxAspectRatio.y / portraitMaxAspectRatio.x;
             float minLimitPortraitAspect = portraitLimitMinAspectRatio.y / portraitLimitMinAspectRatio.x;
             camAspect = Mathf.Clamp(screenAspect, minPortraitAspect, maxPortraitAspect);
-            if (camAspect < (portraitLimitMinAspectRatio.y / portraitLimitMinAspectRatio.x))
+            if (camAspect < minLimitPortraitAspect)
             {
                 // Example: camAspect 0.5 gives a multiplier of (9 / 0.5) / 16 = 1.125, and
                 // afterLimitProportion ≈ 0.62.

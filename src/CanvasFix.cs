@@ -5,7 +5,7 @@ using UnityEngine;
 public class CanvasFix : MonoBehaviour
 {
     public Canvas canvas;
-    public Camera camer;
+    public Camera canvasCamera;
     public UnityEngine.UI.CanvasScaler canvasScaler;
     public RectTransform[] safeContent;
 
@@ -28,8 +28,8 @@ public class CanvasFix : MonoBehaviour
     {
         if (!done)
         {
-            // Falls back to Camera.main when camer is unset.
-            canvas.worldCamera = camer == null ? Camera.main : camer;
+            // Falls back to Camera.main when canvasCamera is unset.
+            canvas.worldCamera = canvasCamera == null ? Camera.main : canvasCamera;
             CameraController.SubscribeCanvas(this);
             done = true;
         }
