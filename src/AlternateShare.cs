@@ -88,7 +88,7 @@ public class AlternateShare : MonoBehaviour
 			HShare.instance.PrepareSkinShare(Callback);
 	}
 
-	public void PrepareForChef(int nindex, System.Action _callback)
+	public void PrepareForChef(int chefIndex, System.Action _callback)
     {
 		callbackFunction = _callback;
 
@@ -100,7 +100,7 @@ public class AlternateShare : MonoBehaviour
 
 		if (chef == null)
 		{
-			chef = Instantiate(GameControl.instance.characterPrefabs[nindex]).GetComponent<ChefController>();
+			chef = Instantiate(GameControl.instance.characterPrefabs[chefIndex]).GetComponent<ChefController>();
 
 			chef.ActivateFire(false);
 

@@ -397,7 +397,7 @@ public class MelvovexAudio : MonoBehaviour
         {
             // Sounds that need no control go through the shared source's PlayOneShot and cannot be
             // cancelled or faded.
-            if (template.NeedGameOBject(_pitch))
+            if (template.NeedGameObject(_pitch))
             {
                 // Starts sound
                 if (template.loop)

@@ -82,7 +82,7 @@ public class MelvovexAudioSound
     /// A sound that loops, can be cancelled, waits, fades, fires an end trigger or changes pitch
     /// needs its own controlled source.
     /// </summary>
-    public bool NeedGameOBject(float _pitch)
+    public bool NeedGameObject(float _pitch)
     {
         bool fades = false;
         foreach (MelvovexAudioTrigger trigger in triggers)

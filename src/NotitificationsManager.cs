@@ -66,8 +66,6 @@ public static class NotificationsManager
     public static void BuildCustomNotification(int _id, string _title, string _body, System.TimeSpan _delay)
     {
 
-        System.TimeSpan delay = _delay;
-
         Velnotia.Notifications.NotificationBuilder nb = new Velnotia.Notifications.NotificationBuilder(_id, _title, _body);
 
         // An empty vibration pattern gives a notification without vibration.

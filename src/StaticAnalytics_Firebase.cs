@@ -29,7 +29,7 @@ public static class StaticAnalytics_Firebase
     public static void SendFirebaseAnalytics(string _content, string _parameter, float _content2)
 	{
 		if (Octahedron.firebaseDeps)
-			Firebase.Analytics.FirebaseAnalytics.LogEvent(_content, _parameter, (double)_content2);
+			Firebase.Analytics.FirebaseAnalytics.LogEvent(_content, _parameter, _content2);
 	}
 
     public static void SendFirebaseAnalytics(string _content, string _parameter, string _content2)

@@ -45,8 +45,7 @@ namespace Belnoren {
 					return item.instance;
 				}
 			}
-			var go = GameObject.Instantiate(mPrefab);
-			return go;
+			return GameObject.Instantiate(mPrefab);
 		}
 
 	}
@@ -74,8 +73,7 @@ namespace Belnoren {
 			// prefab has no PoolObject component.
 			if (mPrefab != null) {
 				var go = GameObject.Instantiate(mPrefab);
-				var render = go.GetComponent<PoolObject>();
-				return render;
+				return go.GetComponent<PoolObject>();
 			} else {
 				// Without a prefab, a plain PoolObject is created and tracked as active.
 				PoolObject po = new PoolObject();

@@ -26,8 +26,7 @@ namespace Belnoren {
 		public static long NowDays() {
 			var epoch = new DateTime(1970, 1, 1, 0, 0, 0, 0);
 			var now = DateTime.Now - epoch;
-			var nowDays = (long)now.TotalDays;
-			return nowDays;
+			return (long)now.TotalDays;
 		}
 
 		static GUIStyle debugTextStyle;

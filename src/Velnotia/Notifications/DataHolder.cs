@@ -17,9 +17,9 @@ namespace Velnotia.Notifications
 
         public void print()
 		{
-			foreach(var instan in notifications)
+			foreach(var notification in notifications)
 			{
-				instan.Print();
+				notification.Print();
 			}
 		}
 	}

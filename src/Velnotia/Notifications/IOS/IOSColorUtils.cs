@@ -11,8 +11,7 @@ namespace Velnotia.Notifications.IOS
 		{
 			string hex = "0123456789ABCDEF";
 			
-			string returnNum = string.Empty + hex[num];
-			return returnNum;
+			return string.Empty + hex[num];
 		}
 		
 		/// <summary>
